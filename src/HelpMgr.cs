@@ -1,0 +1,12 @@
+/*
+ * Help popup that only opens itself when shown.
+ */
+using UnityEngine;
+
+public class HelpMgr : NormalPopup<HelpMgr>
+{
+    public override void Show()
+    {
+        Open();
+    }
+}

@@ -1,0 +1,260 @@
+using UnityEngine;
+
+public class SkillItem : DynamicScrollItem
+{
+	public UISprite[] _Sprite;
+
+	public UILabel[] _Label;
+
+	public UIButton _Button;
+
+	private int _SkillNum;
+
+	private int _SkillLv;
+
+	public override int GetDBNum()
+	{
+		return _SkillNum;
+	}
+
+	public override void SetScreen()
+	{
+		_SkillLv = 0;
+		if (CheckGrade())
+		{
+			_Button.normalSprite = "skill1";
+		}
+		else
+		{
+			_Button.normalSprite = "PopupBtn07";
+			_Label[2].text = string.Empty;
+		}
+		if (BaseWindow<CommanderMgr>.Instance._Visible[0].activeSelf)
+		{
+			int selectedCommander = BaseWindow<CommanderMgr>.Instance.GetSelectedCommander();
+			_SkillNum = SingleTon<TableMgr>.Instance.GetCommanderSkill(selectedCommander, _Num);
+			_SkillLv = SingleTon<PlayerMgr>.Instance.GetCommanderSkill(selectedCommander, _Num);
+			int num = SingleTon<PlayerMgr>.Instance.GetCommanderGrade(selectedCommander);
+			if (num <= 0)
+			{
+				num = 1;
+			}
+			TableMgr.Grade grade = SingleTon<TableMgr>.Instance.GetGrade(0, num);
+			TableMgr.Skill skill = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
+			if (skill.maxupgrade_grade * grade._Grade_Step <= _SkillLv)
+			{
+				_Label[3].text = "Max";
+			}
+			else
+			{
+				_Label[3].text = string.Empty;
+			}
+			_Label[2].text = string.Format("Lv.{0}", _SkillLv.ToString());
+		}
+		else
+		{
+			int num2 = BaseWindow<CharMgr>.Instance.GetSelectedChar();
+			if (num2 == -1)
+			{
+				num2 = 0;
+			}
+			_SkillNum = SingleTon<TableMgr>.Instance.GetCharSkill(num2, _Num);
+			_SkillLv = SingleTon<PlayerMgr>.Instance.GetCharSkill(num2, _Num);
+			int num3 = SingleTon<PlayerMgr>.Instance.GetCharGrade(num2);
+			if (num3 <= 0)
+			{
+				num3 = 1;
+			}
+			TableMgr.Grade grade2 = SingleTon<TableMgr>.Instance.GetGrade(1, num3);
+			TableMgr.Skill skill2 = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
+			if (skill2.maxupgrade_grade * grade2._Grade_Step <= _SkillLv)
+			{
+				_Label[3].text = "Max";
+			}
+			else
+			{
+				_Label[3].text = string.Empty;
+			}
+			_Label[2].text = string.Format("Lv.{0}", _SkillLv.ToString());
+		}
+		if (_SkillNum >= 0)
+		{
+			_Label[0].text = SingleTon<TableMgr>.Instance.GetSkillName(_Label[0], _SkillNum);
+			_Label[1].text = string.Format(SingleTon<TableMgr>.Instance.GetSkillInfo(_SkillNum), SingleTon<TableMgr>.Instance.GetSkillCoolTime(_SkillNum), SingleTon<TableMgr>.Instance.GetSkillPower(_SkillNum) * _SkillLv);
+			if (_Label[3].text != "Max")
+			{
+				_Label[3].text = SingleTon<TableMgr>.Instance.GetSkillCost(_SkillNum, _SkillLv).ToString();
+			}
+			TableMgr.Skill skill3 = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
+			if (skill3 != null)
+			{
+				GameObject gameObject = CyraLio.CWLib.FindChild(base.gameObject, "Sprite_SkillIcon");
+				UISprite component = gameObject.GetComponent<UISprite>();
+				component.spriteName = skill3.icon;
+			}
+		}
+	}
+
+	private bool CheckGrade()
+	{
+		if (BaseWindow<CommanderMgr>.Instance._Visible[0].activeSelf)
+		{
+			int selectedCommander = BaseWindow<CommanderMgr>.Instance.GetSelectedCommander();
+			if (SingleTon<PlayerMgr>.Instance.GetCommanderLv(selectedCommander) == 0)
+			{
+				return false;
+			}
+			int commanderGrade = SingleTon<PlayerMgr>.Instance.GetCommanderGrade(selectedCommander);
+			int num = SingleTon<TableMgr>.Instance.GetCommanderGrade(selectedCommander, _Num);
+			if (commanderGrade < num)
+			{
+				return false;
+			}
+			return true;
+		}
+		int selectedChar = BaseWindow<CharMgr>.Instance.GetSelectedChar();
+		if (SingleTon<PlayerMgr>.Instance.GetCharLv(selectedChar) == 0)
+		{
+			return false;
+		}
+		int charGrade = SingleTon<PlayerMgr>.Instance.GetCharGrade(selectedChar);
+		int num2 = SingleTon<TableMgr>.Instance.GetCharGrade(selectedChar, _Num);
+		if (charGrade < num2)
+		{
+			return false;
+		}
+		return true;
+	}
+
+	private bool CheckChar()
+	{
+		if (BaseWindow<CommanderMgr>.Instance._Visible[0].activeSelf)
+		{
+			int selectedCommander = BaseWindow<CommanderMgr>.Instance.GetSelectedCommander();
+			if (SingleTon<PlayerMgr>.Instance.GetCommanderLv(selectedCommander) == 0)
+			{
+				BaseWindow<OneButtonMgr>.Instance.Show(null, 0, 596);
+				return false;
+			}
+			return true;
+		}
+		int selectedChar = BaseWindow<CharMgr>.Instance.GetSelectedChar();
+		if (SingleTon<PlayerMgr>.Instance.GetCharLv(selectedChar) == 0)
+		{
+			BaseWindow<OneButtonMgr>.Instance.Show(null, 0, 499);
+			return false;
+		}
+		return true;
+	}
+
+	private void OnBuy(SimpleJSON.JSONNode JsData)
+	{
+		if (JsData["Result"].Value == "Fail")
+		{
+			BaseWindow<OneButtonMgr>.Instance.Show(SingleTon<SystemMgr>.Instance.Quit, 0, 599);
+			return;
+		}
+		int selectedChar = BaseWindow<CharMgr>.Instance.GetSelectedChar();
+		if (BaseWindow<CommanderMgr>.Instance._Visible[0].activeSelf)
+		{
+			int selectedCommander = BaseWindow<CommanderMgr>.Instance.GetSelectedCommander();
+			TableMgr.Skill skill = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
+			int num = SingleTon<PlayerMgr>.Instance.GetCommanderGrade(selectedCommander);
+			if (num <= 0)
+			{
+				num = 1;
+			}
+			TableMgr.Grade grade = SingleTon<TableMgr>.Instance.GetGrade(0, num);
+			int num2 = SingleTon<PlayerMgr>.Instance.AddCommanderSkill(selectedCommander, _Num, 1, skill.maxupgrade_grade * grade._Grade_Step);
+			string msg = string.Format("Level: {0}", num2);
+			SingleTon<ShowProductionMgr>.Instance.Show(ShowProductionMgr.TYPE.SKILLGET, msg, _Num, null);
+			SetScreen();
+			BaseWindow<StageUIMgr>.Instance.SkillCheck();
+			BaseWindow<CommanderMgr>.Instance.CommanderSelect(BaseWindow<CommanderMgr>.Instance.GetSelectedCommander());
+		}
+		else
+		{
+			TableMgr.Skill skill2 = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
+			int charGrade = SingleTon<PlayerMgr>.Instance.GetCharGrade(selectedChar);
+			if (charGrade <= 0)
+			{
+				charGrade = 1;
+			}
+			TableMgr.Grade grade2 = SingleTon<TableMgr>.Instance.GetGrade(1, charGrade);
+			int num3 = SingleTon<PlayerMgr>.Instance.AddCharSkill(selectedChar, _Num, 1, skill2.maxupgrade_grade * grade2._Grade_Step);
+			string msg2 = string.Format("Level: {0}", num3);
+			SingleTon<ShowProductionMgr>.Instance.Show(ShowProductionMgr.TYPE.SKILLGET, msg2, _SkillNum, null);
+			SetScreen();
+			if (_SkillLv == 1)
+			{
+				Click_SkillSelect();
+			}
+			BaseWindow<CharMgr>.Instance.CharSelect(BaseWindow<CharMgr>.Instance.GetSelectedChar());
+		}
+	}
+
+	public void Click_SkillUp()
+	{
+		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		if (!CheckChar())
+		{
+			return;
+		}
+		if (!CheckGrade())
+		{
+			BaseWindow<OneButtonMgr>.Instance.Show(null, 0, 600);
+			return;
+		}
+		if (BaseWindow<CommanderMgr>.Instance._Visible[0].activeSelf)
+		{
+			int selectedCommander = BaseWindow<CommanderMgr>.Instance.GetSelectedCommander();
+			int commanderGrade = SingleTon<PlayerMgr>.Instance.GetCommanderGrade(selectedCommander);
+			if (commanderGrade <= 0)
+			{
+				commanderGrade = 1;
+			}
+			TableMgr.Grade grade = SingleTon<TableMgr>.Instance.GetGrade(0, commanderGrade);
+			TableMgr.Skill skill = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
+			if (skill.maxupgrade_grade * grade._Grade_Step <= _SkillLv)
+			{
+				Debug.Log("업그레이드가 안된다!!");
+				BaseWindow<OneButtonMgr>.Instance.Show(null, 0, 651);
+				return;
+			}
+		}
+		else
+		{
+			int selectedChar = BaseWindow<CharMgr>.Instance.GetSelectedChar();
+			int charGrade = SingleTon<PlayerMgr>.Instance.GetCharGrade(selectedChar);
+			if (charGrade <= 0)
+			{
+				charGrade = 1;
+			}
+			TableMgr.Grade grade2 = SingleTon<TableMgr>.Instance.GetGrade(1, charGrade);
+			TableMgr.Skill skill2 = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
+			if (skill2.maxupgrade_grade * grade2._Grade_Step <= _SkillLv)
+			{
+				Debug.Log("업그레이드가 안된다!!");
+				BaseWindow<OneButtonMgr>.Instance.Show(null, 0, 651);
+				return;
+			}
+		}
+		SingleTon<PlayerMgr>.Instance.UseResource(2, SingleTon<TableMgr>.Instance.GetSkillCost(_SkillNum, _SkillLv), OnBuy);
+	}
+
+	public void Click_SkillSelect()
+	{
+		int selectedChar = BaseWindow<CharMgr>.Instance.GetSelectedChar();
+		if (SingleTon<PlayerMgr>.Instance.GetCharLv(selectedChar) == 0)
+		{
+			return;
+		}
+		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		if (_SkillLv > 0 && SingleTon<TableMgr>.Instance.GetSkillType(_SkillNum) == 1 && BaseWindow<CharMgr>.Instance._Visible[0].activeSelf)
+		{
+			int charIDXList = BaseWindow<CharMgr>.Instance.GetCharIDXList(selectedChar);
+			SingleTon<PlayerMgr>.Instance.UpdateCharSelected(selectedChar, charIDXList, _Num);
+			SetScreen();
+		}
+	}
+}

@@ -1,0 +1,239 @@
+using UnityEngine;
+
+public class TotalRankingItem : DynamicScrollItem
+{
+	public GameObject Texture_Rank;
+
+	public UILabel Label_Rank;
+
+	public UILabel Label_NickName;
+
+	public UILabel Label_Point;
+
+	public UILabel Label_Mpney2Count;
+
+	public UILabel Label_Mpney3Count;
+
+	public UITexture Texture_Char0;
+
+	public UITexture Texture_Char1;
+
+	public UITexture Texture_Char2;
+
+	public UITexture Texture_Char3;
+
+	public UITexture Texture_Weapono0;
+
+	public UITexture Texture_Weapono1;
+
+	public UITexture Texture_Weapono2;
+
+	public UITexture Texture_Weapono3;
+
+	public UITexture m_kFlag;
+
+	public UITexture Texture_Commander;
+
+	public UILabel _GradeStep;
+
+	public UITexture _Grade;
+
+	private void SetCommander()
+	{
+		int nCommander = BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nCommander;
+		int num = BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nGrade;
+		if (num <= 0)
+		{
+			num = 1;
+		}
+		TableMgr.Grade grade = SingleTon<TableMgr>.Instance.GetGrade(0, num);
+		if (grade._Step == 0)
+		{
+			_GradeStep.text = string.Empty;
+		}
+		else
+		{
+			_GradeStep.text = grade._Step.ToString();
+		}
+		_Grade.mainTexture = SingleTon<ResourceMgr>.Instance.GetTexture("Grade", grade._Icon);
+	}
+
+	public override void SetScreen()
+	{
+		if (BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nRanking <= 3)
+		{
+			if ((bool)Texture_Rank)
+			{
+				Texture_Rank.SetActive(true);
+				UITexture component = Texture_Rank.GetComponent<UITexture>();
+				component.mainTexture = SingleTon<ResourceMgr>.Instance.GetTexture("ranking", string.Format("RankingMark{0}", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nRanking));
+			}
+		}
+		else if ((bool)Texture_Rank)
+		{
+			Texture_Rank.SetActive(false);
+		}
+		if ((bool)Label_Rank)
+		{
+			Label_Rank.text = BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nRanking.ToString();
+		}
+		if ((bool)Label_NickName)
+		{
+			Label_NickName.text = BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].szname;
+		}
+		if ((bool)Label_Point)
+		{
+			Label_Point.text = BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num]._Point.ToString();
+		}
+		if ((bool)m_kFlag)
+		{
+			m_kFlag.mainTexture = SingleTon<TableMgr>.Instance.GetFlagTexture(BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nFlag);
+		}
+		if ((bool)Label_Mpney2Count)
+		{
+			Label_Mpney2Count.text = string.Format("{0}", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nRes2);
+		}
+		if ((bool)Label_Mpney3Count)
+		{
+			Label_Mpney3Count.text = string.Format("{0}", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nRes3);
+		}
+		if (BaseWindow<TotalRankingMgr>.Instance.TypeMode == 0 && !BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].bResult)
+		{
+			if ((bool)Label_Mpney2Count)
+			{
+				Label_Mpney2Count.text = string.Format("[ff0000]-{0}", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nRes2);
+			}
+			if ((bool)Label_Mpney3Count)
+			{
+				Label_Mpney3Count.text = string.Format("[ff0000]-{0}", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nRes3);
+			}
+		}
+		if (BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nChar1 >= 0)
+		{
+			Texture_Char0.mainTexture = SingleTon<ResourceMgr>.Instance.GetTexture("Char", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nChar1);
+		}
+		else
+		{
+			Texture_Char0.mainTexture = null;
+		}
+		if (BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nChar2 >= 0)
+		{
+			Texture_Char1.mainTexture = SingleTon<ResourceMgr>.Instance.GetTexture("Char", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nChar2);
+		}
+		else
+		{
+			Texture_Char1.mainTexture = null;
+		}
+		if (BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nChar3 >= 0)
+		{
+			Texture_Char2.mainTexture = SingleTon<ResourceMgr>.Instance.GetTexture("Char", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nChar3);
+		}
+		else
+		{
+			Texture_Char2.mainTexture = null;
+		}
+		if (BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nChar4 >= 0)
+		{
+			Texture_Char3.mainTexture = SingleTon<ResourceMgr>.Instance.GetTexture("Char", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nChar4);
+		}
+		else
+		{
+			Texture_Char3.mainTexture = null;
+		}
+		if (BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nChar1 >= 0 && BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nW1 >= 0)
+		{
+			Texture_Weapono0.mainTexture = SingleTon<ResourceMgr>.Instance.GetTexture("Weapon", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nW1);
+		}
+		else
+		{
+			Texture_Weapono0.mainTexture = null;
+		}
+		if (BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nChar2 >= 0 && BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nW2 >= 0)
+		{
+			Texture_Weapono1.mainTexture = SingleTon<ResourceMgr>.Instance.GetTexture("Weapon", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nW2);
+		}
+		else
+		{
+			Texture_Weapono1.mainTexture = null;
+		}
+		if (BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nChar3 >= 0 && BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nW3 >= 0)
+		{
+			Texture_Weapono2.mainTexture = SingleTon<ResourceMgr>.Instance.GetTexture("Weapon", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nW3);
+		}
+		else
+		{
+			Texture_Weapono2.mainTexture = null;
+		}
+		if (BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nChar4 >= 0 && BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nW4 >= 0)
+		{
+			Texture_Weapono3.mainTexture = SingleTon<ResourceMgr>.Instance.GetTexture("Weapon", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nW4);
+		}
+		else
+		{
+			Texture_Weapono3.mainTexture = null;
+		}
+		SetCommander();
+		base.SetScreen();
+	}
+
+	public override void OnClick()
+	{
+		base.OnClick();
+	}
+
+	private bool IsMyAttackAllow()
+	{
+		if (!BaseWindow<TotalRankingMgr>.Instance.IsMyList() && Mathf.Abs(BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nRanking - BaseWindow<TotalRankingMgr>.Instance.MyRank) > BaseWindow<TotalRankingMgr>.Instance.m_nLimitAttack)
+		{
+			return false;
+		}
+		return true;
+	}
+
+	private bool IsAttackAllow()
+	{
+		if (BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].szDetecttime != null && BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].szDetecttime.Length >= 10 && !(BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].szDetecttime == "null"))
+		{
+			System.DateTime dateTime = System.DateTime.Parse(BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].szDetecttime);
+			if ((dateTime - System.DateTime.Now).TotalSeconds > 0.0)
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	public void OnPVP()
+	{
+		if (BaseWindow<TotalRankingMgr>.Instance.TypeMode == 0)
+		{
+			if (!IsAttackAllow())
+			{
+				BaseWindow<OneButtonMgr>.Instance.Show(null, 0, 575);
+				return;
+			}
+			if (!IsMyAttackAllow())
+			{
+				BaseWindow<OneButtonMgr>.Instance.Show(null, 0, 592);
+				return;
+			}
+		}
+		SingleTon<PvpMgr>.Instance.SetFlag(BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nFlag);
+		GameObject gameObject = CyraLio.CWLib.FindChild(base.gameObject, "Button_Challenge");
+		UIButton component = gameObject.GetComponent<UIButton>();
+		if (component.normalSprite == "PopupBtn05")
+		{
+			SingleTon<PvpMgr>.Instance.Create();
+			SingleTon<NetworkMgr>.Instance.SendAskPVP(BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num]._IDX);
+			BaseWindow<TotalRankingMgr>.Instance.Hide();
+		}
+		else
+		{
+			if (BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num]._IDX == SingleTon<PlayerMgr>.Instance.GetIDX())
+			{
+				return;
+			}
+			BaseWindow<OneButtonMgr>.Instance.Show(null, 0, 575);
+		}
+	}
+}
