@@ -50,7 +50,7 @@ public class CharMgr : ScrollPopup<CharMgr> {
 		TableMgr.Grade kTable = SingleTon<TableMgr>.Instance.GetGrade(1, nGrade+1);
 		if( kTable != null )
 		{
-			int Amount = SingleTon<PlayerMgr>.Instance.GetResource(2);
+			int Amount = (int)SingleTon<PlayerMgr>.Instance.GetResource(2);
 			if( Amount < kTable._Cost )
 				return false;
 		}

@@ -167,7 +167,7 @@ public class CommanderMgr : ScrollPopup<CommanderMgr> {
 		TableMgr.Grade kTable = SingleTon<TableMgr>.Instance.GetGrade(0, nGrade+1);
 		if( kTable != null )
 		{
-			int Amount = SingleTon<PlayerMgr>.Instance.GetResource(2);
+			int Amount = (int)SingleTon<PlayerMgr>.Instance.GetResource(2);
 			if( Amount < kTable._Cost )
 				return false;
 		}

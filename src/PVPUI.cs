@@ -39,6 +39,7 @@ public class PVPUI : BaseWindow<PVPUI>
 
 		SingleTon<BgmMgr>.Instance.Play(2);
 		Open();
+		StartGame();
 	}
 
 	public void StartGame()

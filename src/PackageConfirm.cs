@@ -109,7 +109,7 @@ public class PackageConfirm : NormalPopup<PackageConfirm>
 		if (nType == 21) {
 			TableMgr.ItemType kInfo = SingleTon<TableMgr> .Instance.GetItemType (nType);
 			DateTime AddTime = DateTime.Now.AddDays (kInfo.PaymentCount);
-			SingleTon<NetworkMgr> .Instance.CheckDia (AddTime.Ticks, nCount);
+			SingleTon<NetworkMgr> .Instance.CheckDia (AddTime.Ticks, nCount, 0);
 		}
 
 		//무작위무기 패키지지급

@@ -699,6 +699,8 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     public double GetResource(int _Num) {
         return this._Resource[_Num].Self;
     }
+    public enum RESOURCE { ENERGY = 4 }
+    public double GetResource(RESOURCE _Num) { return GetResource((int)_Num); }
 
     public int GetCharCnt() {
         return this._Char.Count;

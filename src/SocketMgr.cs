@@ -209,10 +209,12 @@ public class SocketMgr : SingleTon<SocketMgr>
         StateObject _State = (StateObject)_AR.AsyncState;
         Socket _Client = _State._WorkSocket;
 
-        if (_Client == null)
+        if (_Client == null || m_bDisconnect)
             return;
 
         int _Count = _Client.EndReceive(_AR);
+        if (_Count == 0)
+            return;
 
         lock (this._ReceiveArray)
         {

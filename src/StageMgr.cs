@@ -363,7 +363,7 @@ public class StageMgr : SingleTon<StageMgr>
                 GameObject gt               = SingleTon<ResourceMgr>.Instance.GetPrefab( "NPC", szEvent);
                 gt.transform.parent         = SingleTon<NPCMgr>.Instance.transform;
                 gt.transform.localScale     = Vector3.one;
-                StageNPC1 pNPC              = SingleTon<NPCMgr>.Instance.GetMobNPC(0);
+                StageNPC1 pNPC              = (StageNPC1)SingleTon<NPCMgr>.Instance.GetMobNPC(0);
                 gt.transform.position       = pNPC.transform.position;
             }
             yield return null;
@@ -541,7 +541,7 @@ public class StageMgr : SingleTon<StageMgr>
             
         int nChk        = 0;    //°¢ °ÔÀÓ ¸ðµåº° ºí¶ô´ÜÀ§ÀÇ histroyÁ¡°Ë
         // °úÁ¦ ´øÀü ¸ðµå
-        if(SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.DUNGEON)
+        if(SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.DUNGEON || SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.TUTO_DUNGEON)
 		{
 			int nSTage	= DungeonMgr.Instance.m_kSelectDungeon.Stage;
             nChk        = SingleTon<TableMgr>.Instance.GetWaveCnt_Dungeon(nSTage);
@@ -569,6 +569,9 @@ public class StageMgr : SingleTon<StageMgr>
 					return;
 				SingleTon<PlayerMgr>.Instance.AddStage(1, true);
             }
+            // the tutorial dungeon cleared: the tutorial ends
+            if(SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.TUTO_DUNGEON)
+                DungeonUI.Instance.Click_Exit();
         }
     }
 

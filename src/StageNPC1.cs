@@ -134,7 +134,7 @@ public class StageNPC1 : NPC
 	{
 		yield return new WaitForFixedUpdate();
 		
-		if(Vector3.Distance(transform.localPosition,m_vZombiTarget) >=Random.Range(2.7f,3.7f))
+		if(Vector3.Distance(transform.localPosition,m_vZombiTarget) >=UnityEngine.Random.Range(2.7f,3.7f))
 		{
 			transform.localPosition = transform.localPosition + (m_ZDir * Time.deltaTime); 
 			

@@ -1,0 +1,75 @@
+// Stand-in for UnityEngine.Camera (a perspective camera, plain maths), Ray, RaycastHit, Collider and
+// Physics (there is no physics world: casts hit nothing).
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        public float fieldOfView { get; set; } = 60f;
+        public int cullingMask { get; set; } = -1;
+
+        // the enabled camera tagged MainCamera; a scene always holds one, so a placeholder is made if none
+        public static Camera main
+        {
+            get
+            {
+                Camera cam = Runtime.LiveComponents().OfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
+                if (cam != null) return cam;
+                var go = new GameObject("Main Camera") { tag = "MainCamera" };
+                go.m_Placeholder = true;
+                return go.AddComponent<Camera>();
+            }
+        }
+
+        float TanHalf { get { return Mathf.Sin(fieldOfView * 0.5f * Mathf.Deg2Rad) / Mathf.Cos(fieldOfView * 0.5f * Mathf.Deg2Rad); } }
+        float Aspect { get { return (float)Screen.width / Screen.height; } }
+
+        // camera-space direction through a screen pixel, at depth 1
+        Vector3 Direction(Vector3 p)
+        {
+            float nx = p.x / Screen.width * 2f - 1f, ny = p.y / Screen.height * 2f - 1f;
+            return new Vector3(nx * TanHalf * Aspect, ny * TanHalf, 1f);
+        }
+
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            return new Ray(transform.position, transform.rotation * Direction(position));
+        }
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            return transform.position + transform.rotation * (Direction(position) * position.z);
+        }
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 v = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            if (v.z == 0f) return new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            float nx = v.x / (v.z * TanHalf * Aspect), ny = v.y / (v.z * TanHalf);
+            return new Vector3((nx + 1f) * 0.5f * Screen.width, (ny + 1f) * 0.5f * Screen.height, v.z);
+        }
+    }
+
+    public struct Ray
+    {
+        public Vector3 origin { get; set; }
+        public Vector3 direction { get; set; }
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+        public Vector3 GetPoint(float distance) { return origin + direction * distance; }
+    }
+
+    public struct RaycastHit
+    {
+        public Collider collider { get; set; }
+        public float distance { get; set; }
+        public Vector3 point { get; set; }
+        public Transform transform { get { return collider != null ? collider.transform : null; } }
+    }
+
+    public class Collider : Component { }
+
+    public static class Physics
+    {
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
+    }
+}

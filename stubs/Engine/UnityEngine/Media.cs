@@ -1,0 +1,112 @@
+// Stand-ins for Unity's asset and media types: TextAsset, Texture/Texture2D, Shader, Material,
+// Renderer, AudioClip/AudioSource, Animation (+clip/state/curve) and ParticleSystem. Nothing is drawn
+// or heard; they keep the state the code reads back (playing, stopped, lengths).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        public TextAsset(string text) { this.text = text; }
+        public string text { get; private set; }
+        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
+        public override string ToString() { return text; }
+    }
+
+    public class Texture : Object
+    {
+        public int width { get; set; } = 64;
+        public int height { get; set; } = 64;
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+    }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+    }
+
+    public class Material : Object
+    {
+        readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
+        public Material(Shader shader) { this.shader = shader; }
+        public Shader shader { get; set; }
+        public Texture mainTexture { get; set; }
+        public void SetColor(string propertyName, Color value) { m_Values[propertyName] = value; }
+        public void SetFloat(string propertyName, float value) { m_Values[propertyName] = value; }
+        public float GetFloat(string propertyName) { return m_Values.TryGetValue(propertyName, out object v) ? (float)v : 0f; }
+    }
+
+    public class Renderer : Component
+    {
+        Material m_Material;
+        public bool enabled { get; set; } = true;
+        public Material material { get { return m_Material ?? (m_Material = new Material(null)); } set { m_Material = value; } }
+    }
+
+    public class AudioClip : Object
+    {
+        public float length { get { return 1f; } }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+    }
+
+    public class AnimationClip : Object { }
+
+    public class AnimationState
+    {
+        public string name { get; internal set; }
+        public float length { get; internal set; } = 1f;
+    }
+
+    // clips are not shipped: each state asked for exists, one second long
+    public class Animation : Behaviour
+    {
+        readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
+        AnimationClip m_Clip;
+        public AnimationClip clip { get { return m_Clip ?? (m_Clip = new AnimationClip { name = "Default" }); } set { m_Clip = value; } }
+        public AnimationState this[string name]
+        {
+            get
+            {
+                if (!m_States.TryGetValue(name, out AnimationState s)) m_States[name] = s = new AnimationState { name = name };
+                return s;
+            }
+        }
+        public string playing { get; private set; }
+        public bool isPlaying { get { return playing != null; } }
+        public void CrossFade(string animation) { playing = animation; }
+        public bool Play(string animation) { playing = animation; return true; }
+        public void Stop() { playing = null; }
+    }
+
+    [Serializable]
+    public class AnimationCurve
+    {
+        public float Evaluate(float time) { return 0f; }
+    }
+
+    // a placeholder effect plays for one second of game time
+    public class ParticleSystem : Component
+    {
+        float m_Started = float.NegativeInfinity;
+        public float duration { get; set; } = 1f;
+        public bool isPlaying { get { return Time.time < m_Started + duration; } }
+        public bool isStopped { get { return !isPlaying; } }
+        public void Play() { m_Started = Time.time; }
+        public void Stop() { m_Started = float.NegativeInfinity; }
+    }
+}

@@ -1,0 +1,57 @@
+// Stand-in for UnityEngine.PlayerPrefs: keys kept in the file PlayerPrefs.json under
+// Application.persistentDataPath, written on every change.
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, string> s_Values;
+        static string s_File;
+
+        // values are stored as text with a type letter in front: i (int), f (float), s (string)
+        static Dictionary<string, string> Values
+        {
+            get
+            {
+                string file = Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+                if (s_Values == null || s_File != file)
+                {
+                    s_File = file;
+                    s_Values = File.Exists(file)
+                        ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file)) ?? new Dictionary<string, string>()
+                        : new Dictionary<string, string>();
+                }
+                return s_Values;
+            }
+        }
+
+        static string Get(string key, char type)
+        {
+            return Values.TryGetValue(key, out string v) && v.Length > 0 && v[0] == type ? v.Substring(1) : null;
+        }
+        static void Set(string key, char type, string value) { Values[key] = type + value; Save(); }
+
+        public static bool HasKey(string key) { return Values.ContainsKey(key); }
+        public static int GetInt(string key) { return GetInt(key, 0); }
+        public static int GetInt(string key, int defaultValue) { string v = Get(key, 'i'); return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture); }
+        public static float GetFloat(string key) { return GetFloat(key, 0f); }
+        public static float GetFloat(string key, float defaultValue) { string v = Get(key, 'f'); return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture); }
+        public static string GetString(string key) { return GetString(key, ""); }
+        public static string GetString(string key, string defaultValue) { return Get(key, 's') ?? defaultValue; }
+        public static void SetInt(string key, int value) { Set(key, 'i', value.ToString(CultureInfo.InvariantCulture)); }
+        public static void SetFloat(string key, float value) { Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture)); }
+        public static void SetString(string key, string value) { Set(key, 's', value ?? ""); }
+        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
+        public static void DeleteAll() { Values.Clear(); Save(); }
+
+        public static void Save()
+        {
+            Dictionary<string, string> values = Values;
+            File.WriteAllText(s_File, JsonSerializer.Serialize(values));
+        }
+    }
+}
