@@ -177,7 +177,7 @@ public class SocketMgr : SingleTon<SocketMgr>
     private void ConnectCallback(System.IAsyncResult _AR)
     {
         Socket client = (Socket)_AR.AsyncState;
-        client.EndConnect(_AR);
+        try { client.EndConnect(_AR); } catch (Exception e) { print(e.ToString()); return; }
         _ConnectDone.Set();
 
         StateObject _State = new StateObject();
@@ -212,7 +212,8 @@ public class SocketMgr : SingleTon<SocketMgr>
         if (_Client == null || m_bDisconnect)
             return;
 
-        int _Count = _Client.EndReceive(_AR);
+        int _Count = 0;
+        try { _Count = _Client.EndReceive(_AR); } catch (Exception e) { print(e.ToString()); return; }
         if (_Count == 0)
             return;
 
@@ -330,7 +331,7 @@ public class SocketMgr : SingleTon<SocketMgr>
     private void SendCallback(IAsyncResult _AR)
     {
         Socket client = (Socket)_AR.AsyncState;
-        client.EndSend(_AR);
+        try { client.EndSend(_AR); } catch (Exception e) { print(e.ToString()); }
         _SendDone.Set();
     }
     IEnumerator PingFuction()
