@@ -363,7 +363,7 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
             WWWForm wWWForm = new WWWForm();
             wWWForm.AddField("Data", value);
-            Data item = new Data("AddResource.php", wWWForm, "AddResource", OnReceiveResource);
+            Data item = new Data("AddResource.php", wWWForm, null, OnReceiveResource);
             AddDatatList(item);
         }
     }
@@ -665,7 +665,7 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         {
             m_kTemp1 = new MISSIONTEMP();
             m_kTemp1.m_Type = 0;
-            m_kTemp1.MD_IDX = 1;
+            m_kTemp1.MD_IDX = _Num;
             m_kTemp1.MD = SingleTon<PlayerMgr>.Instance.GetMissionDaily(_Num);
             m_kTemp1.MD_Lv = SingleTon<PlayerMgr>.Instance.GetMissionLv(0, _Num);
             m_kTemp1.MD_Value = SingleTon<PlayerMgr>.Instance.GetMissionValue(0, _Num);
@@ -693,10 +693,10 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         {
             m_kTemp2 = new MISSIONTEMP();
             m_kTemp2.m_Type = 0;
-            m_kTemp2.MD_IDX = 1;
+            m_kTemp2.MD_IDX = _Num;
             m_kTemp2.MD = SingleTon<PlayerMgr>.Instance.GetMissionWeekly(_Num);
-            m_kTemp2.MD_Lv = SingleTon<PlayerMgr>.Instance.GetMissionLv(0, _Num);
-            m_kTemp2.MD_Value = SingleTon<PlayerMgr>.Instance.GetMissionValue(0, _Num);
+            m_kTemp2.MD_Lv = SingleTon<PlayerMgr>.Instance.GetMissionLv(1, _Num);
+            m_kTemp2.MD_Value = SingleTon<PlayerMgr>.Instance.GetMissionValue(1, _Num);
         }
     }
 
@@ -720,10 +720,10 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         {
             m_kTemp3 = new MISSIONTEMP();
             m_kTemp3.m_Type = 0;
-            m_kTemp3.MD_IDX = 1;
+            m_kTemp3.MD_IDX = _Num;
             m_kTemp3.MD = SingleTon<PlayerMgr>.Instance.GetMissionDaily(_Num);
-            m_kTemp3.MD_Lv = SingleTon<PlayerMgr>.Instance.GetMissionLv(0, _Num);
-            m_kTemp3.MD_Value = SingleTon<PlayerMgr>.Instance.GetMissionValue(0, _Num);
+            m_kTemp3.MD_Lv = SingleTon<PlayerMgr>.Instance.GetMissionLv(2, _Num);
+            m_kTemp3.MD_Value = SingleTon<PlayerMgr>.Instance.GetMissionValue(2, _Num);
         }
     }
 

@@ -207,6 +207,7 @@ public class NetworkTest : MonoBehaviour {
 
 	private void Start()
 	{
+		URL = SingleTon<ConfigMgr>.Instance.GetHttp();
 		double value = Random.Range(1, 100000);
 		m_szName = value.ToString();
 

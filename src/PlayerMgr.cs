@@ -557,8 +557,8 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
 
     public void UpdateName(string _Data) {
         this._Name = _Data;
-        SingleTon<NetworkMgr>.Instance.UpdatePlayerName();
         m_NameChanged = 1;
+        SingleTon<NetworkMgr>.Instance.UpdatePlayerName();
     }
 
     public string GetName() {

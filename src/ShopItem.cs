@@ -48,6 +48,7 @@ public class ShopItem : DynamicScrollItem
 		int _CostValue = SingleTon<TableMgr>.Instance.GetShopCostValue(BaseWindow<ShopMgr>.Instance.GetOrdertype(), _Num, _CostType);
 
 		m_daycount.text = string.Empty;
+		daybkimage.SetActive(false); // a row reused from a package ad at its daily limit is not greyed on another tab
         if (_CostType == -2)
         {
             _Label[0].text = SingleTon<TableMgr>.Instance.GetLanguage(_Label[1], 35);

@@ -89,7 +89,7 @@ public class SystemMgr : SingleTon<SystemMgr>
             SingleTon<ResourceMgr>.Instance, SingleTon<PlayerMgr>.Instance, SingleTon<NetworkMgr>.Instance,
             SingleTon<SocketMgr>.Instance, SingleTon<NoticeMgr>.Instance, SingleTon<CWVariableMgr>.Instance,
             SingleTon<PopupMgr>.Instance, SingleTon<PvpMgr>.Instance, SingleTon<ShowProductionMgr>.Instance,
-            SingleTon<OneStoreMgr>.Instance,
+            SingleTon<OneStoreMgr>.Instance, SingleTon<DebugMgr>.Instance,
             BaseWindow<LoadingMgr>.Instance, BaseWindow<WaitingMgr>.Instance, BaseWindow<OneButtonMgr>.Instance,
             BaseWindow<TwoButtonMgr>.Instance, BaseWindow<NetWorkErrorMgr>.Instance, BaseWindow<AttendanceMgr>.Instance,
             BaseWindow<AttendanceRewardMgr>.Instance, BaseWindow<RankingRewardMgr>.Instance,
@@ -105,6 +105,7 @@ public class SystemMgr : SingleTon<SystemMgr>
         SingleTon<TableMgr>.Instance._Key = szKey;
         SingleTon<NetworkMgr>.Instance._Key = szKey;
         SingleTon<SocketMgr>.Instance._Port = SingleTon<ConfigMgr>.Instance.GetPort();
+        SingleTon<DebugMgr>.Instance._Debug = SingleTon<ConfigMgr>.Instance.GetDebug();
 
         SetSoundVol(SingleTon<PrefsMgr>.Instance.GetFX());
 
@@ -270,6 +271,7 @@ public class SystemMgr : SingleTon<SystemMgr>
 
         if (szScene == "Stage")
         {
+            new GameObject("EffectMgr").AddComponent<EffectMgr>();
             new GameObject("StageMgr").AddComponent<StageMgr>();
         }
     }

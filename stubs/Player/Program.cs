@@ -4,6 +4,7 @@
 //   key NAME            a key (KeyCode name) goes down and up in the next frame
 //   tap X Y             a mouse/touch up at a screen point (pixels, origin bottom-left)
 //   send OBJECT METHOD [ARG]   what an NGUI button does: calls METHOD on the object's components
+//                       (a game window or manager of that name not made yet is made first)
 //   screen              prints the shown texts and pictures (UILabel, UISprite, UITexture; empty ones show nothing)
 //   wait SECONDS        runs that long before the next command
 //   quit                ends the player (so do the end of stdin and Application.Quit)
@@ -99,8 +100,11 @@ static class Program
     {
         GameObject go = GameObject.Find(objectName)
             ?? Runtime.AllObjects().FirstOrDefault(g => g.name == objectName || PathOf(g) == objectName);
+        // a window or manager the scene held, not made yet: made on first use, as SingleTon<T>.Instance does
+        go ??= (Assembly.Load("Game").GetType(objectName)?.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy)?.GetValue(null) as Component)?.gameObject;
         if (go == null) { Console.WriteLine("? no object " + objectName); return; }
-        object value = arg == null ? null : int.TryParse(arg, out int n) ? n : (object)arg;
+        object value = arg == null ? null : int.TryParse(arg, out int n) ? n
+            : float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : (object)arg;
         bool any = false;
         foreach (Component c in go.GetComponents<Component>())
         {

@@ -109,10 +109,21 @@ namespace ServerStandIn
 
         // ---- Login ----
 
-        PlayerData LoginPlayer(Dictionary<string, string> r)
+        static string Account(Dictionary<string, string> r)
         {
             string id = Str(r, "ID");
-            string account = Str(r, "Type") + ":" + (id.Length == 0 || id == "None" ? Str(r, "UUID") : id);
+            return Str(r, "Type") + ":" + (id.Length == 0 || id == "None" ? Str(r, "UUID") : id);
+        }
+
+        /// <summary>The player of a login request's account, null for a new one.</summary>
+        PlayerData Known(Dictionary<string, string> r)
+        {
+            return _State.Accounts.TryGetValue(Account(r), out int idx) ? _State.Players.GetValueOrDefault(idx) : null;
+        }
+
+        PlayerData LoginPlayer(Dictionary<string, string> r)
+        {
+            string account = Account(r);
             if (!_State.Accounts.TryGetValue(account, out int idx) || !_State.Players.TryGetValue(idx, out PlayerData p))
             {
                 p = new PlayerData { IDX = _State.NextIDX++, Account = account, Season = CurrentSeason() };

@@ -34,6 +34,10 @@ namespace ServerStandIn
         public int HttpPort { get; private set; }
         public int SocketPort { get; private set; }
         public string DataDir { get; private set; }
+        /// <summary>The newest client version; a client below it is told to update (0: none announced).</summary>
+        public int Version { get; set; }
+        /// <summary>While set, every request is refused with the maintenance answer.</summary>
+        public bool Maintenance { get; set; }
 
         readonly string _Key;
         readonly string _StatePath;
@@ -205,15 +209,37 @@ namespace ServerStandIn
                 return null;
             }
             Dictionary<string, string> req = Flatten(CryptUtil.AESDecryptString(data ?? "", _Key));
-            JsonObject result;
+            JsonObject result = null;
+            string hack = "";
+            string user = "";
             lock (_State)
             {
-                Handle(name, req, out result);
-                _State.Save(_StatePath);
+                // A spend of a negative amount would add to the stock: a client that sends one is hacked.
+                // A blocked player is refused; so is a device whose account was logged into elsewhere since.
+                PlayerData p = name == "Login" ? Known(req) : _State.Players.GetValueOrDefault(Int(req, "IDX"));
+                if (name == "UseResource" && Num(req, "Count") > 0)
+                {
+                    hack = "Hack";
+                }
+                else if (p != null && p.Blocked)
+                {
+                    user = "Block";
+                }
+                else if (p != null && name != "Login" && Str(req, "UUID") != p.UUID)
+                {
+                    user = "Overlap";
+                }
+                bool outdated = req.ContainsKey("Version") && Int(req, "Version") < Version;
+                if (Maintenance || outdated || hack.Length > 0 || user.Length > 0) File.AppendAllText("/tmp/net-refused.log", "TEMPREFUSED " + name + " " + hack + user + Maintenance + outdated + " req=" + Str(req, "UUID") + " p=" + p?.UUID + "\n");
+                if (!Maintenance && !outdated && hack.Length == 0 && user.Length == 0)
+                {
+                    Handle(name, req, out result);
+                    _State.Save(_StatePath);
+                }
             }
             JsonObject all = new JsonObject
             {
-                ["Check"] = new JsonObject { ["Hack"] = "", ["Version"] = "0", ["Maintenance"] = "0", ["User"] = "" }
+                ["Check"] = new JsonObject { ["Hack"] = hack, ["Version"] = Version.ToString(), ["Maintenance"] = Maintenance ? "1" : "0", ["User"] = user }
             };
             if (result != null)
             {

@@ -1,6 +1,7 @@
 /*
  * Stands in for the game server: the start program. Reads settings.json (the working folder
- * first, then beside the program), lets --http-port, --socket-port, --key and --data override it,
+ * first, then beside the program; Version is the newest client version, Maintenance refuses every
+ * request), lets --http-port, --socket-port, --key, --data, --version and --maintenance override it,
  * and serves on 127.0.0.1 until Ctrl+C.
  */
 using System;
@@ -16,6 +17,8 @@ namespace ServerStandIn
         public int SocketPort { get; set; } = 8643;
         public string Key { get; set; } = "YOUR_ENCRYPTION_KEY";
         public string DataDir { get; set; } = "server-data";
+        public int Version { get; set; }
+        public bool Maintenance { get; set; }
     }
 
     public static class Program
@@ -40,12 +43,16 @@ namespace ServerStandIn
                     case "--socket-port": s.SocketPort = int.Parse(args[i + 1]); break;
                     case "--key": s.Key = args[i + 1]; break;
                     case "--data": s.DataDir = args[i + 1]; break;
+                    case "--version": s.Version = int.Parse(args[i + 1]); break;
+                    case "--maintenance": s.Maintenance = args[i + 1] == "1"; break;
                     default:
-                        Console.Error.WriteLine("usage: Server [--http-port N] [--socket-port N] [--key TEXT] [--data DIR]");
+                        Console.Error.WriteLine("usage: Server [--http-port N] [--socket-port N] [--key TEXT] [--data DIR] [--version N] [--maintenance 0|1]");
                         return 1;
                 }
             }
             GameServer srv = GameServer.Start(s.HttpPort, s.SocketPort, s.Key, s.DataDir);
+            srv.Version = s.Version;
+            srv.Maintenance = s.Maintenance;
             Console.WriteLine("game server stand-in: http://127.0.0.1:{0}/  socket 127.0.0.1:{1}  data {2}", srv.HttpPort, srv.SocketPort, srv.DataDir);
             ManualResetEventSlim done = new ManualResetEventSlim();
             Console.CancelKeyPress += (o, e) => { e.Cancel = true; done.Set(); };

@@ -13,7 +13,10 @@ namespace ServerStandIn
     public class PlayerData
     {
         public int IDX;
+        // The device of the last login: a request from another device is an overlap.
         public string UUID = "";
+        // Set by the operator in state.json: every request of a blocked player is refused.
+        public bool Blocked;
         public string Account = "";
         public int Tuto;
         public int Flag;

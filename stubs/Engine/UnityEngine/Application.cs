@@ -19,7 +19,6 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static string identifier { get { return Environment.GetEnvironmentVariable("UNITY_IDENTIFIER") ?? "com.local.game"; } }
 
         // a folder "UserData" beside the program, or the folder named by UNITY_DATA

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public float fieldOfView { get; set; } = 60f;
+        const float FieldOfView = 60f;
         public int cullingMask { get; set; } = -1;
 
         // the enabled camera tagged MainCamera; a scene always holds one, so a placeholder is made if none
@@ -14,7 +14,7 @@ namespace UnityEngine
         {
             get
             {
-                Camera cam = Runtime.LiveComponents().OfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
+                Camera cam = Runtime.LiveComponents().OfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.gameObject.tag == "MainCamera");
                 if (cam != null) return cam;
                 var go = new GameObject("Main Camera") { tag = "MainCamera" };
                 go.m_Placeholder = true;
@@ -22,7 +22,7 @@ namespace UnityEngine
             }
         }
 
-        float TanHalf { get { return Mathf.Sin(fieldOfView * 0.5f * Mathf.Deg2Rad) / Mathf.Cos(fieldOfView * 0.5f * Mathf.Deg2Rad); } }
+        float TanHalf { get { return Mathf.Sin(FieldOfView * 0.5f * Mathf.Deg2Rad) / Mathf.Cos(FieldOfView * 0.5f * Mathf.Deg2Rad); } }
         float Aspect { get { return (float)Screen.width / Screen.height; } }
 
         // camera-space direction through a screen pixel, at depth 1
@@ -54,15 +54,12 @@ namespace UnityEngine
         public Vector3 origin { get; set; }
         public Vector3 direction { get; set; }
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) { return origin + direction * distance; }
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; set; }
         public float distance { get; set; }
-        public Vector3 point { get; set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public class Collider : Component { }
@@ -70,6 +67,5 @@ namespace UnityEngine
     public static class Physics
     {
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
     }
 }

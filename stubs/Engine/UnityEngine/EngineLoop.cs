@@ -22,7 +22,6 @@ namespace UnityEngine
             Input.BeginFrame();
             Time.frameCount++;
             Time.unscaledDeltaTime = dt;
-            Time.unscaledTime += dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
             for (int pass = 0; pass < 10 && Runtime.RunStarts(); pass++) { }
@@ -68,7 +67,7 @@ namespace UnityEngine
             Runtime.Reset();
             Resources.Reset();
             Input.Reset();
-            Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = 0f;
+            Time.time = Time.deltaTime = Time.unscaledDeltaTime = 0f;
             Time.timeScale = 1f;
             Time.frameCount = 0;
             s_FixedTime = 0f;

@@ -15,10 +15,6 @@ namespace UnityEngine
         string m_Tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
         public GameObject(string name)
         {
             this.name = name;
@@ -37,9 +33,6 @@ namespace UnityEngine
         public bool activeInHierarchy { get { return !m_Destroyed && !InAsset && ActiveChain; } }
         internal bool InAsset { get { return m_Transform.root.m_GameObject.m_Asset; } }
         internal bool ActiveChain { get { return m_Active && (m_Transform.m_Parent == null || m_Transform.m_Parent.m_GameObject.ActiveChain); } }
-        internal bool IsPlaceholder { get { return m_Placeholder; } }
-
-        public bool CompareTag(string tag) { return m_Tag == tag; }
 
         public void SetActive(bool value)
         {
@@ -68,10 +61,6 @@ namespace UnityEngine
             foreach (Component c in m_Components)
                 if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
             return m_Placeholder ? Placeholders.Make(this, type) : null;
-        }
-        public Component GetComponent(string type)
-        {
-            return m_Components.FirstOrDefault(c => c.GetType().Name == type && !c.m_Destroyed);
         }
         public T[] GetComponents<T>() { return m_Components.Where(c => !c.m_Destroyed).OfType<T>().ToArray(); }
 
@@ -146,8 +135,6 @@ namespace UnityEngine
             }
             return root.Below(false).FirstOrDefault(g => g.name == name);
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return Runtime.Roots().SelectMany(g => g.Below(false)).Where(g => g.tag == tag && g.activeInHierarchy).ToArray();

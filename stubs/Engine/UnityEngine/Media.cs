@@ -10,20 +10,12 @@ namespace UnityEngine
     {
         public TextAsset(string text) { this.text = text; }
         public string text { get; private set; }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
         public override string ToString() { return text; }
     }
 
-    public class Texture : Object
-    {
-        public int width { get; set; } = 64;
-        public int height { get; set; } = 64;
-    }
+    public class Texture : Object { }
 
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-    }
+    public class Texture2D : Texture { }
 
     public class Shader : Object
     {
@@ -33,32 +25,23 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
-        public Material(Shader shader) { this.shader = shader; }
         public Shader shader { get; set; }
-        public Texture mainTexture { get; set; }
         public void SetColor(string propertyName, Color value) { m_Values[propertyName] = value; }
         public void SetFloat(string propertyName, float value) { m_Values[propertyName] = value; }
-        public float GetFloat(string propertyName) { return m_Values.TryGetValue(propertyName, out object v) ? (float)v : 0f; }
     }
 
     public class Renderer : Component
     {
         Material m_Material;
-        public bool enabled { get; set; } = true;
-        public Material material { get { return m_Material ?? (m_Material = new Material(null)); } set { m_Material = value; } }
+        public Material material { get { return m_Material ?? (m_Material = new Material()); } }
     }
 
-    public class AudioClip : Object
-    {
-        public float length { get { return 1f; } }
-    }
+    public class AudioClip : Object { }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
@@ -77,7 +60,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
         AnimationClip m_Clip;
-        public AnimationClip clip { get { return m_Clip ?? (m_Clip = new AnimationClip { name = "Default" }); } set { m_Clip = value; } }
+        public AnimationClip clip { get { return m_Clip ?? (m_Clip = new AnimationClip { name = "Default" }); } }
         public AnimationState this[string name]
         {
             get
@@ -86,11 +69,7 @@ namespace UnityEngine
                 return s;
             }
         }
-        public string playing { get; private set; }
-        public bool isPlaying { get { return playing != null; } }
-        public void CrossFade(string animation) { playing = animation; }
-        public bool Play(string animation) { playing = animation; return true; }
-        public void Stop() { playing = null; }
+        public void CrossFade(string animation) { }
     }
 
     [Serializable]
@@ -103,9 +82,8 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         float m_Started = float.NegativeInfinity;
-        public float duration { get; set; } = 1f;
-        public bool isPlaying { get { return Time.time < m_Started + duration; } }
-        public bool isStopped { get { return !isPlaying; } }
+        const float Duration = 1f;
+        public bool isStopped { get { return Time.time >= m_Started + Duration; } }
         public void Play() { m_Started = Time.time; }
         public void Stop() { m_Started = float.NegativeInfinity; }
     }

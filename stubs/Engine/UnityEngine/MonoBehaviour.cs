@@ -9,8 +9,6 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) { Runtime.AddInvoke(this, methodName, time); }
         public void CancelInvoke(string methodName) { Runtime.CancelInvoke(this, methodName); }
-        public void CancelInvoke() { Runtime.CancelInvoke(this, null); }
-        public bool IsInvoking(string methodName) { return Runtime.IsInvoking(this, methodName); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Runtime.StartCoroutine(this, routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }

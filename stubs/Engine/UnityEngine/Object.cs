@@ -39,7 +39,6 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             Runtime.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Runtime.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -47,16 +46,8 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.m_DontDestroy = true;
         }
 
-        public static Object Instantiate(Object original) { return Runtime.Clone(original, null); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Runtime.Clone(original, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Runtime.Clone(original, parent); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object o = Runtime.Clone(original, null);
-            Transform t = o is GameObject g ? g.transform : (o as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return o;
-        }
+        public static Object Instantiate(Object original) { return Runtime.Clone(original); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Runtime.Clone(original); }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type)
@@ -64,10 +55,6 @@ namespace UnityEngine
             foreach (Component c in Runtime.LiveComponents())
                 if (type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy) return c;
             return null;
-        }
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            return Runtime.LiveComponents().OfType<T>().Where(c => (c as Component).gameObject.activeInHierarchy).ToArray();
         }
     }
 }

@@ -1,7 +1,7 @@
 // Part of the Unity engine stand-in (no Unity counterpart): the blank objects that stand for what a
 // scene or prefab would have held. Serialized fields left unwired get what Unity's loader gives, but a
-// GameObject or engine/UI component reference gets a placeholder child; a placeholder makes the
-// component or child it is asked for.
+// GameObject or engine/UI component reference, or an array of GameObjects or of any components, gets
+// placeholder children; a placeholder makes the component or child it is asked for.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -79,7 +79,7 @@ namespace UnityEngine
             if (t.IsArray)
             {
                 Type e = t.GetElementType();
-                bool make = IsEngineObject(e) && t.GetArrayRank() == 1;
+                bool make = (e == typeof(GameObject) || (typeof(Component).IsAssignableFrom(e) && !e.IsAbstract)) && t.GetArrayRank() == 1;
                 Array a = Array.CreateInstance(e, make ? ArrayCount : 0);
                 for (int i = 0; make && i < ArrayCount; i++) a.SetValue(MakeChild(owner, name + i, e), i);
                 return a;

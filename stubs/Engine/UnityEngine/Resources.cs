@@ -24,6 +24,8 @@ namespace UnityEngine
         public static Object Load(string path)
         {
             if (s_Loaded.TryGetValue(path, out Object o) && !Object.IsNull(o)) return o;
+            string prefab = Path.Combine(Root, path + ".prefab.json");
+            if (File.Exists(prefab)) return s_Loaded[path] = PrefabData.Load(prefab, Path.GetFileName(path));
             foreach (string ext in s_TextExtensions)
             {
                 string file = Path.Combine(Root, path + ext);
@@ -31,7 +33,7 @@ namespace UnityEngine
             }
             if (path.StartsWith("Tables/")) return null; // data, not art: missing means missing
             string last = Path.GetFileName(path);
-            if (path.StartsWith("Textures/")) o = new Texture2D(64, 64) { name = last };
+            if (path.StartsWith("Textures/")) o = new Texture2D { name = last };
             else if (path.StartsWith("Sound/") || path.StartsWith("Sounds/")) o = new AudioClip { name = last };
             else o = Placeholders.Prefab(last);
             return s_Loaded[path] = o;

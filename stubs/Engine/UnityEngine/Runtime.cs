@@ -23,8 +23,21 @@ namespace UnityEngine
 
         class Invocation { public MonoBehaviour Owner; public string Name; public float Time; }
 
+        static readonly List<Component> s_StartPending = new List<Component>();
+        static readonly Dictionary<Type, string[]> s_Messages = new Dictionary<Type, string[]>();
+        static readonly string[] s_FrameMessages = { "FixedUpdate", "Update", "LateUpdate", "OnGUI" };
+        static readonly Dictionary<(Type, string), MethodInfo> s_NoArg = new Dictionary<(Type, string), MethodInfo>();
+
         internal static void AddObject(GameObject g) { s_Objects.Add(g); }
-        internal static void Register(Component c) { s_Components.Add(c); }
+
+        internal static void Register(Component c)
+        {
+            s_Components.Add(c);
+            if (!(c is Behaviour)) return;
+            s_StartPending.Add(c);
+            if (!s_Messages.TryGetValue(c.GetType(), out c.m_Messages))
+                s_Messages[c.GetType()] = c.m_Messages = s_FrameMessages.Where(m => Methods(c.GetType(), m).Length > 0).ToArray();
+        }
         internal static GameObject[] Roots()
         {
             return s_Objects.Where(g => !g.m_Destroyed && !g.m_Asset && g.m_Transform.m_Parent == null).ToArray();
@@ -61,16 +74,26 @@ namespace UnityEngine
             if (m == null && value == null) m = ms.FirstOrDefault(x => x.GetParameters().Length == 1 && !x.GetParameters()[0].ParameterType.IsValueType);
             if (m == null) return null;
             found = true;
-            try { return m.Invoke(c, m.GetParameters().Length == 1 ? new[] { value } : null); }
+            return Run(m, c, m.GetParameters().Length == 1 ? new[] { value } : null);
+        }
+
+        // an exception in a script is logged and the frame goes on, as in Unity
+        static object Run(MethodInfo m, Component c, object[] args)
+        {
+            try { return m.Invoke(c, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             catch (Exception e) { Debug.LogException(e); }
             return null;
         }
 
+        // a lifecycle message: the method of that name without parameters, if the class has one
         internal static void Call(Component c, string name)
         {
-            if (Methods(c.GetType(), name).Length == 0) return;
-            object r = Invoke(c, name, null, false, out bool _);
+            var key = (c.GetType(), name);
+            if (!s_NoArg.TryGetValue(key, out MethodInfo m))
+                s_NoArg[key] = m = Methods(key.Item1, name).FirstOrDefault(x => x.GetParameters().Length == 0);
+            if (m == null) return;
+            object r = Run(m, c, null);
             if (r is IEnumerator e && c is MonoBehaviour mb && name == "Start") StartCoroutine(mb, e, null);
         }
 
@@ -112,14 +135,13 @@ namespace UnityEngine
             }
         }
 
-        internal static void Reparented(GameObject g) { }
-
         // returns whether any Start ran (a Start may create objects that start in the same frame)
         internal static bool RunStarts()
         {
             bool any = false;
-            foreach (Component c in s_Components.ToArray())
-                if (!c.m_Started && c.m_Awoken && !c.m_Destroyed && c is Behaviour b && b.isActiveAndEnabled)
+            s_StartPending.RemoveAll(c => c.m_Started || c.m_Destroyed);
+            foreach (Component c in s_StartPending.ToArray())
+                if (!c.m_Started && c.m_Awoken && !c.m_Destroyed && ((Behaviour)c).isActiveAndEnabled)
                 {
                     c.m_Started = any = true;
                     Call(c, "Start");
@@ -130,7 +152,7 @@ namespace UnityEngine
         internal static void Broadcast(string message)
         {
             foreach (Component c in s_Components.ToArray())
-                if (c.m_Started && !c.m_Destroyed && Methods(c.GetType(), message).Length > 0 && c is Behaviour b && b.isActiveAndEnabled)
+                if (c.m_Messages != null && c.m_Started && !c.m_Destroyed && Array.IndexOf(c.m_Messages, message) >= 0 && ((Behaviour)c).isActiveAndEnabled)
                     Call(c, message);
         }
 
@@ -142,10 +164,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour owner, string name)
         {
             s_Invokes.RemoveAll(i => i.Owner == (object)owner && (name == null || i.Name == name));
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string name)
-        {
-            return s_Invokes.Any(i => i.Owner == (object)owner && i.Name == name);
         }
         internal static void RunInvokes()
         {
@@ -262,7 +280,7 @@ namespace UnityEngine
         }
 
         // ---- Instantiate: a deep copy of the object tree; references inside the tree point to the copies
-        internal static Object Clone(Object original, Transform parent)
+        internal static Object Clone(Object original)
         {
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcGo = original as GameObject ?? (original as Component)?.m_GameObject;
@@ -277,11 +295,6 @@ namespace UnityEngine
             root.name = srcGo.name + "(Clone)";
             foreach (var kv in map)
                 if (kv.Value is Component c && !(c is Transform)) Remap(c, map);
-            if (parent != null)
-            {
-                root.m_Transform.m_Parent = parent;
-                parent.m_Children.Add(root.m_Transform);
-            }
             foreach (GameObject g in root.Below(false))
                 foreach (Component c in g.m_Components.ToArray())
                     Awaken(c);
@@ -304,7 +317,7 @@ namespace UnityEngine
                 var copy = (Component)c.ShallowCopy();
                 copy.m_GameObject = g; copy.m_Awoken = false; copy.m_Started = false;
                 g.m_Components.Add(copy);
-                s_Components.Add(copy);
+                Register(copy);
                 map[c] = copy;
             }
             foreach (Transform child in st.m_Children.ToArray())
@@ -355,7 +368,7 @@ namespace UnityEngine
             // an OnDestroy may make new objects (a singleton asked for): those go in the next pass
             for (int pass = 0; pass < 5 && s_Objects.Count > 0; pass++)
                 foreach (GameObject g in s_Objects.Where(x => x.m_Transform.m_Parent == null).ToArray()) DestroyNow(g);
-            s_Objects.Clear(); s_Components.Clear(); s_Destroy.Clear(); s_Invokes.Clear(); s_Coroutines.Clear();
+            s_Objects.Clear(); s_Components.Clear(); s_StartPending.Clear(); s_Destroy.Clear(); s_Invokes.Clear(); s_Coroutines.Clear();
             s_LoadScene = null; s_SceneName = "";
         }
     }

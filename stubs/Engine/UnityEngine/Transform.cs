@@ -15,14 +15,14 @@ namespace UnityEngine
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
 
-        public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
+        // the world position, rotation and scale stay as they were
+        public Transform parent { get { return m_Parent; } set { SetParent(value); } }
         public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
         public int childCount { get { return m_Children.Count; } }
         public Transform GetChild(int index) { return m_Children[index]; }
         public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
 
-        public void SetParent(Transform p) { SetParent(p, true); }
-        public void SetParent(Transform p, bool worldPositionStays)
+        void SetParent(Transform p)
         {
             if (p == m_Parent) return;
             Vector3 pos = position; Quaternion rot = rotation; Vector3 scale = lossyScale;
@@ -30,13 +30,9 @@ namespace UnityEngine
             m_Parent?.m_Children.Remove(this);
             m_Parent = p;
             if (p != null) p.m_Children.Add(this);
-            Runtime.Reparented(m_GameObject);
-            if (worldPositionStays)
-            {
-                position = pos; rotation = rot;
-                Vector3 ps = p != null ? p.lossyScale : Vector3.one;
-                localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
-            }
+            position = pos; rotation = rot;
+            Vector3 ps = p != null ? p.lossyScale : Vector3.one;
+            localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
             Runtime.ApplyActiveChanges(before);
         }
         static float Div(float a, float b) { return b == 0f ? a : a / b; }
@@ -73,12 +69,8 @@ namespace UnityEngine
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
-        public void LookAt(Transform target) { LookAt(target.position); }
-        public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position, Vector3.up); }
-        public void Translate(Vector3 translation) { position = position + rotation * translation; }
+        public void LookAt(Transform target) { rotation = Quaternion.LookRotation(target.position - position, Vector3.up); }
 
         // path of child names separated by '/'; a placeholder creates the missing children
         public Transform Find(string n)

@@ -1,0 +1,338 @@
+/*
+ * The session jobs through the game's own code against the server stand-in (in-process): a
+ * returning player's login, a table update, the socket session across a server restart, the
+ * server's Check answers and the network error and retry. A new player's login and the
+ * maintenance answer at login are in SystemTests.
+ */
+extern alias Server;
+
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+using GameServer = Server::ServerStandIn.GameServer;
+
+public class NetworkJobTests : IDisposable
+{
+    const string Key = "YOUR_ENCRYPTION_KEY";
+    static readonly HttpClient s_Http = new HttpClient();
+    readonly string m_szDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "network-test-" + Guid.NewGuid().ToString("N"));
+    GameServer m_Srv;
+
+    public NetworkJobTests()
+    {
+        EngineLoop.Reset();
+        StartServer(0, 0);
+        Environment.SetEnvironmentVariable("UNITY_DATA", System.IO.Path.Combine(m_szDir, "client"));
+    }
+
+    public void Dispose()
+    {
+        SingleTon<SocketMgr>.Instance.DisConnect();
+        EngineLoop.Reset();
+        m_Srv.Stop();
+        Environment.SetEnvironmentVariable("GAME_HTTP", null);
+        Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", null);
+        Environment.SetEnvironmentVariable("UNITY_DATA", null);
+        Directory.Delete(m_szDir, true);
+    }
+
+    void StartServer(int nHttp, int nSocket)
+    {
+        m_Srv = GameServer.Start(nHttp, nSocket, Key, System.IO.Path.Combine(m_szDir, "server"));
+        Environment.SetEnvironmentVariable("GAME_HTTP", "http://127.0.0.1:" + m_Srv.HttpPort + "/");
+        Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", m_Srv.SocketPort.ToString());
+    }
+
+    JsonNode Post(string szPath, object kRequest)
+    {
+        FormUrlEncodedContent kForm = new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["Data"] = CryptUtil.AESEncryptString(JsonSerializer.Serialize(kRequest), Key)
+        });
+        string szBody = s_Http.PostAsync("http://127.0.0.1:" + m_Srv.HttpPort + "/" + szPath, kForm).Result.Content.ReadAsStringAsync().Result;
+        return JsonNode.Parse(CryptUtil.AESDecryptString(szBody, Key))["Data"];
+    }
+
+    int ServerLogin(string szID, string szDevice = null)
+    {
+        return int.Parse((string)Post("Login.php", new { Version = 100, UUID = szDevice ?? szID, Type = "Guest", ID = szID })["IDX"]);
+    }
+
+    static void Boot()
+    {
+        new GameObject("SystemMgr").AddComponent<SystemMgr>();
+    }
+
+    // An account past the tutorial, saved by the server before this device logs into it; then
+    // the game boots and logs in (the server counted today's attendance, so it goes to the Stage).
+    int Returning(string szID, int nStage, double dGold = 0, double dRes2 = 0)
+    {
+        int nIDX = ServerLogin(szID);
+        Post("UpdateTuto.php", new { UUID = szID, IDX = nIDX, Tuto = 2 });
+        Post("UpdateStage.php", new { UUID = szID, IDX = nIDX, STAGE = nStage, GOLD = dGold, P_TotalStage = nStage });
+        Post("AddResource.php", new { UUID = szID, IDX = nIDX, Type = 2, Count = dRes2 });
+        SingleTon<PrefsMgr>.Instance.SetLoginType("Guest");
+        SingleTon<PrefsMgr>.Instance.SetLoginID(szID);
+        Boot();
+        Assert.True(Until(InStage));
+        return nIDX;
+    }
+
+    static bool InStage()
+    {
+        return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Stage" && GameObject.Find("StageMgr") != null;
+    }
+
+    // Frames until done() or the (wall-clock) time is up: the game's network timeouts are real time.
+    static bool Until(Func<bool> done, float fSeconds = 30f)
+    {
+        Stopwatch kClock = Stopwatch.StartNew();
+        while (!done() && kClock.Elapsed.TotalSeconds < fSeconds)
+        {
+            EngineLoop.Frame(0.1f);
+            Thread.Sleep(2);
+        }
+        return done();
+    }
+
+    static string Lang(int nID)
+    {
+        return SingleTon<TableMgr>.Instance.GetLanguage(nID);
+    }
+
+    static void SetPrivate<T>(T kObject, string szField, object kValue)
+    {
+        typeof(T).GetField(szField, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(kObject, kValue);
+    }
+
+    // ---- J02 ----
+
+    [Fact]
+    public void AReturningPlayerGetsTheSavedProfileAndGoesStraightToTheStage()
+    {
+        int nIDX = Returning("back", 12, 3456, 70);
+
+        Assert.Equal(nIDX, SingleTon<PlayerMgr>.Instance.GetIDX());
+        Assert.Equal(2, SingleTon<PlayerMgr>.Instance.Tuto);
+        Assert.Equal(12, SingleTon<PlayerMgr>.Instance.GetStage());
+        Assert.Equal(3456, SingleTon<PlayerMgr>.Instance.GetResource(0));
+        Assert.Equal(70, SingleTon<PlayerMgr>.Instance.GetResource(2));
+        Assert.Equal(SystemMgr.GAMEMODE.NORMAL, SingleTon<SystemMgr>.Instance.m_Mode);
+        Assert.False(BaseWindow<AttendanceRewardMgr>.Instance.IsShow());
+    }
+
+    // ---- J03 ----
+
+    static string LanguageTable(string szCoupon)
+    {
+        string szShipped = File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "Tables", "Language.csv"));
+        return Regex.Replace(szShipped, "^91,.*$", "91," + szCoupon + "," + szCoupon, RegexOptions.Multiline);
+    }
+
+    [Fact]
+    public void ANewerTableInTheDownloadFolderIsFetchedAtLoginAndKept()
+    {
+        string szDownload = System.IO.Path.Combine(m_szDir, "server", "download");
+        File.WriteAllText(System.IO.Path.Combine(szDownload, "Language.csv"), LanguageTable("Coupon v2"));
+        File.WriteAllText(System.IO.Path.Combine(szDownload, "versions.txt"), "Language.csv 2\n");
+        Boot();
+        Assert.True(Until(() => SingleTon<PlayerMgr>.Instance.GetIDX() > 0 && Lang(91) == "Coupon v2"));
+        Assert.Equal(2, PlayerPrefs.GetInt("Language.csv"));
+
+        // The next boot loads the kept table, and the same version is not fetched again.
+        File.WriteAllText(System.IO.Path.Combine(szDownload, "Language.csv"), LanguageTable("Coupon other"));
+        SingleTon<SocketMgr>.Instance.DisConnect();
+        EngineLoop.Reset();
+        Boot();
+        Assert.True(Until(() => BaseWindow<AttendanceRewardMgr>.Instance.IsShow()));
+        Until(() => false, 1f);
+        Assert.Equal("Coupon v2", Lang(91));
+    }
+
+    // ---- J04 ----
+
+    // A second player's client on the socket, framed as SocketMgr frames.
+    static JsonNode Read(NetworkStream kStream)
+    {
+        byte[] head = new byte[4];
+        kStream.ReadExactly(head);
+        byte[] payload = new byte[BitConverter.ToInt32(head) - 4];
+        kStream.ReadExactly(payload);
+        return JsonNode.Parse(Encoding.UTF8.GetString(payload));
+    }
+
+    static void Write(NetworkStream kStream, object kMessage)
+    {
+        byte[] payload = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(kMessage));
+        kStream.Write(BitConverter.GetBytes(payload.Length + 4));
+        kStream.Write(payload);
+    }
+
+    [Fact]
+    public void AfterTheServerRestartsTheSocketLogsInAgainAndGetsTheAttackAlarm()
+    {
+        int nAttacker = ServerLogin("sock-a");
+        int nDefender = Returning("sock-d", 3, 0, 100);
+        // The socket's 60 s real-time timeout, cut so that the test takes seconds.
+        SocketMgr kSocket = SingleTon<SocketMgr>.Instance;
+        SetPrivate(kSocket, "_TimeOut", 1f);
+        FieldInfo kField = typeof(SocketMgr).GetField("_Socket", BindingFlags.NonPublic | BindingFlags.Instance);
+        Socket kOld = (Socket)kField.GetValue(kSocket);
+        Assert.True(kOld.Connected);
+
+        m_Srv.Stop();
+        StartServer(m_Srv.HttpPort, m_Srv.SocketPort);
+        // The pings go unanswered, the timeout connects again, and the socket logs in.
+        Assert.True(Until(() => kField.GetValue(kSocket) is Socket kNew && kNew != kOld && kNew.Connected));
+        Until(() => false, 1f);
+
+        using TcpClient kClient = new TcpClient("127.0.0.1", m_Srv.SocketPort);
+        NetworkStream kStream = kClient.GetStream();
+        kStream.ReadTimeout = 5000;
+        Assert.Equal("connectok", (string)Read(kStream)["Func"]);
+        Write(kStream, new { File = "./file/login", IDX = nAttacker, Version = 100, UUID = "sock-a", Type = "Guest", ID = "sock-a" });
+        Assert.Equal("ok", (string)Read(kStream)["Result"]);
+        Write(kStream, new { File = "./file/pvpresult", IDX = nAttacker, C_POINT = 10, Result = 0, resourcetype = 0, count = 0, t_IDX = nDefender, challenge = 0 });
+
+        Assert.True(Until(() => SingleTon<PlayerMgr>.Instance.GetResource(2) == 90));
+        Assert.True(BaseWindow<PvpResultMgr>.Instance.IsShow());
+    }
+
+    // ---- J09 ----
+
+    [Fact]
+    public void ASpendOfANegativeAmountIsAHackAndTheGameQuits()
+    {
+        Returning("hack", 5, 0, 40);
+        SingleTon<PlayerMgr>.Instance.UseResource(2, -1000, null);
+
+        Assert.True(Until(() => BaseWindow<OneButtonMgr>.Instance.IsShow()));
+        Assert.Equal(Lang(599), BaseWindow<OneButtonMgr>.Instance._Label[0].text);
+        BaseWindow<OneButtonMgr>.Instance.Click_Close();
+        Assert.True(EngineLoop.QuitRequested);
+        // The server took nothing from it.
+        Assert.Equal("40", (string)Post("Login.php", new { Version = 100, UUID = "hack", Type = "Guest", ID = "hack" })["Player"][0]["P_Resource2"]);
+    }
+
+    [Fact]
+    public void ANewerVersionOnTheServerSendsThePlayerToTheStore()
+    {
+        m_Srv.Version = 101;
+        Boot();
+
+        Assert.True(Until(() => BaseWindow<OneButtonMgr>.Instance.IsShow()));
+        Assert.Equal(Lang(5), BaseWindow<OneButtonMgr>.Instance._Label[0].text);
+        Assert.Equal(0, SingleTon<PlayerMgr>.Instance.GetIDX());
+        BaseWindow<OneButtonMgr>.Instance.Click_Close();
+        Assert.True(EngineLoop.QuitRequested);
+        // The outdated client's login made no account.
+        m_Srv.Version = 0;
+        Assert.Equal(1, ServerLogin("after"));
+    }
+
+    [Fact]
+    public void ABlockedPlayerIsStoppedAtLogin()
+    {
+        int nIDX = ServerLogin("blocked");
+        m_Srv.Stop();
+        string szState = System.IO.Path.Combine(m_szDir, "server", "state.json");
+        JsonNode kState = JsonNode.Parse(File.ReadAllText(szState));
+        kState["Players"][nIDX.ToString()]["Blocked"] = true;
+        File.WriteAllText(szState, kState.ToJsonString());
+        StartServer(0, 0);
+        SingleTon<PrefsMgr>.Instance.SetLoginType("Guest");
+        SingleTon<PrefsMgr>.Instance.SetLoginID("blocked");
+        Boot();
+
+        Assert.True(Until(() => BaseWindow<OneButtonMgr>.Instance.IsShow()));
+        Assert.Equal(Lang(57), BaseWindow<OneButtonMgr>.Instance._Label[0].text);
+        Assert.Equal(0, SingleTon<PlayerMgr>.Instance.GetIDX());
+        BaseWindow<OneButtonMgr>.Instance.Click_Close();
+        Assert.True(EngineLoop.QuitRequested);
+    }
+
+    [Fact]
+    public void DuringMaintenanceASaveIsRefused()
+    {
+        int nIDX = Returning("maint", 8);
+        m_Srv.Maintenance = true;
+        SingleTon<PlayerMgr>.Instance.SetStage(9);
+        SingleTon<NetworkMgr>.Instance.UpdatePlayerStage();
+
+        Assert.True(Until(() => BaseWindow<OneButtonMgr>.Instance.IsShow()));
+        Assert.Equal(Lang(56), BaseWindow<OneButtonMgr>.Instance._Label[0].text);
+        m_Srv.Maintenance = false;
+        Assert.Equal("8", (string)Post("Login.php", new { Version = 100, UUID = "maint", Type = "Guest", ID = "maint" })["Player"][0]["P_Stage"]);
+    }
+
+    [Fact]
+    public void ALoginElsewhereTurnsThisDeviceBackIntoItsOwnGuest()
+    {
+        int nIDX = Returning("shared", 7);
+        // The same account logs in on another device; this one opens its mailbox.
+        ServerLogin("shared", "other-device");
+        SingleTon<NetworkMgr>.Instance.SelectMail();
+
+        Assert.True(Until(() => SingleTon<PlayerMgr>.Instance.GetIDX() > 0 && SingleTon<PlayerMgr>.Instance.GetIDX() != nIDX));
+        Assert.Equal(Lang(6), BaseWindow<NetWorkErrorMgr>.Instance._Label[0].text);
+        Assert.Equal("Guest", SingleTon<PrefsMgr>.Instance.GetLoginType());
+        Assert.Equal(SystemInfo.deviceUniqueIdentifier, SingleTon<PrefsMgr>.Instance.GetLoginID());
+        Assert.Equal(0, SingleTon<PlayerMgr>.Instance.Tuto);
+    }
+
+    // ---- J10 ----
+
+    [Fact]
+    public void WithTheServerDownTheErrorPopupShowsAndTheGameLogsInAgainOnceItIsBack()
+    {
+        int nIDX = Returning("down", 4);
+        m_Srv.Stop();
+        SingleTon<NetworkMgr>.Instance.SelectMail();
+
+        Assert.True(Until(() => BaseWindow<NetWorkErrorMgr>.Instance.IsShow()));
+        Assert.Equal(Lang(2), BaseWindow<NetWorkErrorMgr>.Instance._Label[0].text);
+        Assert.Equal(0f, Time.timeScale);
+
+        // The request is sent again until it gets through; then the game restarts and logs in.
+        StartServer(m_Srv.HttpPort, m_Srv.SocketPort);
+        Assert.True(Until(() => SingleTon<PlayerMgr>.Instance.Tuto == 0));
+        Assert.True(Until(() => SingleTon<PlayerMgr>.Instance.Tuto == 2 && InStage()));
+        Assert.False(BaseWindow<NetWorkErrorMgr>.Instance.IsShow());
+        Assert.Equal(nIDX, SingleTon<PlayerMgr>.Instance.GetIDX());
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void AServerThatNeverAnswersTimesOutToTheErrorPopup()
+    {
+        TcpListener kSilent = new TcpListener(IPAddress.Loopback, 0);
+        kSilent.Start();
+        try
+        {
+            Environment.SetEnvironmentVariable("GAME_HTTP", "http://127.0.0.1:" + ((IPEndPoint)kSilent.LocalEndpoint).Port + "/");
+            // The 10 s real-time timeout, cut so that the test takes seconds.
+            SetPrivate(SingleTon<NetworkMgr>.Instance, "_TimeOut", 0.5f);
+            Boot();
+
+            Assert.True(Until(() => BaseWindow<NetWorkErrorMgr>.Instance.IsShow()));
+            Assert.Equal(Lang(3), BaseWindow<NetWorkErrorMgr>.Instance._Label[0].text);
+            Assert.Equal(0f, Time.timeScale);
+        }
+        finally
+        {
+            kSilent.Stop();
+        }
+    }
+}

@@ -1,0 +1,416 @@
+/*
+ * The progress jobs through the game's own code: a player past the tutorial (set up on the server
+ * stand-in started in-process) boots into the Stage scene and presses the popups' buttons as a
+ * player would; each result is read on the client and in the server's state.json. The stage's path
+ * prefab is art that is not shipped, so each Stage scene gets its path points here, as StageTests
+ * does.
+ */
+extern alias Server;
+
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+using GameServer = Server::ServerStandIn.GameServer;
+
+public class ProgressTests : IDisposable
+{
+    const string Key = "YOUR_ENCRYPTION_KEY";
+    const string Id = "progress";
+    static readonly HttpClient _Http = new HttpClient();
+    readonly string _Dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "progress-test-" + Guid.NewGuid().ToString("N"));
+    readonly GameServer _Srv;
+    int _Idx;
+    StageMgr _Placed;
+
+    public ProgressTests()
+    {
+        EngineLoop.Reset();
+        _Srv = GameServer.Start(0, 0, Key, System.IO.Path.Combine(_Dir, "server"));
+        Environment.SetEnvironmentVariable("GAME_HTTP", "http://127.0.0.1:" + _Srv.HttpPort + "/");
+        Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", _Srv.SocketPort.ToString());
+        Environment.SetEnvironmentVariable("UNITY_DATA", System.IO.Path.Combine(_Dir, "client"));
+        _Idx = int.Parse((string)Post("Login.php", new { Version = 100, UUID = Id, Type = "Guest", ID = Id })["IDX"]);
+        Post("UpdateTuto.php", new { Tuto = 2 });
+        // char 0 is owned, as after the tutorial's first purchase
+        Post("UpdateChar.php", new { C_IDX = 0, C_Lv = 1, C_Weapon = 0, C_Grade = 1, C_Skill0 = 1, C_Skill1 = 1, C_Skill2 = 1, C_Skill3 = 1, C_Skill4 = 1, C_Selected = -1 });
+    }
+
+    public void Dispose()
+    {
+        SingleTon<SocketMgr>.Instance.DisConnect();
+        EngineLoop.Reset();
+        _Srv.Stop();
+        Environment.SetEnvironmentVariable("GAME_HTTP", null);
+        Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", null);
+        Environment.SetEnvironmentVariable("UNITY_DATA", null);
+        Directory.Delete(_Dir, true);
+    }
+
+    JsonNode Post(string path, object request)
+    {
+        JsonObject data = JsonSerializer.SerializeToNode(request).AsObject();
+        data["UUID"] = Id;
+        data["IDX"] = _Idx;
+        FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["Data"] = CryptUtil.AESEncryptString(data.ToJsonString(), Key)
+        });
+        string body = _Http.PostAsync("http://127.0.0.1:" + _Srv.HttpPort + "/" + path, form).Result.Content.ReadAsStringAsync().Result;
+        return JsonNode.Parse(CryptUtil.AESDecryptString(body, Key))["Data"];
+    }
+
+    // The player's row as the server stored it.
+    JsonNode Saved()
+    {
+        return JsonNode.Parse(File.ReadAllText(System.IO.Path.Combine(_Dir, "server", "state.json")))["Players"][_Idx.ToString()];
+    }
+
+    // Frames until the server has stored what done() looks for.
+    bool SavedWhen(Func<JsonNode, bool> done)
+    {
+        return EngineLoop.RunUntil(() => done(Saved()), 10f);
+    }
+
+    static PlayerMgr Player { get { return SingleTon<PlayerMgr>.Instance; } }
+
+    static string Lang(int n)
+    {
+        return SingleTon<TableMgr>.Instance.GetLanguage(n);
+    }
+
+    static string Message()
+    {
+        return BaseWindow<OneButtonMgr>.Instance.IsShow() ? BaseWindow<OneButtonMgr>.Instance._Label[0].text : null;
+    }
+
+    // The player holds these resources (gold, gems, rebirth points, PVP loot), boots and logs in,
+    // closes the login's popups and waits for the stage.
+    void Boot(double gold, double gems, double points, double loot = 0)
+    {
+        double[] res = { gold, gems, points, loot };
+        for (int i = 0; i < res.Length; i++)
+            Post("AddResource.php", new { Type = i, Count = res[i] });
+        SingleTon<PrefsMgr>.Instance.SetLoginType("Guest");
+        SingleTon<PrefsMgr>.Instance.SetLoginID(Id);
+        new GameObject("SystemMgr").AddComponent<SystemMgr>();
+        Assert.True(Play(() => SceneIsStage() && SingleTon<StageMgr>.Instance.m_StageReady, 30f));
+    }
+
+    bool Play(Func<bool> done, float seconds)
+    {
+        return EngineLoop.RunUntil(() =>
+        {
+            if (BaseWindow<AttendanceRewardMgr>.Instance.IsShow()) BaseWindow<AttendanceRewardMgr>.Instance.Click_Close();
+            else if (BaseWindow<AttendanceMgr>.Instance.IsShow()) BaseWindow<AttendanceMgr>.Instance.Click_Close();
+            if (SceneIsStage() && _Placed != SingleTon<StageMgr>.Instance)
+            {
+                _Placed = SingleTon<StageMgr>.Instance;
+                PlacePaths();
+                SingleTon<EffectMgr>.Instance.name = "EffectMgr";
+            }
+            return done();
+        }, seconds);
+    }
+
+    static bool SceneIsStage()
+    {
+        return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Stage" && GameObject.Find("StageMgr") != null;
+    }
+
+    static void PlacePaths()
+    {
+        Vector3 vChar = new Vector3(0f, 0f, -4f);
+        AddPath(global::Path.PathType.CharStart, vChar);
+        AddPath(global::Path.PathType.CharIdle, vChar);
+        AddPath(global::Path.PathType.MobStart, new Vector3(0f, 0f, 4f));
+        AddPath(global::Path.PathType.MobIdle, new Vector3(0f, 0f, 4f));
+        for (int i = 0; i < 4; i++)
+            AddPath(global::Path.PathType.CharPath, vChar);
+        for (int i = 0; i < 20; i++)
+            AddPath(global::Path.PathType.MobPath, new Vector3(i % 5 - 2f, 0f, 4f + i / 5));
+    }
+
+    static void AddPath(global::Path.PathType eType, Vector3 vPoint)
+    {
+        global::Path kPath = new GameObject("Path").AddComponent<global::Path>();
+        kPath._PathType = eType;
+        kPath._Path.Add(vPoint);
+    }
+
+    public void ProbeFight()
+    {
+        Boot(0, 0, 0);
+        for (int t = 0; t < 20; t++)
+        {
+            Play(() => false, 2f);
+            Console.WriteLine("t=" + (t * 2) + " state=" + SingleTon<StageMgr>.Instance.GetState() + " wave=" + SingleTon<StageMgr>.Instance.GetWave() + " mobs=" + SingleTon<NPCMgr>.Instance.GetMobNPCCnt() + " chars=" + SingleTon<NPCMgr>.Instance.GetCharListCnt() + " gold=" + Player.GetResource(0) + " stage=" + Player.GetStage() + " battle=" + SingleTon<StageMgr>.Instance.IsBattle());
+        }
+    }
+
+    // J27
+    [Fact]
+    public void BoughtCharactersMakeATeamOfFourAndAFifthIsRefused()
+    {
+        Boot(0, 1000, 1000);
+        CharMgr kMgr = BaseWindow<CharMgr>.Instance;
+        kMgr.Show();
+        for (int i = 1; i < 5; i++)
+        {
+            kMgr._DynamicScroll[0].GetItem(i).OnClick();
+            kMgr.Click_Char();
+            Assert.True(EngineLoop.RunUntil(() => Player.GetCharLv(i) == 1, 10f));
+            kMgr.Click_Char();
+        }
+        Assert.Equal(Lang(627), Message());
+        Assert.False(kMgr.CheckCharIDXList(4));
+
+        kMgr.Click_OK();
+        Assert.Equal(4, SingleTon<NPCMgr>.Instance.GetCharListCnt());
+        Assert.True(SavedWhen(p => (string)p["Player"]["P_Char3"] == "3"));
+        JsonNode kSaved = Saved();
+        Assert.Equal("1", (string)kSaved["Rows"]["Char"]["4"]["C_Lv"]);
+        Assert.Equal("400", (string)kSaved["Player"]["P_Resource1"]);
+        Assert.Equal("950", (string)kSaved["Player"]["P_Resource2"]);
+    }
+
+    // J28
+    [Fact]
+    public void GradeUpNeedsTheCharacterOwnedAndStopsAtTheTopGrade()
+    {
+        Boot(0, 0, 1000);
+        CharMgr kMgr = BaseWindow<CharMgr>.Instance;
+        kMgr.Show();
+        kMgr._DynamicScroll[0].GetItem(1).OnClick();
+        kMgr.Click_Grade();
+        Assert.Equal(Lang(499), Message());
+        BaseWindow<OneButtonMgr>.Instance.Click_Close();
+
+        kMgr._DynamicScroll[0].GetItem(0).OnClick();
+        for (int g = 2; g <= 5; g++)
+        {
+            kMgr.Click_Grade();
+            Assert.True(EngineLoop.RunUntil(() => Player.GetCharGrade(0) == g, 10f));
+        }
+        kMgr.Click_Grade();
+        Assert.Equal(Lang(235), Message());
+        Assert.Equal(1000 - 20 - 50 - 100 - 200, Player.GetResource(2));
+        Assert.True(SavedWhen(p => (string)p["Rows"]["Char"]["0"]["C_Grade"] == "5" && (string)p["Player"]["P_Resource2"] == "630"));
+    }
+
+    // J29
+    [Fact]
+    public void SkillsLevelUpWithinTheGradeAndTheActiveSkillIsChosen()
+    {
+        Boot(0, 0, 1000);
+        CharMgr kChar = BaseWindow<CharMgr>.Instance;
+        kChar.Show();
+        SkillItem kSecond = (SkillItem)kChar._DynamicScroll[1].GetItem(1);
+        kSecond.Click_SkillUp();
+        Assert.Equal(Lang(600), Message());
+        BaseWindow<OneButtonMgr>.Instance.Click_Close();
+
+        // skill 0 up to its cap at grade 1 (5 x 2), then refused
+        SkillItem kFirst = (SkillItem)kChar._DynamicScroll[1].GetItem(0);
+        for (int lv = 2; lv <= 10; lv++)
+        {
+            kFirst.Click_SkillUp();
+            Assert.True(EngineLoop.RunUntil(() => Player.GetCharSkill(0, 0) == lv, 10f));
+        }
+        double dPoints = Player.GetResource(2);
+        kFirst.Click_SkillUp();
+        Assert.Equal(Lang(651), Message());
+        Assert.Equal(dPoints, Player.GetResource(2));
+        BaseWindow<OneButtonMgr>.Instance.Click_Close();
+        kFirst.Click_SkillSelect();
+        Assert.Equal(0, Player.GetCharSelected(0));
+
+        // the commander's skill
+        kChar.Click_Close();
+        CommanderMgr kCommander = BaseWindow<CommanderMgr>.Instance;
+        kCommander.Show();
+        kCommander.Click_Commander();
+        Assert.True(EngineLoop.RunUntil(() => Player.GetCommanderLv(0) == 1, 10f));
+        ((SkillItem)kCommander._DynamicScroll[1].GetItem(0)).Click_SkillUp();
+        Assert.True(EngineLoop.RunUntil(() => Player.GetCommanderSkill(0, 0) == 2, 10f));
+
+        Assert.True(SavedWhen(p => (string)p["Rows"]["Commander"]?["0"]?["C_Skill0"] == "2"));
+        JsonNode kSaved = Saved()["Rows"]["Char"]["0"];
+        Assert.Equal("10", (string)kSaved["C_Skill0"]);
+        Assert.Equal("0", (string)kSaved["C_Selected"]);
+    }
+
+    // J30
+    [Fact]
+    public void ACommanderIsBoughtEquippedAndGradedUp()
+    {
+        Boot(0, 1000, 1000);
+        CommanderMgr kMgr = BaseWindow<CommanderMgr>.Instance;
+        kMgr.Show();
+        kMgr.Click_Grade();
+        Assert.Equal(Lang(596), Message());
+        BaseWindow<OneButtonMgr>.Instance.Click_Close();
+
+        kMgr.Click_Commander();
+        Assert.True(EngineLoop.RunUntil(() => Player.GetCommanderLv(0) == 1, 10f));
+        kMgr._DynamicScroll[0].GetItem(1).OnClick();
+        kMgr.Click_Commander();
+        Assert.True(EngineLoop.RunUntil(() => Player.GetCommanderLv(1) == 1, 10f));
+        kMgr.Click_Commander();
+        Assert.Equal(1, Player.GetCommander());
+        kMgr.Click_Grade();
+        Assert.True(EngineLoop.RunUntil(() => Player.GetCommanderGrade(1) == 2, 10f));
+
+        Assert.True(SavedWhen(p => (string)p["Rows"]["Commander"]["1"]["C_Grade"] == "2"));
+        JsonNode kSaved = Saved()["Player"];
+        Assert.Equal("1", (string)kSaved["P_Commander"]);
+        Assert.Equal("800", (string)kSaved["P_Resource1"]);
+        Assert.Equal("980", (string)kSaved["P_Resource2"]);
+    }
+
+    // J31
+    [Fact]
+    public void AWeaponIsEquippedAndUpgradedOnlyWithEnoughParts()
+    {
+        Post("UpdateWeapon.php", new { W_IDX = 1, W_Lv = 1, W_Cnt = 2, W_Char = -1 });
+        Boot(0, 0, 0);
+        WeaponMgr kMgr = BaseWindow<WeaponMgr>.Instance;
+        kMgr.Show();
+        kMgr._DynamicScroll[1].GetItem(0).OnClick();
+        kMgr.Click_Equip();
+        kMgr.Click_Upgrade();
+        Assert.Equal(2, Player.GetWeaponLv(1));
+        Assert.Equal(0, Player.GetWeaponCnt(1));
+        // 0 of 3 parts
+        kMgr.Click_Upgrade();
+        Assert.Equal(2, Player.GetWeaponLv(1));
+
+        kMgr.Click_OK();
+        Assert.Equal(1, Player.GetCharWeapon(0));
+        Assert.True(SavedWhen(p => (string)p["Rows"]["Char"]["0"]["C_Weapon"] == "1" && (string)p["Rows"]["Weapon"]["1"]["W_Char"] == "0"));
+        JsonNode kSaved = Saved()["Rows"]["Weapon"]["1"];
+        Assert.Equal("2", (string)kSaved["W_Lv"]);
+        Assert.Equal("0", (string)kSaved["W_Cnt"]);
+    }
+
+    void GiveEquip(int nIdx, int nCnt, double dValue)
+    {
+        Post("UpdateEquip.php", new { E_IDX = nIdx, E_Lv = 1, E_Cnt = nCnt, E_Char1 = -1, E_Char2 = -1, E_Value = dValue });
+    }
+
+    // J32
+    [Fact]
+    public void EquipmentFillsTwoSlotsReplacesTheFirstAndComesOff()
+    {
+        GiveEquip(1, 1, 5);
+        GiveEquip(2, 1, 1.5);
+        GiveEquip(3, 1, 1);
+        Boot(0, 0, 0);
+        EquipMgr kMgr = BaseWindow<EquipMgr>.Instance;
+        kMgr.Show();
+        foreach (int nRow in new[] { 1, 2, 3 })
+        {
+            kMgr._DynamicScroll[0].GetItem(nRow).OnClick();
+            kMgr.Click_Equip();
+        }
+        Assert.Equal(3, Player.GetNowEuipEquip1(0));
+        Assert.Equal(2, Player.GetNowEuipEquip2(0));
+        kMgr._DynamicScroll[0].GetItem(2).OnClick();
+        kMgr.Click_Equip();
+        Assert.Equal(-1, Player.GetNowEuipEquip2(0));
+
+        Assert.True(SavedWhen(p => (string)p["Rows"]["Equip"]["2"]["E_Char2"] == "-1" && (string)p["Rows"]["Equip"]["3"]["E_Char1"] == "0"));
+        Assert.Equal("-1", (string)Saved()["Rows"]["Equip"]["1"]["E_Char1"]);
+    }
+
+    // J33
+    [Fact]
+    public void EquipmentUpgradesRandomlyForGoldOrToTheMaximumForGems()
+    {
+        GiveEquip(1, 1, 5);
+        GiveEquip(2, 1, 1.5);
+        Boot(2000, 100, 0);
+        EquipMgr kMgr = BaseWindow<EquipMgr>.Instance;
+        EquipUpgradeMgr kUp = BaseWindow<EquipUpgradeMgr>.Instance;
+        kMgr.Show();
+
+        // Vest: defense +1..2 for 1500 gold, kept on the client
+        kMgr._DynamicScroll[0].GetItem(1).OnClick();
+        kMgr.Click_Upgrade();
+        kUp.Click_Random();
+        Assert.Equal(2, Player.GetEquipLv(1));
+        Assert.InRange(Player.GetEquipValue(1), 6f, 7f);
+        Assert.Equal(500, Player.GetResource(0));
+        // its copy is used up: the button stays shut
+        kMgr.Click_Upgrade();
+        Assert.False(kUp.IsShow());
+
+        // Laser sight: 500 gold is short for the random roll; the maximum (+1) takes 30 gems
+        kMgr._DynamicScroll[0].GetItem(2).OnClick();
+        kMgr.Click_Upgrade();
+        kUp.Click_Random();
+        Assert.Equal(Lang(340), Message());
+        Assert.Equal(1, Player.GetEquipLv(2));
+        kUp.Click_Upgrade();
+        Assert.Equal(2.5f, Player.GetEquipValue(2));
+
+        Assert.True(SavedWhen(p => (string)p["Player"]["P_Resource1"] == "70" && (string)p["Rows"]["Equip"]["2"]["E_Lv"] == "2"));
+        JsonNode kSaved = Saved();
+        Assert.Equal("2", (string)kSaved["Rows"]["Equip"]["1"]["E_Lv"]);
+        Assert.Equal("2000", (string)kSaved["Player"]["P_Resource0"]);
+    }
+
+    // J34
+    [Fact]
+    public void ANewWeaponsDotClearsOnItsRowAndTheGradeBadgeFollowsThePoints()
+    {
+        Boot(0, 0, 20);
+        // a weapon part from a box: its dot is stored on the server
+        Player.AddWeaponCnt(1, 1);
+        Assert.True(SavedWhen(p => p["Notice"].AsArray().Count == 1));
+
+        // the dot the row prefab holds
+        WeaponMgr kMgr = BaseWindow<WeaponMgr>.Instance;
+        kMgr.Show();
+        DynamicScrollItem kRow = kMgr._DynamicScroll[1].GetItem(0);
+        GameObject gDot = new GameObject("Notice");
+        gDot.transform.parent = kRow.transform;
+        UISprite kDot = gDot.AddComponent<UISprite>();
+        gDot.AddComponent<CheckNotice>().mType = SystemMgr.TYPE.WEAPON;
+        EngineLoop.Frame();
+        Assert.True(kDot.enabled);
+        kRow.OnClick();
+        Assert.False(kDot.enabled);
+        Assert.True(SavedWhen(p => p["Notice"].AsArray().Count == 0));
+
+        // the grade badge a button holds: shown while the points pay the next grade
+        GameObject gButton = new GameObject("Button");
+        gButton.transform.parent = new GameObject("Panel").transform;
+        GameObject gBadge = new GameObject("Badge");
+        gBadge.transform.parent = gButton.transform;
+        gButton.AddComponent<CheckUpgrade>().CHAR_GRADE = true;
+        EngineLoop.Frame();
+        Assert.True(gBadge.activeSelf);
+        CharMgr kChar = BaseWindow<CharMgr>.Instance;
+        kChar.Show();
+        kChar.Click_Grade();
+        Assert.True(EngineLoop.RunUntil(() => Player.GetCharGrade(0) == 2, 10f));
+        kChar.Click_Close();
+        CheckUpgrade.STRefresh();
+        Assert.False(gBadge.activeSelf);
+    }
+}
+public class ProgressProbe : IDisposable
+{
+    ProgressTests _T = new ProgressTests();
+    public void Dispose() { _T.Dispose(); }
+    [Fact]
+    public void Probe()
+    {
+        _T.ProbeFight();
+    }
+}
