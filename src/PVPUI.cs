@@ -173,8 +173,14 @@ public class PVPUI : BaseWindow<PVPUI>
 
 	void Start () 
 	{
-	 
-
+		// What the scene wired: each result picture starts hidden with its tween, which plays when it
+		// is shown; a result's tween ends in ResultEnd, the result board's in RewordFinish.
+		foreach (GameObject gResult in new GameObject[] { Texture_Win, Texture_Lose, Texture_Draw, Sprite_PVPResult })
+		{
+			gResult.SetActive(false);
+			gResult.GetComponent<TweenAlpha>().PlayForward();
+			EventDelegate.Add(gResult.GetComponent<TweenAlpha>().onFinished, new EventDelegate(this, gResult == Sprite_PVPResult ? "RewordFinish" : "ResultEnd"));
+		}
 	}
 	
 	IEnumerator Run()

@@ -68,6 +68,8 @@ public class StageMgr : SingleTon<StageMgr>
         StartCoroutine("Ready");
 
         GameUIMgr.Instance.SetNextScene("Stage");
+        // The scene wires the HUD's character slots here too: slot numbers, tagged for the auto-skill.
+        for (int i = 0; i < m_gCharBtns.Length; i++) { m_gCharBtns[i] = GameUIMgr.Instance._CharBtn[i]; m_gCharBtns[i]._Num = i; m_gCharBtns[i].gameObject.tag = "SkillBtt"; }
 		
 		SingleTon<CWVariableMgr>.Instance.StartRun();
 

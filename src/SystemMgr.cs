@@ -93,7 +93,7 @@ public class SystemMgr : SingleTon<SystemMgr>
             BaseWindow<LoadingMgr>.Instance, BaseWindow<WaitingMgr>.Instance, BaseWindow<OneButtonMgr>.Instance,
             BaseWindow<TwoButtonMgr>.Instance, BaseWindow<NetWorkErrorMgr>.Instance, BaseWindow<AttendanceMgr>.Instance,
             BaseWindow<AttendanceRewardMgr>.Instance, BaseWindow<RankingRewardMgr>.Instance,
-            BaseWindow<DungeonMgr>.Instance, BaseWindow<RankingMgr>.Instance,
+            BaseWindow<DungeonMgr>.Instance, BaseWindow<RankingMgr>.Instance, BaseWindow<PvpResultMgr>.Instance,
         };
         foreach (MonoBehaviour kMgr in kKeep)
         {
@@ -272,6 +272,7 @@ public class SystemMgr : SingleTon<SystemMgr>
         if (szScene == "Stage")
         {
             new GameObject("EffectMgr").AddComponent<EffectMgr>();
+            new GameObject("UserAim").AddComponent<UserAim>();
             new GameObject("StageMgr").AddComponent<StageMgr>();
         }
     }

@@ -292,6 +292,29 @@ public class NetworkJobTests : IDisposable
         Assert.Equal(0, SingleTon<PlayerMgr>.Instance.Tuto);
     }
 
+    // ---- J56 (stage to dungeon to stage is in StageTests) ----
+
+    [Fact]
+    public void AChallengeMovesToThePvpStageAndLeavingItGoesBackToTheStage()
+    {
+        int nTarget = ServerLogin("pvp-target");
+        Returning("pvp-me", 6);
+        StageMgr kStage = SingleTon<StageMgr>.Instance;
+
+        // What a ranking row's challenge button does.
+        SingleTon<PvpMgr>.Instance.Create();
+        SingleTon<NetworkMgr>.Instance.SendAskPVP(nTarget);
+        Assert.True(Until(() => kStage == null && InStage() && SingleTon<SystemMgr>.Instance.m_Mode == SystemMgr.GAMEMODE.PVP));
+        kStage = SingleTon<StageMgr>.Instance;
+
+        // The pause button, confirmed.
+        BaseWindow<PVPUI>.Instance.Click_PVPPause();
+        BaseWindow<TwoButtonMgr>.Instance.Click_Accept();
+        Assert.True(Until(() => kStage == null && InStage()));
+        Assert.Equal(SystemMgr.GAMEMODE.NORMAL, SingleTon<SystemMgr>.Instance.m_Mode);
+        Assert.Equal(6, SingleTon<PlayerMgr>.Instance.GetStage());
+    }
+
     // ---- J10 ----
 
     [Fact]

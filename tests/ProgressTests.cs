@@ -1,9 +1,7 @@
 /*
  * The progress jobs through the game's own code: a player past the tutorial (set up on the server
- * stand-in started in-process) boots into the Stage scene and presses the popups' buttons as a
- * player would; each result is read on the client and in the server's state.json. The stage's path
- * prefab is art that is not shipped, so each Stage scene gets its path points here, as StageTests
- * does.
+ * stand-in started in-process) boots into the Stage scene, presses the popups' and the HUD's buttons
+ * as a player would and plays on; each result is read on the client and in the server's state.json.
  */
 extern alias Server;
 
@@ -13,6 +11,7 @@ using System.IO;
 using System.Net.Http;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 using GameServer = Server::ServerStandIn.GameServer;
@@ -25,7 +24,6 @@ public class ProgressTests : IDisposable
     readonly string _Dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "progress-test-" + Guid.NewGuid().ToString("N"));
     readonly GameServer _Srv;
     int _Idx;
-    StageMgr _Placed;
 
     public ProgressTests()
     {
@@ -70,10 +68,21 @@ public class ProgressTests : IDisposable
         return JsonNode.Parse(File.ReadAllText(System.IO.Path.Combine(_Dir, "server", "state.json")))["Players"][_Idx.ToString()];
     }
 
+    // Frames until done(), a reply of the server being awaited: each frame waits a little.
+    static bool Until(Func<bool> done)
+    {
+        return EngineLoop.RunUntil(() =>
+        {
+            if (done()) return true;
+            Thread.Sleep(5);
+            return false;
+        }, 30f);
+    }
+
     // Frames until the server has stored what done() looks for.
     bool SavedWhen(Func<JsonNode, bool> done)
     {
-        return EngineLoop.RunUntil(() => done(Saved()), 10f);
+        return Until(() => done(Saved()));
     }
 
     static PlayerMgr Player { get { return SingleTon<PlayerMgr>.Instance; } }
@@ -88,11 +97,11 @@ public class ProgressTests : IDisposable
         return BaseWindow<OneButtonMgr>.Instance.IsShow() ? BaseWindow<OneButtonMgr>.Instance._Label[0].text : null;
     }
 
-    // The player holds these resources (gold, gems, rebirth points, PVP loot), boots and logs in,
-    // closes the login's popups and waits for the stage.
-    void Boot(double gold, double gems, double points, double loot = 0)
+    // The player holds these resources (gold, gems, rebirth points), boots and logs in, closes the
+    // login's popups and waits for the stage.
+    void Boot(double gold, double gems, double points)
     {
-        double[] res = { gold, gems, points, loot };
+        double[] res = { gold, gems, points };
         for (int i = 0; i < res.Length; i++)
             Post("AddResource.php", new { Type = i, Count = res[i] });
         SingleTon<PrefsMgr>.Instance.SetLoginType("Guest");
@@ -101,18 +110,13 @@ public class ProgressTests : IDisposable
         Assert.True(Play(() => SceneIsStage() && SingleTon<StageMgr>.Instance.m_StageReady, 30f));
     }
 
+    // Frames of play until done().
     bool Play(Func<bool> done, float seconds)
     {
         return EngineLoop.RunUntil(() =>
         {
             if (BaseWindow<AttendanceRewardMgr>.Instance.IsShow()) BaseWindow<AttendanceRewardMgr>.Instance.Click_Close();
             else if (BaseWindow<AttendanceMgr>.Instance.IsShow()) BaseWindow<AttendanceMgr>.Instance.Click_Close();
-            if (SceneIsStage() && _Placed != SingleTon<StageMgr>.Instance)
-            {
-                _Placed = SingleTon<StageMgr>.Instance;
-                PlacePaths();
-                SingleTon<EffectMgr>.Instance.name = "EffectMgr";
-            }
             return done();
         }, seconds);
     }
@@ -120,36 +124,6 @@ public class ProgressTests : IDisposable
     static bool SceneIsStage()
     {
         return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Stage" && GameObject.Find("StageMgr") != null;
-    }
-
-    static void PlacePaths()
-    {
-        Vector3 vChar = new Vector3(0f, 0f, -4f);
-        AddPath(global::Path.PathType.CharStart, vChar);
-        AddPath(global::Path.PathType.CharIdle, vChar);
-        AddPath(global::Path.PathType.MobStart, new Vector3(0f, 0f, 4f));
-        AddPath(global::Path.PathType.MobIdle, new Vector3(0f, 0f, 4f));
-        for (int i = 0; i < 4; i++)
-            AddPath(global::Path.PathType.CharPath, vChar);
-        for (int i = 0; i < 20; i++)
-            AddPath(global::Path.PathType.MobPath, new Vector3(i % 5 - 2f, 0f, 4f + i / 5));
-    }
-
-    static void AddPath(global::Path.PathType eType, Vector3 vPoint)
-    {
-        global::Path kPath = new GameObject("Path").AddComponent<global::Path>();
-        kPath._PathType = eType;
-        kPath._Path.Add(vPoint);
-    }
-
-    public void ProbeFight()
-    {
-        Boot(0, 0, 0);
-        for (int t = 0; t < 20; t++)
-        {
-            Play(() => false, 2f);
-            Console.WriteLine("t=" + (t * 2) + " state=" + SingleTon<StageMgr>.Instance.GetState() + " wave=" + SingleTon<StageMgr>.Instance.GetWave() + " mobs=" + SingleTon<NPCMgr>.Instance.GetMobNPCCnt() + " chars=" + SingleTon<NPCMgr>.Instance.GetCharListCnt() + " gold=" + Player.GetResource(0) + " stage=" + Player.GetStage() + " battle=" + SingleTon<StageMgr>.Instance.IsBattle());
-        }
     }
 
     // J27
@@ -163,7 +137,7 @@ public class ProgressTests : IDisposable
         {
             kMgr._DynamicScroll[0].GetItem(i).OnClick();
             kMgr.Click_Char();
-            Assert.True(EngineLoop.RunUntil(() => Player.GetCharLv(i) == 1, 10f));
+            Assert.True(Until(() => Player.GetCharLv(i) == 1));
             kMgr.Click_Char();
         }
         Assert.Equal(Lang(627), Message());
@@ -194,7 +168,7 @@ public class ProgressTests : IDisposable
         for (int g = 2; g <= 5; g++)
         {
             kMgr.Click_Grade();
-            Assert.True(EngineLoop.RunUntil(() => Player.GetCharGrade(0) == g, 10f));
+            Assert.True(Until(() => Player.GetCharGrade(0) == g));
         }
         kMgr.Click_Grade();
         Assert.Equal(Lang(235), Message());
@@ -219,7 +193,7 @@ public class ProgressTests : IDisposable
         for (int lv = 2; lv <= 10; lv++)
         {
             kFirst.Click_SkillUp();
-            Assert.True(EngineLoop.RunUntil(() => Player.GetCharSkill(0, 0) == lv, 10f));
+            Assert.True(Until(() => Player.GetCharSkill(0, 0) == lv));
         }
         double dPoints = Player.GetResource(2);
         kFirst.Click_SkillUp();
@@ -234,9 +208,9 @@ public class ProgressTests : IDisposable
         CommanderMgr kCommander = BaseWindow<CommanderMgr>.Instance;
         kCommander.Show();
         kCommander.Click_Commander();
-        Assert.True(EngineLoop.RunUntil(() => Player.GetCommanderLv(0) == 1, 10f));
+        Assert.True(Until(() => Player.GetCommanderLv(0) == 1));
         ((SkillItem)kCommander._DynamicScroll[1].GetItem(0)).Click_SkillUp();
-        Assert.True(EngineLoop.RunUntil(() => Player.GetCommanderSkill(0, 0) == 2, 10f));
+        Assert.True(Until(() => Player.GetCommanderSkill(0, 0) == 2));
 
         Assert.True(SavedWhen(p => (string)p["Rows"]["Commander"]?["0"]?["C_Skill0"] == "2"));
         JsonNode kSaved = Saved()["Rows"]["Char"]["0"];
@@ -256,14 +230,14 @@ public class ProgressTests : IDisposable
         BaseWindow<OneButtonMgr>.Instance.Click_Close();
 
         kMgr.Click_Commander();
-        Assert.True(EngineLoop.RunUntil(() => Player.GetCommanderLv(0) == 1, 10f));
+        Assert.True(Until(() => Player.GetCommanderLv(0) == 1));
         kMgr._DynamicScroll[0].GetItem(1).OnClick();
         kMgr.Click_Commander();
-        Assert.True(EngineLoop.RunUntil(() => Player.GetCommanderLv(1) == 1, 10f));
+        Assert.True(Until(() => Player.GetCommanderLv(1) == 1));
         kMgr.Click_Commander();
         Assert.Equal(1, Player.GetCommander());
         kMgr.Click_Grade();
-        Assert.True(EngineLoop.RunUntil(() => Player.GetCommanderGrade(1) == 2, 10f));
+        Assert.True(Until(() => Player.GetCommanderGrade(1) == 2));
 
         Assert.True(SavedWhen(p => (string)p["Rows"]["Commander"]["1"]["C_Grade"] == "2"));
         JsonNode kSaved = Saved()["Player"];
@@ -398,19 +372,163 @@ public class ProgressTests : IDisposable
         CharMgr kChar = BaseWindow<CharMgr>.Instance;
         kChar.Show();
         kChar.Click_Grade();
-        Assert.True(EngineLoop.RunUntil(() => Player.GetCharGrade(0) == 2, 10f));
+        Assert.True(Until(() => Player.GetCharGrade(0) == 2));
         kChar.Click_Close();
         CheckUpgrade.STRefresh();
         Assert.False(gBadge.activeSelf);
     }
-}
-public class ProgressProbe : IDisposable
-{
-    ProgressTests _T = new ProgressTests();
-    public void Dispose() { _T.Dispose(); }
+
+    // J17
     [Fact]
-    public void Probe()
+    public void ALevelUpInPlaySpendsGoldWhileItLasts()
     {
-        _T.ProbeFight();
+        Boot(100, 0, 0);
+        CharBtn kBtn = BaseWindow<GameUIMgr>.Instance._CharBtn[0];
+        double dGold = Player.GetResource(0);
+        Assert.True(kBtn.Click_LVUP(1));
+        Assert.Equal(2, Player.GetCharLv(0));
+        Assert.Equal("2", kBtn._Label[0].text);
+        Assert.Equal(dGold - 50, Player.GetResource(0));
+        // the next level costs 230
+        Assert.False(kBtn.Click_LVUP(1));
+        Assert.Equal(2, Player.GetCharLv(0));
+        Assert.True(SavedWhen(p => (string)p["Rows"]["Char"]["0"]["C_Lv"] == "2"));
+    }
+
+    // J19
+    [Fact]
+    public void BoostersShowTheirTimersAndDoubleGoldTenStagesAutoSkillAndAutoLevel()
+    {
+        Boot(0, 0, 0);
+        StageMgr kStage = SingleTon<StageMgr>.Instance;
+        Player.RegGOLD10(600);
+        Player.Reg10stage(600);
+        Player.RegAutoSkill(600);
+        Assert.True(kStage.m_gGOLD10.activeSelf && kStage.m_g10Stage.activeSelf && kStage.m_gAutoskill.activeSelf);
+        Assert.StartsWith("09:", kStage.m_gGOLD10.GetComponentInChildren<UILabel>().text);
+        Assert.True(SavedWhen(p => (string)p["Player"]["p_GOLD10time"] != "0" && (string)p["Player"]["p_10Stage"] != "0" && (string)p["Player"]["p_AutoSkilltime"] != "0"));
+
+        // the skill button is pressed for the player once the battle is on
+        Assert.True(Play(() => Player.GetCooltimeRate(0, 0) > 0f, 30f));
+        // the first wave pays twice the stage's 1000 gold
+        Assert.True(Play(() => kStage.GetWave() == 1, 60f));
+        Assert.Equal(2000, Player.GetResource(0));
+        // a won stage counts ten
+        Assert.True(Play(() => Player.GetStage() > 0, 60f));
+        Assert.Equal(10, Player.GetStage());
+
+        // the level button is pressed every second while the gold lasts
+        double dGold = Player.GetResource(0);
+        Player.RegAutoLevel(600);
+        Assert.True(Play(() => Player.GetCharLv(0) >= 3, 30f));
+        Assert.True(Player.GetResource(0) < dGold);
+    }
+
+    // J15
+    [Fact]
+    public void ACharactersSkillFiresInBattleAndWaitsOutItsCooldown()
+    {
+        Boot(0, 0, 0);
+        CharBtn kBtn = BaseWindow<GameUIMgr>.Instance._CharBtn[0];
+        kBtn.Click_Skill();
+        Assert.Equal(0f, Player.GetCooltimeRate(0, 0));
+
+        Assert.True(Play(() => SingleTon<StageMgr>.Instance.IsBattle(), 30f));
+        kBtn.Click_Skill();
+        EngineLoop.Run(1f);
+        float fRate = Player.GetCooltimeRate(0, 0);
+        Assert.InRange(fRate, 0.01f, 0.5f);
+        // pressed again while it cools down: the cooldown goes on
+        kBtn.Click_Skill();
+        EngineLoop.Frame();
+        Assert.True(Player.GetCooltimeRate(0, 0) > fRate);
+    }
+
+    // J16
+    [Fact]
+    public void FeverChargesFromStagesAndSpeedsTheTeamForFiveSeconds()
+    {
+        FeverMgr.m_nFeverCount = 0;
+        FeverMgr.m_nCriticalCount = 0;
+        Boot(0, 0, 0);
+        FeverMgr kFever = BaseWindow<FeverMgr>.Instance;
+        NPC kChar = SingleTon<NPCMgr>.Instance.GetCharList(0);
+        float fSpeed = kChar.Fever;
+        // five stages won with a commander whose fever threshold is 5
+        for (int i = 0; i < 5; i++)
+            Player.AddStage(1, false);
+        Assert.True(kFever._ButtonFever.gameObject.activeSelf);
+
+        kFever.Click_Fever();
+        Assert.False(kFever._ButtonFever.gameObject.activeSelf);
+        Assert.Equal(2 * fSpeed, kChar.Fever);
+        Assert.Equal(0, FeverMgr.m_nFeverCount);
+        // five seconds of the clock, while the stage goes on slowly
+        Assert.True(EngineLoop.RunUntil(() =>
+        {
+            Thread.Sleep(20);
+            return !kFever._ObjFever.activeSelf;
+        }, 30f));
+        Assert.Equal(fSpeed, kChar.Fever);
+    }
+
+    // J18
+    [Fact]
+    public void TappingACharactersPictureTurnsTheCameraToThem()
+    {
+        Post("UpdateChar.php", new { C_IDX = 1, C_Lv = 1, C_Weapon = 5, C_Grade = 1, C_Selected = -1 });
+        Post("UpdatePlayer.php", new { P_Char1 = 1 });
+        Boot(0, 0, 0);
+        BaseWindow<GameUIMgr>.Instance._CharBtn[1].Click_Texture();
+        NPC kChar = SingleTon<NPCMgr>.Instance.GetCharList(1);
+        Assert.Equal(1, CameraMgr.m_Select);
+        Assert.Same(kChar, SingleTon<CameraMgr>.Instance.Focus);
+        Assert.Equal(kChar.GetCameraDummy().position, SingleTon<CameraMgr>.Instance.transform.position);
+    }
+
+    // J14
+    [Fact]
+    public void TappingAMobTurnsTheTeamsFireOnItAndMarksIt()
+    {
+        Boot(0, 0, 0);
+        Assert.True(Play(() => SingleTon<StageMgr>.Instance.IsBattle(), 30f));
+        NPC kChar = SingleTon<NPCMgr>.Instance.GetCharList(0);
+        StageNPC1 kMob = null;
+        for (int i = 0; i < SingleTon<NPCMgr>.Instance.GetMobNPCCnt(); i++)
+            if (SingleTon<NPCMgr>.Instance.GetMobNPC(i) != kChar._Enemy)
+                kMob = (StageNPC1)SingleTon<NPCMgr>.Instance.GetMobNPC(i);
+
+        kMob.transform.position = new Vector3(6f, 0f, 4f); // clear of the other mobs' points
+        Vector3 vScreen = Camera.main.WorldToScreenPoint(kMob.transform.position);
+        Input.Tap(vScreen.x, vScreen.y);
+        EngineLoop.Frame();
+        Assert.Same(kMob, SingleTon<UserAim>.Instance.Target);
+        Assert.Same(kMob, kChar._Enemy);
+        Assert.True(kMob.m_Aim.activeSelf);
+    }
+
+    // J20
+    [Fact]
+    public void RebirthTradesTheStageAndLevelsForRebirthPoints()
+    {
+        Post("UpdateStage.php", new { STAGE = 50, GOLD = 0.0, P_TotalStage = 50 });
+        Post("UpdateChar.php", new { C_IDX = 0, C_Lv = 30 });
+        Boot(0, 0, 0);
+        BaseWindow<GameUIMgr>.Instance.Click_Item2();
+        RebirthMgr kMgr = BaseWindow<RebirthMgr>.Instance;
+        // 50^1.3 plus commander 0's rebirth bonus of 10
+        Assert.EndsWith("171", kMgr._Label[5].text);
+
+        kMgr.Click_Accept();
+        Assert.Equal(0, Player.GetStage());
+        Assert.Equal(1, Player.GetRebirth());
+        Assert.Equal(1, Player.GetCharLv(0));
+        Assert.Equal(50 * 400 + (int)Mathf.Pow(50f, 2.5f), Player.GetResource(0));
+        Assert.Equal(Player.GetNationReturn(171), Player.GetResource(2));
+        // back at stage 0 the button opens nothing
+        BaseWindow<GameUIMgr>.Instance.Click_Item2();
+        Assert.False(kMgr.IsShow());
+        Assert.True(SavedWhen(p => (string)p["Player"]["P_Rebirth"] == "1" && (string)p["Player"]["P_Stage"] == "0"));
+        Assert.Equal(Player.GetResource(2), double.Parse((string)Saved()["Player"]["P_Resource2"]));
     }
 }

@@ -43,6 +43,7 @@ namespace ServerStandIn
         void Handle(string name, Dictionary<string, string> r, out JsonObject data)
         {
             data = null;
+            RollSeason();
             if (name == "Login")
             {
                 data = LoginData(LoginPlayer(r));
@@ -83,7 +84,7 @@ namespace ServerStandIn
                 case "InsertMail": AddMail(p, r); break;
                 case "SelectMail": data = new JsonObject { ["Mail"] = Arr(LiveMail(p)) }; break;
                 case "DeleteMail": p.Mail.RemoveAll(m => Str(m, "M_IDX") == Str(r, "M_IDX")); break;
-                case "RankingUpdate": NewSeason(p, Int(r, "C_SEASON")); break;
+                case "RankingUpdate": p.Season = Int(r, "C_SEASON"); break;
                 case "Ranking": data = Ranking(p, Int(r, "Number"), q => q.Point, p.OldRank); break;
                 case "RankingDungeon": data = Ranking(p, Int(r, "Number"), DungeonScore, p.OldRank); break;
                 case "Rankingstage": data = Ranking(p, Int(r, "Number"), q => (long)Num(q.Player, "P_Stage"), p.OldStageRank); break;
@@ -226,9 +227,10 @@ namespace ServerStandIn
             return day.AddDays(-(((int)day.DayOfWeek + 6) % 7));
         }
 
-        static int CurrentSeason()
+        /// <summary>A season is a week from SeasonEpoch, by the server's clock (Days ahead of the machine's).</summary>
+        int CurrentSeason()
         {
-            return (DateTime.Today - SeasonEpoch).Days / 7 + 1;
+            return (DateTime.Today.AddDays(Days) - SeasonEpoch).Days / 7 + 1;
         }
 
         /// <summary>Tables in download/versions.txt ("name ver" a line) that are present in the folder.</summary>
@@ -388,20 +390,30 @@ namespace ServerStandIn
             return p.Mail;
         }
 
-        /// <summary>A new season: keep the ranks of the last one and start the PvP record again.</summary>
-        void NewSeason(PlayerData p, int season)
+        /// <summary>
+        /// At the first request of a new season, every player keeps the ranks of the last one (Login
+        /// sends them; the client claims the reward with RankingUpdate.php) and the PvP record starts again.
+        /// </summary>
+        void RollSeason()
         {
-            if (season == p.Season)
+            int season = CurrentSeason();
+            if (_State.Season > 0 && _State.Season < season)
             {
-                return;
+                List<PlayerData> all = _State.Players.Values.ToList();
+                foreach (PlayerData p in all)
+                {
+                    p.OldRank = RankOf(p, q => q.Point);
+                    p.OldStageRank = RankOf(p, q => (long)Num(q.Player, "P_Stage"));
+                    p.OldSumRank = RankOf(p, q => (long)Num(q.Player, "P_TotalStage"));
+                }
+                foreach (PlayerData p in all)
+                {
+                    p.Point = 0;
+                    p.Win = 0;
+                    p.Loss = 0;
+                }
             }
-            p.OldRank = RankOf(p, q => q.Point);
-            p.OldStageRank = RankOf(p, q => (long)Num(q.Player, "P_Stage"));
-            p.OldSumRank = RankOf(p, q => (long)Num(q.Player, "P_TotalStage"));
-            p.Season = season;
-            p.Point = 0;
-            p.Win = 0;
-            p.Loss = 0;
+            _State.Season = Math.Max(_State.Season, season);
         }
 
         JsonObject Coupon(PlayerData p, string code)
@@ -554,6 +566,7 @@ namespace ServerStandIn
 
         void OnMessage(Connection c, Dictionary<string, string> msg)
         {
+            RollSeason();
             switch (Str(msg, "File"))
             {
                 case "./file/login":

@@ -3,7 +3,9 @@
  * carries the AES-encrypted JSON request in the form field "Data" and gets back the encrypted
  * {"Check":{...},"Data":{...}}; "GET download/<file>" serves table files from the data folder.
  * Socket: frames of a little-endian int32 total length (payload + 4) and a UTF-8 JSON payload,
- * "connectok" on accept. The answers themselves are made in Endpoints.cs.
+ * "connectok" on accept. The answers themselves are made in Endpoints.cs; the Check of each HTTP
+ * answer (hack, newest version, maintenance, blocked or overlapped user) is worked out here and a
+ * request it stops changes nothing.
  */
 using System;
 using System.Collections.Generic;
@@ -38,6 +40,8 @@ namespace ServerStandIn
         public int Version { get; set; }
         /// <summary>While set, every request is refused with the maintenance answer.</summary>
         public bool Maintenance { get; set; }
+        /// <summary>Days the server's clock runs ahead of the machine's: a later season.</summary>
+        public int Days { get; set; }
 
         readonly string _Key;
         readonly string _StatePath;
@@ -174,6 +178,9 @@ namespace ServerStandIn
                 }
                 else
                 {
+                    // The listener drops an idle kept-alive connection after 15 s, which a client
+                    // may be reusing just then: each answer closes its connection instead.
+                    ctx.Response.KeepAlive = false;
                     ctx.Response.ContentType = "text/plain; charset=utf-8";
                     ctx.Response.ContentLength64 = body.Length;
                     ctx.Response.OutputStream.Write(body, 0, body.Length);
@@ -230,7 +237,6 @@ namespace ServerStandIn
                     user = "Overlap";
                 }
                 bool outdated = req.ContainsKey("Version") && Int(req, "Version") < Version;
-                if (Maintenance || outdated || hack.Length > 0 || user.Length > 0) File.AppendAllText("/tmp/net-refused.log", "TEMPREFUSED " + name + " " + hack + user + Maintenance + outdated + " req=" + Str(req, "UUID") + " p=" + p?.UUID + "\n");
                 if (!Maintenance && !outdated && hack.Length == 0 && user.Length == 0)
                 {
                     Handle(name, req, out result);

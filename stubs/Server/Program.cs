@@ -1,7 +1,8 @@
 /*
  * Stands in for the game server: the start program. Reads settings.json (the working folder
  * first, then beside the program; Version is the newest client version, Maintenance refuses every
- * request), lets --http-port, --socket-port, --key, --data, --version and --maintenance override it,
+ * request, Days sets the server's clock that many days ahead: a later season), lets --http-port,
+ * --socket-port, --key, --data, --version, --maintenance and --days override it,
  * and serves on 127.0.0.1 until Ctrl+C.
  */
 using System;
@@ -19,6 +20,7 @@ namespace ServerStandIn
         public string DataDir { get; set; } = "server-data";
         public int Version { get; set; }
         public bool Maintenance { get; set; }
+        public int Days { get; set; }
     }
 
     public static class Program
@@ -45,14 +47,16 @@ namespace ServerStandIn
                     case "--data": s.DataDir = args[i + 1]; break;
                     case "--version": s.Version = int.Parse(args[i + 1]); break;
                     case "--maintenance": s.Maintenance = args[i + 1] == "1"; break;
+                    case "--days": s.Days = int.Parse(args[i + 1]); break;
                     default:
-                        Console.Error.WriteLine("usage: Server [--http-port N] [--socket-port N] [--key TEXT] [--data DIR] [--version N] [--maintenance 0|1]");
+                        Console.Error.WriteLine("usage: Server [--http-port N] [--socket-port N] [--key TEXT] [--data DIR] [--version N] [--maintenance 0|1] [--days N]");
                         return 1;
                 }
             }
             GameServer srv = GameServer.Start(s.HttpPort, s.SocketPort, s.Key, s.DataDir);
             srv.Version = s.Version;
             srv.Maintenance = s.Maintenance;
+            srv.Days = s.Days;
             Console.WriteLine("game server stand-in: http://127.0.0.1:{0}/  socket 127.0.0.1:{1}  data {2}", srv.HttpPort, srv.SocketPort, srv.DataDir);
             ManualResetEventSlim done = new ManualResetEventSlim();
             Console.CancelKeyPress += (o, e) => { e.Cancel = true; done.Set(); };

@@ -47,6 +47,8 @@ namespace ServerStandIn
     {
         public int NextIDX = 1;
         public int NextMail = 1;
+        // The season of the last request (0: none yet); a later one rolls every player over.
+        public int Season;
         public Dictionary<string, int> Accounts = new Dictionary<string, int>();
         public Dictionary<int, PlayerData> Players = new Dictionary<int, PlayerData>();
 

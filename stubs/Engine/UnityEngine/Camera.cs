@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Camera (a perspective camera, plain maths), Ray, RaycastHit, Collider and
-// Physics (there is no physics world: casts hit nothing).
+// Physics (no physics world: a collider stands for its object's body, a sphere of half a unit around
+// its position, and a cast hits the active ones it passes through).
 using System.Linq;
 
 namespace UnityEngine
@@ -66,6 +67,17 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
+        const float BodyRadius = 0.5f;
+
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
+        {
+            return Runtime.LiveComponents().OfType<Collider>().Where(c => c.gameObject.activeInHierarchy).Select(c =>
+            {
+                Vector3 to = c.transform.position - ray.origin;
+                float along = to.x * ray.direction.x + to.y * ray.direction.y + to.z * ray.direction.z;
+                bool hit = along >= 0f && along <= maxDistance && (to - ray.direction * along).magnitude <= BodyRadius;
+                return new RaycastHit { collider = hit ? c : null, distance = along };
+            }).Where(h => h.collider != null).ToArray();
+        }
     }
 }

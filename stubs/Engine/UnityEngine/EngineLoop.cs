@@ -41,24 +41,22 @@ namespace UnityEngine
             Runtime.RunSceneLoad();
         }
 
-        // frames until that much unscaled time has passed
+        // frames until that much unscaled time has passed; each frame sleeps a millisecond so that
+        // background work (HTTP requests, sockets) goes on and some real time passes
+        // Frames run faster than real time, except while a request is on its way, so that the
+        // game's time-outs see the wait that the real network takes.
+        static void Pace(float dt) { Thread.Sleep(WWW.Pending ? (int)(dt * 1000f) : 1); }
+
         public static void Run(float seconds, float dt = 1f / 30f)
         {
-            for (float t = 0f; t < seconds - 1e-4f; t += dt) { Frame(dt); Pause(); }
+            for (float t = 0f; t < seconds - 1e-4f; t += dt) { Frame(dt); Pace(dt); }
         }
 
         // frames until done() or the time is up; returns done()
         public static bool RunUntil(Func<bool> done, float maxSeconds, float dt = 1f / 30f)
         {
-            for (float t = 0f; !done() && t < maxSeconds; t += dt) { Frame(dt); Pause(); }
+            for (float t = 0f; !done() && t < maxSeconds; t += dt) { Frame(dt); Pace(dt); }
             return done();
-        }
-
-        // lets the background work (HTTP requests, sockets) run between frames
-        static void Pause()
-        {
-            if (WWW.AnyPending) Thread.Sleep(1);
-            else Thread.Yield();
         }
 
         // destroys every object (persistent ones too) and clears input, time and the scene name

@@ -72,11 +72,12 @@ namespace UnityEngine
 
         public void LookAt(Transform target) { rotation = Quaternion.LookRotation(target.position - position, Vector3.up); }
 
-        // path of child names separated by '/'; a placeholder creates the missing children
+        // path of child names separated by '/'; a placeholder, or a scene object holding placeholders
+        // (a window whose prefab isn't shipped), creates the missing children
         public Transform Find(string n)
         {
             Transform t = FindExisting(n);
-            if (t != null || !m_GameObject.m_Placeholder) return t;
+            if (t != null || !(m_GameObject.m_Placeholder || m_Children.Exists(c => c.m_GameObject.m_Placeholder))) return t;
             t = this;
             foreach (string part in n.Split('/'))
                 t = t.FindExisting(part) ?? Placeholders.Child(t, part).transform;

@@ -19,7 +19,8 @@ namespace UnityEngine
     {
         static readonly HttpClient s_Client = new HttpClient();
         static int s_Pending;
-        internal static bool AnyPending { get { return Volatile.Read(ref s_Pending) > 0; } }
+        // requests still on their way; the frame loop keeps game time to real time while any is
+        internal static bool Pending { get { return Volatile.Read(ref s_Pending) > 0; } }
         volatile bool m_Done;
         byte[] m_Bytes = new byte[0];
         string m_Error;
