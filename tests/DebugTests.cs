@@ -2,33 +2,13 @@
 // and NetworkTest's guest saves reaching the server stand-in.
 extern alias Server;
 
-using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using GameServer = Server::ServerStandIn.GameServer;
 using ServerState = Server::ServerStandIn.ServerState;
 
-public class DebugTests : IDisposable
+public class DebugTests : GameSession
 {
-    readonly string m_szDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "debugtests-" + Guid.NewGuid().ToString("N"));
-
-    public DebugTests()
-    {
-        EngineLoop.Reset();
-        Environment.SetEnvironmentVariable("UNITY_DATA", System.IO.Path.Combine(m_szDir, "client"));
-    }
-
-    public void Dispose()
-    {
-        EngineLoop.Reset();
-        Environment.SetEnvironmentVariable("GAME_HTTP", null);
-        Environment.SetEnvironmentVariable("UNITY_DATA", null);
-        if (Directory.Exists(m_szDir))
-            Directory.Delete(m_szDir, true);
-    }
-
     [Fact]
     public void TestButtonShowsAmountAndItsDollarForm()
     {
@@ -48,22 +28,11 @@ public class DebugTests : IDisposable
     [Fact]
     public void NetworkTestSavesItsGuestOnTheServer()
     {
-        string szData = System.IO.Path.Combine(m_szDir, "server");
-        GameServer srv = GameServer.Start(0, 0, "YOUR_ENCRYPTION_KEY", szData);
-        try
-        {
-            Environment.SetEnvironmentVariable("GAME_HTTP", "http://127.0.0.1:" + srv.HttpPort + "/");
-            new GameObject("NetworkTest").AddComponent<NetworkTest>();
+        new GameObject("NetworkTest").AddComponent<NetworkTest>();
 
-            // A guest logs in, then UpdatePlayer.php and UpdateStage.php store name, stage and gold.
-            string szState = System.IO.Path.Combine(szData, "state.json");
-            Assert.True(EngineLoop.RunUntil(() => ServerState.Load(szState).Players.Values.Any(p =>
-                p.Account.StartsWith("Guest:") && p.Player["P_Name"] == "Test" &&
-                p.Player["P_Stage"] == "1" && p.Player["P_Resource0"] == "110"), 60f));
-        }
-        finally
-        {
-            srv.Stop();
-        }
+        // A guest logs in, then UpdatePlayer.php and UpdateStage.php store name, stage and gold.
+        Assert.True(EngineLoop.RunUntil(() => ServerState.Load(StatePath).Players.Values.Any(p =>
+            p.Account.StartsWith("Guest:") && p.Player["P_Name"] == "Test" &&
+            p.Player["P_Stage"] == "1" && p.Player["P_Resource0"] == "110"), 60f));
     }
 }

@@ -1,78 +1,26 @@
 /*
  * The session jobs through the game's own code against the server stand-in (in-process): a
  * returning player's login, a table update, the socket session across a server restart, the
- * server's Check answers and the network error and retry. A new player's login and the
- * maintenance answer at login are in SystemTests.
+ * server's Check answers, the network error and retry, and the move to a PVP match and back. A new
+ * player's login and the maintenance answer at login are in SystemTests; the tutorial and the move
+ * to a dungeon and back are in StageTests.
  */
-extern alias Server;
-
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
-using System.Text.Json;
-using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using Xunit;
-using GameServer = Server::ServerStandIn.GameServer;
 
-public class NetworkJobTests : IDisposable
+public class NetworkJobTests : GameSession
 {
-    const string Key = "YOUR_ENCRYPTION_KEY";
-    static readonly HttpClient s_Http = new HttpClient();
-    readonly string m_szDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "network-test-" + Guid.NewGuid().ToString("N"));
-    GameServer m_Srv;
-
-    public NetworkJobTests()
-    {
-        EngineLoop.Reset();
-        StartServer(0, 0);
-        Environment.SetEnvironmentVariable("UNITY_DATA", System.IO.Path.Combine(m_szDir, "client"));
-    }
-
-    public void Dispose()
-    {
-        SingleTon<SocketMgr>.Instance.DisConnect();
-        EngineLoop.Reset();
-        m_Srv.Stop();
-        Environment.SetEnvironmentVariable("GAME_HTTP", null);
-        Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", null);
-        Environment.SetEnvironmentVariable("UNITY_DATA", null);
-        Directory.Delete(m_szDir, true);
-    }
-
-    void StartServer(int nHttp, int nSocket)
-    {
-        m_Srv = GameServer.Start(nHttp, nSocket, Key, System.IO.Path.Combine(m_szDir, "server"));
-        Environment.SetEnvironmentVariable("GAME_HTTP", "http://127.0.0.1:" + m_Srv.HttpPort + "/");
-        Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", m_Srv.SocketPort.ToString());
-    }
-
-    JsonNode Post(string szPath, object kRequest)
-    {
-        FormUrlEncodedContent kForm = new FormUrlEncodedContent(new Dictionary<string, string>
-        {
-            ["Data"] = CryptUtil.AESEncryptString(JsonSerializer.Serialize(kRequest), Key)
-        });
-        string szBody = s_Http.PostAsync("http://127.0.0.1:" + m_Srv.HttpPort + "/" + szPath, kForm).Result.Content.ReadAsStringAsync().Result;
-        return JsonNode.Parse(CryptUtil.AESDecryptString(szBody, Key))["Data"];
-    }
-
     int ServerLogin(string szID, string szDevice = null)
     {
         return int.Parse((string)Post("Login.php", new { Version = 100, UUID = szDevice ?? szID, Type = "Guest", ID = szID })["IDX"]);
-    }
-
-    static void Boot()
-    {
-        new GameObject("SystemMgr").AddComponent<SystemMgr>();
     }
 
     // An account past the tutorial, saved by the server before this device logs into it; then
@@ -83,16 +31,9 @@ public class NetworkJobTests : IDisposable
         Post("UpdateTuto.php", new { UUID = szID, IDX = nIDX, Tuto = 2 });
         Post("UpdateStage.php", new { UUID = szID, IDX = nIDX, STAGE = nStage, GOLD = dGold, P_TotalStage = nStage });
         Post("AddResource.php", new { UUID = szID, IDX = nIDX, Type = 2, Count = dRes2 });
-        SingleTon<PrefsMgr>.Instance.SetLoginType("Guest");
-        SingleTon<PrefsMgr>.Instance.SetLoginID(szID);
-        Boot();
-        Assert.True(Until(InStage));
+        Boot(szID);
+        Assert.True(Until(SceneIsStage));
         return nIDX;
-    }
-
-    static bool InStage()
-    {
-        return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Stage" && GameObject.Find("StageMgr") != null;
     }
 
     // Frames until done() or the (wall-clock) time is up: the game's network timeouts are real time.
@@ -105,11 +46,6 @@ public class NetworkJobTests : IDisposable
             Thread.Sleep(2);
         }
         return done();
-    }
-
-    static string Lang(int nID)
-    {
-        return SingleTon<TableMgr>.Instance.GetLanguage(nID);
     }
 
     static void SetPrivate<T>(T kObject, string szField, object kValue)
@@ -144,7 +80,7 @@ public class NetworkJobTests : IDisposable
     [Fact]
     public void ANewerTableInTheDownloadFolderIsFetchedAtLoginAndKept()
     {
-        string szDownload = System.IO.Path.Combine(m_szDir, "server", "download");
+        string szDownload = System.IO.Path.Combine(_Dir, "server", "download");
         File.WriteAllText(System.IO.Path.Combine(szDownload, "Language.csv"), LanguageTable("Coupon v2"));
         File.WriteAllText(System.IO.Path.Combine(szDownload, "versions.txt"), "Language.csv 2\n");
         Boot();
@@ -163,23 +99,6 @@ public class NetworkJobTests : IDisposable
 
     // ---- J04 ----
 
-    // A second player's client on the socket, framed as SocketMgr frames.
-    static JsonNode Read(NetworkStream kStream)
-    {
-        byte[] head = new byte[4];
-        kStream.ReadExactly(head);
-        byte[] payload = new byte[BitConverter.ToInt32(head) - 4];
-        kStream.ReadExactly(payload);
-        return JsonNode.Parse(Encoding.UTF8.GetString(payload));
-    }
-
-    static void Write(NetworkStream kStream, object kMessage)
-    {
-        byte[] payload = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(kMessage));
-        kStream.Write(BitConverter.GetBytes(payload.Length + 4));
-        kStream.Write(payload);
-    }
-
     [Fact]
     public void AfterTheServerRestartsTheSocketLogsInAgainAndGetsTheAttackAlarm()
     {
@@ -187,24 +106,19 @@ public class NetworkJobTests : IDisposable
         int nDefender = Returning("sock-d", 3, 0, 100);
         // The socket's 60 s real-time timeout, cut so that the test takes seconds.
         SocketMgr kSocket = SingleTon<SocketMgr>.Instance;
-        SetPrivate(kSocket, "_TimeOut", 1f);
+        SetPrivate(kSocket, "_TimeOut", 2f);
         FieldInfo kField = typeof(SocketMgr).GetField("_Socket", BindingFlags.NonPublic | BindingFlags.Instance);
         Socket kOld = (Socket)kField.GetValue(kSocket);
         Assert.True(kOld.Connected);
 
-        m_Srv.Stop();
-        StartServer(m_Srv.HttpPort, m_Srv.SocketPort);
+        _Srv.Stop();
+        StartServer(_Srv.HttpPort, _Srv.SocketPort);
         // The pings go unanswered, the timeout connects again, and the socket logs in.
         Assert.True(Until(() => kField.GetValue(kSocket) is Socket kNew && kNew != kOld && kNew.Connected));
         Until(() => false, 1f);
 
-        using TcpClient kClient = new TcpClient("127.0.0.1", m_Srv.SocketPort);
-        NetworkStream kStream = kClient.GetStream();
-        kStream.ReadTimeout = 5000;
-        Assert.Equal("connectok", (string)Read(kStream)["Func"]);
-        Write(kStream, new { File = "./file/login", IDX = nAttacker, Version = 100, UUID = "sock-a", Type = "Guest", ID = "sock-a" });
-        Assert.Equal("ok", (string)Read(kStream)["Result"]);
-        Write(kStream, new { File = "./file/pvpresult", IDX = nAttacker, C_POINT = 10, Result = 0, resourcetype = 0, count = 0, t_IDX = nDefender, challenge = 0 });
+        using Sock kAttacker = new Sock(_Srv.SocketPort, nAttacker);
+        kAttacker.Send(new { File = "./file/pvpresult", IDX = nAttacker, C_POINT = 10, Result = 0, resourcetype = 0, count = 0, t_IDX = nDefender, challenge = 0 });
 
         Assert.True(Until(() => SingleTon<PlayerMgr>.Instance.GetResource(2) == 90));
         Assert.True(BaseWindow<PvpResultMgr>.Instance.IsShow());
@@ -229,7 +143,7 @@ public class NetworkJobTests : IDisposable
     [Fact]
     public void ANewerVersionOnTheServerSendsThePlayerToTheStore()
     {
-        m_Srv.Version = 101;
+        _Srv.Version = 101;
         Boot();
 
         Assert.True(Until(() => BaseWindow<OneButtonMgr>.Instance.IsShow()));
@@ -238,7 +152,7 @@ public class NetworkJobTests : IDisposable
         BaseWindow<OneButtonMgr>.Instance.Click_Close();
         Assert.True(EngineLoop.QuitRequested);
         // The outdated client's login made no account.
-        m_Srv.Version = 0;
+        _Srv.Version = 0;
         Assert.Equal(1, ServerLogin("after"));
     }
 
@@ -246,15 +160,8 @@ public class NetworkJobTests : IDisposable
     public void ABlockedPlayerIsStoppedAtLogin()
     {
         int nIDX = ServerLogin("blocked");
-        m_Srv.Stop();
-        string szState = System.IO.Path.Combine(m_szDir, "server", "state.json");
-        JsonNode kState = JsonNode.Parse(File.ReadAllText(szState));
-        kState["Players"][nIDX.ToString()]["Blocked"] = true;
-        File.WriteAllText(szState, kState.ToJsonString());
-        StartServer(0, 0);
-        SingleTon<PrefsMgr>.Instance.SetLoginType("Guest");
-        SingleTon<PrefsMgr>.Instance.SetLoginID("blocked");
-        Boot();
+        EditPlayer(nIDX, p => p["Blocked"] = true);
+        Boot("blocked");
 
         Assert.True(Until(() => BaseWindow<OneButtonMgr>.Instance.IsShow()));
         Assert.Equal(Lang(57), BaseWindow<OneButtonMgr>.Instance._Label[0].text);
@@ -267,13 +174,13 @@ public class NetworkJobTests : IDisposable
     public void DuringMaintenanceASaveIsRefused()
     {
         int nIDX = Returning("maint", 8);
-        m_Srv.Maintenance = true;
+        _Srv.Maintenance = true;
         SingleTon<PlayerMgr>.Instance.SetStage(9);
         SingleTon<NetworkMgr>.Instance.UpdatePlayerStage();
 
         Assert.True(Until(() => BaseWindow<OneButtonMgr>.Instance.IsShow()));
         Assert.Equal(Lang(56), BaseWindow<OneButtonMgr>.Instance._Label[0].text);
-        m_Srv.Maintenance = false;
+        _Srv.Maintenance = false;
         Assert.Equal("8", (string)Post("Login.php", new { Version = 100, UUID = "maint", Type = "Guest", ID = "maint" })["Player"][0]["P_Stage"]);
     }
 
@@ -304,13 +211,13 @@ public class NetworkJobTests : IDisposable
         // What a ranking row's challenge button does.
         SingleTon<PvpMgr>.Instance.Create();
         SingleTon<NetworkMgr>.Instance.SendAskPVP(nTarget);
-        Assert.True(Until(() => kStage == null && InStage() && SingleTon<SystemMgr>.Instance.m_Mode == SystemMgr.GAMEMODE.PVP));
+        Assert.True(Until(() => kStage == null && SceneIsStage() && SingleTon<SystemMgr>.Instance.m_Mode == SystemMgr.GAMEMODE.PVP));
         kStage = SingleTon<StageMgr>.Instance;
 
         // The pause button, confirmed.
         BaseWindow<PVPUI>.Instance.Click_PVPPause();
         BaseWindow<TwoButtonMgr>.Instance.Click_Accept();
-        Assert.True(Until(() => kStage == null && InStage()));
+        Assert.True(Until(() => kStage == null && SceneIsStage()));
         Assert.Equal(SystemMgr.GAMEMODE.NORMAL, SingleTon<SystemMgr>.Instance.m_Mode);
         Assert.Equal(6, SingleTon<PlayerMgr>.Instance.GetStage());
     }
@@ -321,7 +228,7 @@ public class NetworkJobTests : IDisposable
     public void WithTheServerDownTheErrorPopupShowsAndTheGameLogsInAgainOnceItIsBack()
     {
         int nIDX = Returning("down", 4);
-        m_Srv.Stop();
+        _Srv.Stop();
         SingleTon<NetworkMgr>.Instance.SelectMail();
 
         Assert.True(Until(() => BaseWindow<NetWorkErrorMgr>.Instance.IsShow()));
@@ -329,9 +236,9 @@ public class NetworkJobTests : IDisposable
         Assert.Equal(0f, Time.timeScale);
 
         // The request is sent again until it gets through; then the game restarts and logs in.
-        StartServer(m_Srv.HttpPort, m_Srv.SocketPort);
+        StartServer(_Srv.HttpPort, _Srv.SocketPort);
         Assert.True(Until(() => SingleTon<PlayerMgr>.Instance.Tuto == 0));
-        Assert.True(Until(() => SingleTon<PlayerMgr>.Instance.Tuto == 2 && InStage()));
+        Assert.True(Until(() => SingleTon<PlayerMgr>.Instance.Tuto == 2 && SceneIsStage()));
         Assert.False(BaseWindow<NetWorkErrorMgr>.Instance.IsShow());
         Assert.Equal(nIDX, SingleTon<PlayerMgr>.Instance.GetIDX());
         Assert.Equal(1f, Time.timeScale);

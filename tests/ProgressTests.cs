@@ -3,69 +3,32 @@
  * stand-in started in-process) boots into the Stage scene, presses the popups' and the HUD's buttons
  * as a player would and plays on; each result is read on the client and in the server's state.json.
  */
-extern alias Server;
-
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Net.Http;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
 using UnityEngine;
 using Xunit;
-using GameServer = Server::ServerStandIn.GameServer;
 
-public class ProgressTests : IDisposable
+public class ProgressTests : GameSession
 {
-    const string Key = "YOUR_ENCRYPTION_KEY";
     const string Id = "progress";
-    static readonly HttpClient _Http = new HttpClient();
-    readonly string _Dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "progress-test-" + Guid.NewGuid().ToString("N"));
-    readonly GameServer _Srv;
-    int _Idx;
 
     public ProgressTests()
     {
-        EngineLoop.Reset();
-        _Srv = GameServer.Start(0, 0, Key, System.IO.Path.Combine(_Dir, "server"));
-        Environment.SetEnvironmentVariable("GAME_HTTP", "http://127.0.0.1:" + _Srv.HttpPort + "/");
-        Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", _Srv.SocketPort.ToString());
-        Environment.SetEnvironmentVariable("UNITY_DATA", System.IO.Path.Combine(_Dir, "client"));
         _Idx = int.Parse((string)Post("Login.php", new { Version = 100, UUID = Id, Type = "Guest", ID = Id })["IDX"]);
         Post("UpdateTuto.php", new { Tuto = 2 });
         // char 0 is owned, as after the tutorial's first purchase
         Post("UpdateChar.php", new { C_IDX = 0, C_Lv = 1, C_Weapon = 0, C_Grade = 1, C_Skill0 = 1, C_Skill1 = 1, C_Skill2 = 1, C_Skill3 = 1, C_Skill4 = 1, C_Selected = -1 });
     }
 
-    public void Dispose()
-    {
-        SingleTon<SocketMgr>.Instance.DisConnect();
-        EngineLoop.Reset();
-        _Srv.Stop();
-        Environment.SetEnvironmentVariable("GAME_HTTP", null);
-        Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", null);
-        Environment.SetEnvironmentVariable("UNITY_DATA", null);
-        Directory.Delete(_Dir, true);
-    }
-
-    JsonNode Post(string path, object request)
+    // A request of this player: its UUID and IDX are added.
+    new JsonNode Post(string path, object request)
     {
         JsonObject data = JsonSerializer.SerializeToNode(request).AsObject();
         data["UUID"] = Id;
         data["IDX"] = _Idx;
-        FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string>
-        {
-            ["Data"] = CryptUtil.AESEncryptString(data.ToJsonString(), Key)
-        });
-        string body = _Http.PostAsync("http://127.0.0.1:" + _Srv.HttpPort + "/" + path, form).Result.Content.ReadAsStringAsync().Result;
-        return JsonNode.Parse(CryptUtil.AESDecryptString(body, Key))["Data"];
-    }
-
-    // The player's row as the server stored it.
-    JsonNode Saved()
-    {
-        return JsonNode.Parse(File.ReadAllText(System.IO.Path.Combine(_Dir, "server", "state.json")))["Players"][_Idx.ToString()];
+        return base.Post(path, data);
     }
 
     // Frames until done(), a reply of the server being awaited: each frame waits a little.
@@ -85,13 +48,6 @@ public class ProgressTests : IDisposable
         return Until(() => done(Saved()));
     }
 
-    static PlayerMgr Player { get { return SingleTon<PlayerMgr>.Instance; } }
-
-    static string Lang(int n)
-    {
-        return SingleTon<TableMgr>.Instance.GetLanguage(n);
-    }
-
     static string Message()
     {
         return BaseWindow<OneButtonMgr>.Instance.IsShow() ? BaseWindow<OneButtonMgr>.Instance._Label[0].text : null;
@@ -104,26 +60,8 @@ public class ProgressTests : IDisposable
         double[] res = { gold, gems, points };
         for (int i = 0; i < res.Length; i++)
             Post("AddResource.php", new { Type = i, Count = res[i] });
-        SingleTon<PrefsMgr>.Instance.SetLoginType("Guest");
-        SingleTon<PrefsMgr>.Instance.SetLoginID(Id);
-        new GameObject("SystemMgr").AddComponent<SystemMgr>();
+        Boot(Id);
         Assert.True(Play(() => SceneIsStage() && SingleTon<StageMgr>.Instance.m_StageReady, 30f));
-    }
-
-    // Frames of play until done().
-    bool Play(Func<bool> done, float seconds)
-    {
-        return EngineLoop.RunUntil(() =>
-        {
-            if (BaseWindow<AttendanceRewardMgr>.Instance.IsShow()) BaseWindow<AttendanceRewardMgr>.Instance.Click_Close();
-            else if (BaseWindow<AttendanceMgr>.Instance.IsShow()) BaseWindow<AttendanceMgr>.Instance.Click_Close();
-            return done();
-        }, seconds);
-    }
-
-    static bool SceneIsStage()
-    {
-        return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Stage" && GameObject.Find("StageMgr") != null;
     }
 
     // J27

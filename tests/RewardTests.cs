@@ -6,75 +6,21 @@
  * over days (an offline span, yesterday's attendance, a mail about to expire) is written there while
  * the server is stopped.
  */
-extern alias Server;
-
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
-using GameServer = Server::ServerStandIn.GameServer;
 
-public class RewardTests : IDisposable
+public class RewardTests : GameSession
 {
-    const string Key = "YOUR_ENCRYPTION_KEY";
-    static readonly HttpClient _Http = new HttpClient();
-    readonly string _Dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "reward-test-" + Guid.NewGuid().ToString("N"));
-    GameServer _Srv;
-
-    public RewardTests()
-    {
-        EngineLoop.Reset();
-        _Srv = GameServer.Start(0, 0, Key, System.IO.Path.Combine(_Dir, "server"));
-        Environment.SetEnvironmentVariable("GAME_HTTP", "http://127.0.0.1:" + _Srv.HttpPort + "/");
-        Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", _Srv.SocketPort.ToString());
-        Environment.SetEnvironmentVariable("UNITY_DATA", System.IO.Path.Combine(_Dir, "client"));
-    }
-
-    public void Dispose()
-    {
-        SingleTon<SocketMgr>.Instance.DisConnect();
-        EngineLoop.Reset();
-        _Srv.Stop();
-        Environment.SetEnvironmentVariable("GAME_HTTP", null);
-        Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", null);
-        Environment.SetEnvironmentVariable("UNITY_DATA", null);
-        Directory.Delete(_Dir, true);
-    }
-
-    JsonNode Post(string path, object request)
-    {
-        FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string>
-        {
-            ["Data"] = CryptUtil.AESEncryptString(JsonSerializer.Serialize(request), Key)
-        });
-        string body = _Http.PostAsync("http://127.0.0.1:" + _Srv.HttpPort + "/" + path, form).Result.Content.ReadAsStringAsync().Result;
-        return JsonNode.Parse(CryptUtil.AESDecryptString(body, Key))["Data"];
-    }
-
     // A guest account past the tutorial.
     int Account(string id)
     {
         int idx = int.Parse((string)Post("Login.php", new { Version = 100, UUID = id, Type = "Guest", ID = id })["IDX"]);
         Post("UpdateTuto.php", new { UUID = id, IDX = idx, Tuto = 2 });
         return idx;
-    }
-
-    string StatePath { get { return System.IO.Path.Combine(_Srv.DataDir, "state.json"); } }
-
-    // The server stopped, its saved player changed, and started again on the same ports.
-    void EditPlayer(int idx, Action<JsonNode> edit)
-    {
-        int nHttp = _Srv.HttpPort, nSocket = _Srv.SocketPort;
-        _Srv.Stop();
-        JsonNode kState = JsonNode.Parse(File.ReadAllText(StatePath));
-        edit(kState["Players"][idx.ToString()]);
-        File.WriteAllText(StatePath, kState.ToJsonString());
-        _Srv = GameServer.Start(nHttp, nSocket, Key, System.IO.Path.Combine(_Dir, "server"));
     }
 
     // Frames until the server's saved player passes the check (the client's queue posts one by one).
@@ -84,8 +30,7 @@ public class RewardTests : IDisposable
         {
             try
             {
-                JsonNode p = JsonNode.Parse(File.ReadAllText(StatePath))["Players"][idx.ToString()];
-                return check(p);
+                return check(Saved(idx));
             }
             catch (Exception)
             {
@@ -105,20 +50,13 @@ public class RewardTests : IDisposable
         return n == null ? double.NaN : double.Parse((string)n, System.Globalization.CultureInfo.InvariantCulture);
     }
 
-    static void Boot(string id)
-    {
-        SingleTon<PrefsMgr>.Instance.SetLoginType("Guest");
-        SingleTon<PrefsMgr>.Instance.SetLoginID(id);
-        new GameObject("SystemMgr").AddComponent<SystemMgr>();
-    }
-
     static bool InStage()
     {
-        return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Stage" && GameObject.Find("StageMgr") != null
-            && SingleTon<StageMgr>.Instance.m_StageReady;
+        return SceneIsStage() && SingleTon<StageMgr>.Instance.m_StageReady;
     }
 
-    static bool Play(Func<bool> done, float seconds = 120f)
+    // Frames until done(); the login's popups are left to the test.
+    static bool Until(Func<bool> done, float seconds = 120f)
     {
         return EngineLoop.RunUntil(done, seconds);
     }
@@ -131,8 +69,6 @@ public class RewardTests : IDisposable
         return null;
     }
 
-    static PlayerMgr Player { get { return SingleTon<PlayerMgr>.Instance; } }
-
     [Fact]
     public void MissionsPayTheirRewardsForDailyWeeklyAndAchievement()
     {
@@ -140,7 +76,7 @@ public class RewardTests : IDisposable
         Post("UpdateStage.php", new { UUID = "reward-mission", IDX = idx, STAGE = 10, GOLD = 200000.0, P_TotalStage = 10 });
         Post("AddResource.php", new { UUID = "reward-mission", IDX = idx, Type = 1, Count = 500.0 });
         Boot("reward-mission");
-        Assert.True(Play(InStage));
+        Assert.True(Until(InStage));
 
         // progress: 50 diamonds (daily 2) and 100000 gold (weekly 1) spent; total stage 10 (achievement 0)
         Player.UseResource(1, 50, null);
@@ -173,7 +109,7 @@ public class RewardTests : IDisposable
         Post("UpdateStage.php", new { UUID = "reward-held", IDX = idx, STAGE = 3, GOLD = 200000.0, P_TotalStage = 3 });
         Post("UpdateMissionWeekly.php", new { UUID = "reward-held", IDX = idx, MW_IDX = 1, MW = 0, MW_Lv = 0, MW_Value = 5000.0 });
         Boot("reward-held");
-        Assert.True(Play(InStage));
+        Assert.True(Until(InStage));
 
         Player.UseResource(0, 1000, null);
         SingleTon<NetworkMgr>.Instance.UpdatePlayerStage();
@@ -193,18 +129,18 @@ public class RewardTests : IDisposable
         Post("InsertMail.php", new { UUID = "reward-mail", IDX = idx, M_Title = "Short", M_Info = "Soon gone", M_ItemIDX = 1, M_ItemValue = 5 });
         EditPlayer(idx, p => p["Mail"][1]["M_Time"] = (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 10).ToString());
         Boot("reward-mail");
-        Assert.True(Play(InStage));
+        Assert.True(Until(InStage));
 
         MailMgr kMail = BaseWindow<MailMgr>.Instance;
         kMail.Show();
-        Assert.True(Play(() => kMail._DynamicScroll[0].GetItem(1) != null));
+        Assert.True(Until(() => kMail._DynamicScroll[0].GetItem(1) != null));
         Assert.Equal("Gift", kMail.GetMailTitle(0));
         ((MailItem)kMail._DynamicScroll[0].GetItem(0)).Click_Get();
         Assert.Equal(100, Player.GetResource(1));
 
         // the short mail runs out while the box is open: frames at the real pace, since the mail
         // keeps the wall clock while a pending request's time-out counts frame time
-        Assert.True(Play(() => { System.Threading.Thread.Sleep(30); return kMail._DynamicScroll[0].GetItem(0) == null; }, 30f));
+        Assert.True(Until(() => { System.Threading.Thread.Sleep(30); return kMail._DynamicScroll[0].GetItem(0) == null; }, 30f));
         Assert.True(Server(idx, p => p["Mail"].AsArray().Count == 0 && Num(p["Player"]["P_Resource1"]) == 100));
     }
 
@@ -215,7 +151,7 @@ public class RewardTests : IDisposable
         Post("AddResource.php", new { UUID = "reward-offline", IDX = idx, Type = 1, Count = 500.0 });
         EditPlayer(idx, p => p["LastSeen"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 3600);
         Boot("reward-offline");
-        Assert.True(Play(() => BaseWindow<GameinfoMgr>.Instance.IsShow()));
+        Assert.True(Until(() => BaseWindow<GameinfoMgr>.Instance.IsShow()));
 
         GameinfoMgr kInfo = BaseWindow<GameinfoMgr>.Instance;
         int nGold = int.Parse(kInfo._Label[1].text);
@@ -251,22 +187,22 @@ public class RewardTests : IDisposable
         string szYesterday = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss");
         EditPlayer(idx, p => { p["AttendLast"] = szYesterday; p["AttendBegin"] = szYesterday; });
         Boot("reward-attend");
-        Assert.True(Play(() => BaseWindow<AttendanceRewardMgr>.Instance.IsShow()));
+        Assert.True(Until(() => BaseWindow<AttendanceRewardMgr>.Instance.IsShow()));
         Assert.True(Player.GetMailDia());
 
         Assert.True(Server(idx, p => p["Mail"].AsArray().Count == 2 && (int)p["AttendCount"] == 2 && Field(p, "p_DiaRewordDate") != "0"));
-        JsonNode kState = JsonNode.Parse(File.ReadAllText(StatePath))["Players"][idx.ToString()];
+        JsonNode kState = Saved(idx);
         Assert.Contains(kState["Mail"].AsArray(), m => (string)m["M_ItemIDX"] == "1" && (string)m["M_ItemValue"] == "100");
 
         BaseWindow<AttendanceRewardMgr>.Instance.Click_Close();
         Assert.True(BaseWindow<AttendanceMgr>.Instance.IsShow());
         BaseWindow<AttendanceMgr>.Instance.Click_Close();
-        Assert.True(Play(InStage));
+        Assert.True(Until(InStage));
 
         // already paid today: a second check sends nothing
         SingleTon<NetworkMgr>.Instance.CheckDia(lEnd, 100, long.Parse(Field(kState, "p_DiaRewordDate")));
         EngineLoop.Run(1f);
-        Assert.Equal(2, JsonNode.Parse(File.ReadAllText(StatePath))["Players"][idx.ToString()]["Mail"].AsArray().Count);
+        Assert.Equal(2, Saved(idx)["Mail"].AsArray().Count);
     }
 
     [Fact]
@@ -274,7 +210,7 @@ public class RewardTests : IDisposable
     {
         int idx = Account("reward-coupon");
         Boot("reward-coupon");
-        Assert.True(Play(InStage));
+        Assert.True(Until(InStage));
         CouponMgr kCoupon = BaseWindow<CouponMgr>.Instance;
         OneButtonMgr kMessage = BaseWindow<OneButtonMgr>.Instance;
 
@@ -287,7 +223,7 @@ public class RewardTests : IDisposable
         kCoupon._CouponInput.value = "NOPE";
         kCoupon.Click_Enter();
         Assert.False(kCoupon.IsShow());
-        Assert.True(Play(() => kMessage.IsShow(), 10f));
+        Assert.True(Until(() => kMessage.IsShow(), 10f));
         Assert.Equal(SingleTon<TableMgr>.Instance.GetLanguage(497), kMessage._Label[0].text);
         kMessage.Click_Close();
 
@@ -295,7 +231,7 @@ public class RewardTests : IDisposable
         BaseWindow<OptionMgr>.Instance.Click_Coupon();
         kCoupon._CouponInput.value = "welcome";
         kCoupon.Click_Enter();
-        Assert.True(Play(() => Player.GetResource(1) == 100, 10f));
+        Assert.True(Until(() => Player.GetResource(1) == 100, 10f));
         Assert.Equal(10000, Player.GetResource(0));
         Assert.True(Server(idx, p => Num(p["Player"]["P_Resource1"]) == 100 && Num(p["Player"]["P_Resource3"]) == 50 && Num(p["Player"]["P_Resource4"]) == 5
             && p["Coupons"].AsArray().Any(c => (string)c == "WELCOME")));
@@ -303,7 +239,7 @@ public class RewardTests : IDisposable
         BaseWindow<OptionMgr>.Instance.Click_Coupon();
         kCoupon._CouponInput.value = "WELCOME";
         kCoupon.Click_Enter();
-        Assert.True(Play(() => kMessage.IsShow(), 10f));
+        Assert.True(Until(() => kMessage.IsShow(), 10f));
         Assert.Equal(100, Player.GetResource(1));
     }
 
@@ -313,7 +249,7 @@ public class RewardTests : IDisposable
         int idx = Account("reward-name");
         Post("AddResource.php", new { UUID = "reward-name", IDX = idx, Type = 1, Count = 100.0 });
         Boot("reward-name");
-        Assert.True(Play(InStage));
+        Assert.True(Until(InStage));
         NameMgr kName = BaseWindow<NameMgr>.Instance;
 
         BaseWindow<GameUIMgr>.Instance.Click_Commander();
@@ -326,7 +262,7 @@ public class RewardTests : IDisposable
         BaseWindow<CommanderMgr>.Instance.Click_Name();
         Assert.False(kName.IsShow());
         BaseWindow<TwoButtonMgr>.Instance.Click_Accept();
-        Assert.True(Play(() => kName.IsShow(), 10f));
+        Assert.True(Until(() => kName.IsShow(), 10f));
         kName._Input.value = "Bravo";
         kName.Click_Accept();
         Assert.Equal("Bravo", Player.GetName());
@@ -338,7 +274,7 @@ public class RewardTests : IDisposable
     {
         int idx = Account("reward-flag");
         Boot("reward-flag");
-        Assert.True(Play(InStage));
+        Assert.True(Until(InStage));
         FlagMgr kFlag = BaseWindow<FlagMgr>.Instance;
 
         BaseWindow<GameUIMgr>.Instance.ClickFlag();
@@ -361,7 +297,7 @@ public class RewardTests : IDisposable
     {
         Account("reward-option");
         Boot("reward-option");
-        Assert.True(Play(InStage));
+        Assert.True(Until(InStage));
         OptionMgr kOption = BaseWindow<OptionMgr>.Instance;
 
         BaseWindow<StageUIMgr>.Instance.Click_Option();
@@ -384,15 +320,15 @@ public class RewardTests : IDisposable
     [Fact]
     public void GooglePlayLinkSignsInItsUserAndLogoutGoesBackToTheGuest()
     {
-        new GameObject("SystemMgr").AddComponent<SystemMgr>();
-        Assert.True(Play(() => BaseWindow<AttendanceRewardMgr>.Instance.IsShow()));
+        Boot();
+        Assert.True(Until(() => BaseWindow<AttendanceRewardMgr>.Instance.IsShow()));
         int nGuest = Player.GetIDX();
 
         BaseWindow<OptionMgr>.Instance.Show();
         BaseWindow<OptionMgr>.Instance.Click_GPGS();
-        Assert.True(Play(() => BaseWindow<OneButtonMgr>.Instance.IsShow(), 5f));
+        Assert.True(Until(() => BaseWindow<OneButtonMgr>.Instance.IsShow(), 5f));
         BaseWindow<OneButtonMgr>.Instance.Click_Close();
-        Assert.True(Play(() => Player.GetIDX() > 0 && Player.GetIDX() != nGuest && BaseWindow<AttendanceRewardMgr>.Instance.IsShow()));
+        Assert.True(Until(() => Player.GetIDX() > 0 && Player.GetIDX() != nGuest && BaseWindow<AttendanceRewardMgr>.Instance.IsShow()));
         Assert.Equal("GPGS", SingleTon<PrefsMgr>.Instance.GetLoginType());
         Assert.Equal(Social.localUser.id, SingleTon<PrefsMgr>.Instance.GetLoginID());
         Assert.True(Server(Player.GetIDX(), p => (string)p["Account"] == "GPGS:" + Social.localUser.id));
@@ -400,15 +336,15 @@ public class RewardTests : IDisposable
         BaseWindow<OptionMgr>.Instance.Show();
         BaseWindow<OptionMgr>.Instance.Click_Logout();
         BaseWindow<OneButtonMgr>.Instance.Click_Close();
-        Assert.True(Play(() => Player.GetIDX() == nGuest && BaseWindow<AttendanceRewardMgr>.Instance.IsShow()));
+        Assert.True(Until(() => Player.GetIDX() == nGuest && BaseWindow<AttendanceRewardMgr>.Instance.IsShow()));
         Assert.Equal("Guest", SingleTon<PrefsMgr>.Instance.GetLoginType());
     }
 
     [Fact]
     public void DeletedAccountIsGoneAndTheGameStartsOver()
     {
-        new GameObject("SystemMgr").AddComponent<SystemMgr>();
-        Assert.True(Play(() => BaseWindow<AttendanceRewardMgr>.Instance.IsShow()));
+        Boot();
+        Assert.True(Until(() => BaseWindow<AttendanceRewardMgr>.Instance.IsShow()));
         int nOld = Player.GetIDX();
 
         BaseWindow<OptionMgr>.Instance.Show();
@@ -416,8 +352,8 @@ public class RewardTests : IDisposable
         Assert.True(BaseWindow<TwoButtonMgr>.Instance.IsShow());
         BaseWindow<TwoButtonMgr>.Instance.Click_Accept();
 
-        Assert.True(Play(() => Player.GetIDX() > nOld && BaseWindow<AttendanceRewardMgr>.Instance.IsShow()));
-        Assert.Null(JsonNode.Parse(File.ReadAllText(StatePath))["Players"][nOld.ToString()]);
+        Assert.True(Until(() => Player.GetIDX() > nOld && BaseWindow<AttendanceRewardMgr>.Instance.IsShow()));
+        Assert.Null(Saved(nOld));
     }
 
     [Fact]
@@ -425,7 +361,7 @@ public class RewardTests : IDisposable
     {
         Account("reward-escape");
         Boot("reward-escape");
-        Assert.True(Play(InStage));
+        Assert.True(Until(InStage));
 
         BaseWindow<StageUIMgr>.Instance.Click_Option();
         BaseWindow<StageUIMgr>.Instance.Click_Help();
@@ -474,15 +410,15 @@ public class RewardTests : IDisposable
         Boot("reward-gate");
         // the variables the scene named
         SingleTon<CWVariableMgr>.Instance.m_Vars = new[] { new CWVariableMgr.VALDATA { Param = "TOTALSTAGE", Value = "" } };
-        Assert.True(Play(InStage));
+        Assert.True(Until(InStage));
 
         CWConditionShow kShow = new GameObject("Gated").AddComponent<CWConditionShow>();
         kShow.m_Param = "TOTALSTAGE";
         kShow.m_Operator = CWConditionShow.OPERATOR.LARGE;
         kShow.m_Value = "5";
-        Assert.True(Play(() => !kShow.gameObject.activeSelf, 2f));
+        Assert.True(Until(() => !kShow.gameObject.activeSelf, 2f));
 
         Player.SetTotalStage(5);
-        Assert.True(Play(() => kShow.gameObject.activeSelf, 2f));
+        Assert.True(Until(() => kShow.gameObject.activeSelf, 2f));
     }
 }

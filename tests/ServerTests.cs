@@ -2,47 +2,12 @@
  * Tests of the game server stand-in, driven through its protocol as the client talks it:
  * AES-encrypted form posts to *.php and length-prefixed JSON frames on the socket.
  */
-extern alias Server;
-
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Net.Http;
-using System.Net.Sockets;
-using System.Text;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 using Xunit;
-using GameServer = Server::ServerStandIn.GameServer;
 
-public class ServerTests : IDisposable
+public class ServerTests : GameSession
 {
-    const string Key = "YOUR_ENCRYPTION_KEY";
-    static readonly HttpClient _Http = new HttpClient();
-    readonly string _Dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "server-test-" + Guid.NewGuid().ToString("N"));
-    GameServer _Srv;
-
-    public ServerTests()
-    {
-        _Srv = GameServer.Start(0, 0, Key, _Dir);
-    }
-
-    public void Dispose()
-    {
-        _Srv.Stop();
-        Directory.Delete(_Dir, true);
-    }
-
-    JsonNode Post(string path, object request)
-    {
-        FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string>
-        {
-            ["Data"] = CryptUtil.AESEncryptString(JsonSerializer.Serialize(request), Key)
-        });
-        string body = _Http.PostAsync("http://127.0.0.1:" + _Srv.HttpPort + "/" + path, form).Result.Content.ReadAsStringAsync().Result;
-        return JsonNode.Parse(CryptUtil.AESDecryptString(body, Key))["Data"];
-    }
-
     int Login(string id)
     {
         return int.Parse((string)Post("Login.php", new { Version = 100, UUID = id, Type = "Guest", ID = id })["IDX"]);
@@ -60,7 +25,7 @@ public class ServerTests : IDisposable
         Post("AddResource.php", new { UUID = "dev1", IDX = idx, Type = 1, Count = 50.0 });
 
         _Srv.Stop();
-        _Srv = GameServer.Start(0, 0, Key, _Dir);
+        StartServer(0, 0);
         JsonNode again = Post("Login.php", new { Version = 100, UUID = "dev1", Type = "Guest", ID = "dev1" });
 
         Assert.Equal(idx.ToString(), (string)again["IDX"]);
@@ -93,43 +58,5 @@ public class ServerTests : IDisposable
         JsonNode mine = Post("Ranking.php", new { UUID = "d", IDX = d, Number = 0 })["MYPVP"];
         Assert.Equal("10", (string)mine["POINT"]);
         Assert.Equal("1", (string)mine["C_LOSS"]);
-    }
-
-    /// <summary>A client socket logged in as one player, framed as SocketMgr frames.</summary>
-    sealed class Sock : IDisposable
-    {
-        readonly TcpClient _Client;
-        readonly NetworkStream _Stream;
-
-        public Sock(int port, int idx)
-        {
-            _Client = new TcpClient("127.0.0.1", port);
-            _Stream = _Client.GetStream();
-            _Stream.ReadTimeout = 5000;
-            Assert.Equal("connectok", (string)Read()["Func"]);
-            Send(new { File = "./file/login", IDX = idx, Version = 100, UUID = "x", Type = "Guest", ID = "x" });
-            Assert.Equal("ok", (string)Read()["Result"]);
-        }
-
-        public void Send(object msg)
-        {
-            byte[] payload = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(msg));
-            _Stream.Write(BitConverter.GetBytes(payload.Length + 4));
-            _Stream.Write(payload);
-        }
-
-        public JsonNode Read()
-        {
-            byte[] head = new byte[4];
-            _Stream.ReadExactly(head);
-            byte[] payload = new byte[BitConverter.ToInt32(head) - 4];
-            _Stream.ReadExactly(payload);
-            return JsonNode.Parse(Encoding.UTF8.GetString(payload));
-        }
-
-        public void Dispose()
-        {
-            _Client.Close();
-        }
     }
 }

@@ -4,78 +4,32 @@
  * presses the rows and popups as a player would; each result is read on the client and in the
  * server's state.json.
  */
-extern alias Server;
-
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
-using GameServer = Server::ServerStandIn.GameServer;
 
-public class ShopTests : IDisposable
+public class ShopTests : GameSession
 {
-    const string Key = "YOUR_ENCRYPTION_KEY";
     const string Id = "shopper";
-    static readonly HttpClient _Http = new HttpClient();
-    readonly string _Dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "shop-test-" + Guid.NewGuid().ToString("N"));
-    readonly GameServer _Srv;
-    int _Idx;
 
-    public ShopTests()
-    {
-        EngineLoop.Reset();
-        _Srv = GameServer.Start(0, 0, Key, System.IO.Path.Combine(_Dir, "server"));
-        Environment.SetEnvironmentVariable("GAME_HTTP", "http://127.0.0.1:" + _Srv.HttpPort + "/");
-        Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", _Srv.SocketPort.ToString());
-        Environment.SetEnvironmentVariable("UNITY_DATA", System.IO.Path.Combine(_Dir, "client"));
-    }
-
-    public void Dispose()
+    public override void Dispose()
     {
         StoreStandIn.PayForTests = false;
-        SingleTon<SocketMgr>.Instance.DisConnect();
-        EngineLoop.Reset();
-        _Srv.Stop();
-        Environment.SetEnvironmentVariable("GAME_HTTP", null);
-        Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", null);
-        Environment.SetEnvironmentVariable("UNITY_DATA", null);
-        Directory.Delete(_Dir, true);
-    }
-
-    void Post(string path, object request)
-    {
-        FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string>
-        {
-            ["Data"] = CryptUtil.AESEncryptString(JsonSerializer.Serialize(request), Key)
-        });
-        string body = _Http.PostAsync("http://127.0.0.1:" + _Srv.HttpPort + "/" + path, form).Result.Content.ReadAsStringAsync().Result;
-        if (path == "Login.php")
-            _Idx = int.Parse((string)JsonNode.Parse(CryptUtil.AESDecryptString(body, Key))["Data"]["IDX"]);
+        base.Dispose();
     }
 
     // A returning player with these gems and this energy, logged in and on the Stage scene.
     void Boot(double gems, double energy = 0)
     {
-        Post("Login.php", new { Version = 100, UUID = Id, Type = "Guest", ID = Id });
+        _Idx = int.Parse((string)Post("Login.php", new { Version = 100, UUID = Id, Type = "Guest", ID = Id })["IDX"]);
         Post("UpdateTuto.php", new { UUID = Id, IDX = _Idx, Tuto = 2 });
         Post("AddResource.php", new { UUID = Id, IDX = _Idx, Type = 1, Count = gems });
         Post("AddResource.php", new { UUID = Id, IDX = _Idx, Type = 4, Count = energy });
-        SingleTon<PrefsMgr>.Instance.SetLoginType("Guest");
-        SingleTon<PrefsMgr>.Instance.SetLoginID(Id);
-        new GameObject("SystemMgr").AddComponent<SystemMgr>();
+        Boot(Id);
         Assert.True(EngineLoop.RunUntil(() => GameObject.Find("StageMgr") != null, 30f));
-    }
-
-    // The player's row in the server's state.json.
-    JsonNode Saved()
-    {
-        return JsonNode.Parse(File.ReadAllText(System.IO.Path.Combine(_Srv.DataDir, "state.json")))["Players"][_Idx.ToString()];
     }
 
     // The count the server holds of a table's rows (Weapon: W_Cnt, Equip: E_Cnt).

@@ -1,57 +1,14 @@
 /*
  * The Stage scene through the game's own code: the game boots and logs in to the server stand-in
- * (in-process) and plays stages in frames. The stage's path prefab is art that is not shipped, so
- * each Stage scene gets its path points here, as the prefab would have brought them, and the
- * effect pool the scene holds.
+ * (in-process) and plays stages in frames, on the path data that ships as prefab data.
  */
-extern alias Server;
-
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net.Http;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
-using GameServer = Server::ServerStandIn.GameServer;
 
-public class StageTests : IDisposable
+public class StageTests : GameSession
 {
-    const string Key = "YOUR_ENCRYPTION_KEY";
-    static readonly HttpClient _Http = new HttpClient();
-    readonly string _Dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "stage-test-" + Guid.NewGuid().ToString("N"));
-    readonly GameServer _Srv;
-
-    public StageTests()
-    {
-        EngineLoop.Reset();
-        _Srv = GameServer.Start(0, 0, Key, System.IO.Path.Combine(_Dir, "server"));
-        Environment.SetEnvironmentVariable("GAME_HTTP", "http://127.0.0.1:" + _Srv.HttpPort + "/");
-        Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", _Srv.SocketPort.ToString());
-        Environment.SetEnvironmentVariable("UNITY_DATA", System.IO.Path.Combine(_Dir, "client"));
-    }
-
-    public void Dispose()
-    {
-        EngineLoop.Reset();
-        _Srv.Stop();
-        Environment.SetEnvironmentVariable("GAME_HTTP", null);
-        Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", null);
-        Environment.SetEnvironmentVariable("UNITY_DATA", null);
-        Directory.Delete(_Dir, true);
-    }
-
-    JsonNode Post(string path, object request)
-    {
-        FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string>
-        {
-            ["Data"] = CryptUtil.AESEncryptString(JsonSerializer.Serialize(request), Key)
-        });
-        string body = _Http.PostAsync("http://127.0.0.1:" + _Srv.HttpPort + "/" + path, form).Result.Content.ReadAsStringAsync().Result;
-        return JsonNode.Parse(CryptUtil.AESDecryptString(body, Key))["Data"];
-    }
-
     // A login from this device, as the game's own: the server takes a request from another
     // device as a duplicate login.
     JsonNode ServerLogin(string id)
@@ -73,27 +30,7 @@ public class StageTests : IDisposable
             Post("UpdateChar.php", new { UUID = uuid, IDX = idx, C_IDX = i, C_Lv = 1, C_Weapon = i });
             Post("UpdatePlayer.php", new Dictionary<string, object> { ["UUID"] = uuid, ["IDX"] = idx, ["P_Char" + i] = i });
         }
-        SingleTon<PrefsMgr>.Instance.SetLoginType("Guest");
-        SingleTon<PrefsMgr>.Instance.SetLoginID(id);
-        new GameObject("SystemMgr").AddComponent<SystemMgr>();
-    }
-
-    // Frames until done(); the login's popups are
-    // closed as a player would.
-    bool Play(Func<bool> done, float seconds)
-    {
-        return EngineLoop.RunUntil(() =>
-        {
-            if (BaseWindow<AttendanceRewardMgr>.Instance.IsShow()) BaseWindow<AttendanceRewardMgr>.Instance.Click_Close();
-            else if (BaseWindow<AttendanceMgr>.Instance.IsShow()) BaseWindow<AttendanceMgr>.Instance.Click_Close();
-            return done();
-        }, seconds);
-    }
-
-    // The Stage scene is in and SystemMgr has made the object that drives it.
-    static bool SceneIsStage()
-    {
-        return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Stage" && GameObject.Find("StageMgr") != null;
+        Boot(id);
     }
 
     [Fact]
@@ -130,9 +67,7 @@ public class StageTests : IDisposable
     [Fact]
     public void TheTutorialDungeonClearedEndsTheTutorial()
     {
-        SingleTon<PrefsMgr>.Instance.SetLoginType("Guest");
-        SingleTon<PrefsMgr>.Instance.SetLoginID("stage-tuto");
-        new GameObject("SystemMgr").AddComponent<SystemMgr>();
+        Boot("stage-tuto");
         Assert.True(Play(() => SceneIsStage() && SingleTon<StageMgr>.Instance.m_StageReady, 30f));
         Assert.Equal(SystemMgr.GAMEMODE.TUTO_DUNGEON, SingleTon<SystemMgr>.Instance.m_Mode);
 

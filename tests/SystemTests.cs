@@ -1,65 +1,24 @@
 // The boot and the login through SystemMgr: a new player against the server stand-in, and a server
 // that answers "maintenance".
-extern alias Server;
-
 using System;
-using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
-using GameServer = Server::ServerStandIn.GameServer;
 
-public class SystemTests : IDisposable
+public class SystemTests : GameSession
 {
-    const string Key = "YOUR_ENCRYPTION_KEY";
-
-    readonly string m_szDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "systemtests-" + Guid.NewGuid().ToString("N"));
-
-    public SystemTests()
-    {
-        EngineLoop.Reset();
-        Directory.CreateDirectory(m_szDir);
-        // A new device: its own empty PlayerPrefs.
-        Environment.SetEnvironmentVariable("UNITY_DATA", System.IO.Path.Combine(m_szDir, "client"));
-    }
-
-    public void Dispose()
-    {
-        SingleTon<SocketMgr>.Instance.DisConnect();
-        EngineLoop.Reset();
-        Environment.SetEnvironmentVariable("GAME_HTTP", null);
-        Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", null);
-        Environment.SetEnvironmentVariable("UNITY_DATA", null);
-        Directory.Delete(m_szDir, true);
-    }
-
-    static void Boot()
-    {
-        new GameObject("SystemMgr").AddComponent<SystemMgr>();
-    }
-
     [Fact]
     public void NewPlayerLoginEndsInAttendanceReward()
     {
-        GameServer srv = GameServer.Start(0, 0, Key, System.IO.Path.Combine(m_szDir, "server"));
-        try
-        {
-            Environment.SetEnvironmentVariable("GAME_HTTP", "http://127.0.0.1:" + srv.HttpPort + "/");
-            Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", srv.SocketPort.ToString());
-            Boot();
+        Boot();
 
-            Assert.True(EngineLoop.RunUntil(() => BaseWindow<AttendanceRewardMgr>.Instance.IsShow(), 60f));
-            Assert.Equal("Guest", SingleTon<PrefsMgr>.Instance.GetLoginType());
-            Assert.True(SingleTon<PlayerMgr>.Instance.GetIDX() > 0);
-            Assert.Equal(0, SingleTon<PlayerMgr>.Instance.Tuto);
-        }
-        finally
-        {
-            srv.Stop();
-        }
+        Assert.True(EngineLoop.RunUntil(() => BaseWindow<AttendanceRewardMgr>.Instance.IsShow(), 60f));
+        Assert.Equal("Guest", SingleTon<PrefsMgr>.Instance.GetLoginType());
+        Assert.True(SingleTon<PlayerMgr>.Instance.GetIDX() > 0);
+        Assert.Equal(0, SingleTon<PlayerMgr>.Instance.Tuto);
     }
 
     [Fact]
