@@ -7,6 +7,11 @@ public class DamageEffect : MonoBehaviour {
 
     bool _Enable;
 
+    void Awake()
+    {
+        EventDelegate.Add(_TweenPosition.onFinished, new EventDelegate(TweenEnd));
+    }
+
     void Update()
     {
         if (_Enable)

@@ -6,12 +6,17 @@ using UnityEngine;
 
 public class NormalPopup<T> : BaseWindow<T> where T : MonoBehaviour
 {
-    // The scene held a popup's widgets under its shown objects: those made for its fields move
-    // under the first one, so they hide while the popup is closed.
     protected override void Awake()
     {
         base.Awake();
 
+        Gather();
+    }
+
+    // The scene held a popup's widgets under its shown objects: those made for its fields, or
+    // found by name later, move under the first one, so they hide while the popup is closed.
+    void Gather()
+    {
         for (int i = transform.childCount - 1; i >= 0; i--)
             if (System.Array.IndexOf(_Visible, transform.GetChild(i).gameObject) < 0)
                 transform.GetChild(i).parent = _Visible[0].transform;
@@ -26,6 +31,7 @@ public class NormalPopup<T> : BaseWindow<T> where T : MonoBehaviour
 
     protected override void Close()
     {
+        Gather();
         base.Close();
 
         SingleTon<PopupMgr>.Instance.RemovePopup(gameObject);

@@ -121,6 +121,7 @@ public class RankingMgr : ScrollPopup<RankingMgr>
 		m_nMyCursor = 0;
 		m_nMyStageCursor = 0;
 		m_Ranklist.Clear();
+		_DynamicScroll[1].SetCnt(0);	// the rows go with the list, or Show draws rows of an empty list
 	}
 
 	public bool IsMyList()
