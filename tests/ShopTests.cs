@@ -178,6 +178,7 @@ public class ShopTests : GameSession
             Row(0).OnClick();
             Assert.True(BaseWindow<PackageConfirm>.Instance.IsShow());
             BaseWindow<PackageConfirm>.Instance.Purchase();
+            EngineLoop.Frame(); // the ad's answer
             Assert.Equal(i + "/3", Row(0).m_daycount.text);
         }
         Until(() => SavedValue("Daycount1") == "3");
@@ -193,7 +194,11 @@ public class ShopTests : GameSession
         double dGold = SingleTon<PlayerMgr>.Instance.GetResource(0);
         Shop().Click_Gold();
         Row(0).OnClick();
+        EngineLoop.Frame();
         Assert.Equal(dGold + SingleTon<TableMgr>.Instance.GetProductValue(SingleTon<TableMgr>.Instance.GetShopNum(1, 0)), SingleTon<PlayerMgr>.Instance.GetResource(0));
+        // the ad answers after the shop has noted the purchase as an ad
+        string szLog = System.IO.Path.Combine(_Dir, "server", "log.txt");
+        Until(() => System.IO.File.Exists(szLog) && System.IO.File.ReadAllText(szLog).Contains("t_log=AD"));
     }
 
     [Fact]
