@@ -25,10 +25,10 @@ public class MiniJSON
 				sb.Append("null");
 				break;
 			case string s:
-				WriteString(sb, s);
+				SimpleJSON.JSONNode.WriteString(sb, s);
 				break;
 			case char c:
-				WriteString(sb, c.ToString());
+				SimpleJSON.JSONNode.WriteString(sb, c.ToString());
 				break;
 			case bool b:
 				sb.Append(b ? "true" : "false");
@@ -53,7 +53,7 @@ public class MiniJSON
 					if (!first)
 						sb.Append(',');
 					first = false;
-					WriteString(sb, Convert.ToString(entry.Key, inv));
+					SimpleJSON.JSONNode.WriteString(sb, Convert.ToString(entry.Key, inv));
 					sb.Append(':');
 					Write(sb, entry.Value);
 				}
@@ -70,7 +70,7 @@ public class MiniJSON
 				sb.Append(']');
 				break;
 			default:
-				WriteString(sb, value.ToString());
+				SimpleJSON.JSONNode.WriteString(sb, value.ToString());
 				break;
 		}
 	}
@@ -79,30 +79,5 @@ public class MiniJSON
 	{
 		return v is int || v is long || v is short || v is byte || v is sbyte || v is uint || v is ulong
 			|| v is ushort || v is decimal;
-	}
-
-	static void WriteString(StringBuilder sb, string s)
-	{
-		sb.Append('"');
-		foreach (char c in s)
-		{
-			switch (c)
-			{
-				case '"': sb.Append("\\\""); break;
-				case '\\': sb.Append("\\\\"); break;
-				case '\n': sb.Append("\\n"); break;
-				case '\r': sb.Append("\\r"); break;
-				case '\t': sb.Append("\\t"); break;
-				case '\b': sb.Append("\\b"); break;
-				case '\f': sb.Append("\\f"); break;
-				default:
-					if (c < ' ')
-						sb.Append("\\u").Append(((int)c).ToString("x4"));
-					else
-						sb.Append(c);
-					break;
-			}
-		}
-		sb.Append('"');
 	}
 }
