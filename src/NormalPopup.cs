@@ -1,6 +1,6 @@
 /*
- * A window that pops up over the game. While open it is on PopupMgr's list, so Escape closes the
- * topmost one through its Click_Close.
+ * A window that pops up over the game, kept across scene loads. While open it is on PopupMgr's
+ * list, so Escape closes the topmost one through its Click_Close.
  */
 using UnityEngine;
 
@@ -10,6 +10,7 @@ public class NormalPopup<T> : BaseWindow<T> where T : MonoBehaviour
     {
         base.Awake();
 
+        DontDestroyOnLoad(gameObject);
         Gather();
     }
 

@@ -18,6 +18,11 @@ public class OptionMgr : NormalPopup<OptionMgr>
 
 	List<string> _Permissions = new List<string>();
 
+	void Start()
+	{
+		EventDelegate.Add(_SliderSound[0].onChange, new EventDelegate(Slider_BGM));
+		EventDelegate.Add(_SliderSound[1].onChange, new EventDelegate(Slider_FX));
+	}
 
 	public override void Show()
 	{
@@ -141,10 +146,6 @@ public class OptionMgr : NormalPopup<OptionMgr>
 		Close();
 		
 		BaseWindow<TwoButtonMgr>.Instance.Show(onfinished1, onfinished2, 0, 1, 360);
-		
-		PlayerPrefs.DeleteAll();
-		
-		SingleTon<SystemMgr>.Instance.Clear();
 	}
 
 	public void Click_Logout()

@@ -194,6 +194,8 @@ public class PackageConfirm : NormalPopup<PackageConfirm>
 	private void Buy()
 	{
 		TableMgr.Package kInfo = SingleTon<TableMgr>.Instance.GetPackage(m_nPakage);
+		if (kInfo.overlap == 1)
+			SingleTon<PlayerMgr>.Instance.UpdateChoboFlag();
 		for (int i = 0; i < 5; ++i)
 		{
 			if (kInfo.Count[i] < 1)
@@ -219,8 +221,6 @@ public class PackageConfirm : NormalPopup<PackageConfirm>
 				BaseWindow<OneButtonMgr>.Instance.Show(null, 0, 443);
 				return false;
 			}
-
-			SingleTon<PlayerMgr>.Instance.UpdateChoboFlag();
 		}
 
 		for (int i = 0; i < 5; ++i)

@@ -43,6 +43,7 @@ public class ShowProductionMgr : SingleTon<ShowProductionMgr>
                 if (m_kList.Count > 0)
                 {
                     m_kList[0].SetActive(true);
+                    Destroy(m_kList[0], 2);
                 }                
             }
             yield return null;
@@ -65,6 +66,7 @@ public class ShowProductionMgr : SingleTon<ShowProductionMgr>
         if (m_kList.Count == 0)
         {
             gObject.SetActive(true);
+            Destroy(gObject, 2);
         }
         else
         {

@@ -178,11 +178,12 @@ public class SocketMgr : SingleTon<SocketMgr>
     {
         Socket client = (Socket)_AR.AsyncState;
         try { client.EndConnect(_AR); } catch (Exception e) { print(e.ToString()); return; }
+        if (client != _Socket) { client.Close(); return; }
         _ConnectDone.Set();
 
         StateObject _State = new StateObject();
         _State._WorkSocket = _Socket;
-        client.BeginReceive(_State._ReceiveBuffer, 0, 1024, 0, new AsyncCallback(ReceiveCallback), _State);
+        try { client.BeginReceive(_State._ReceiveBuffer, 0, 1024, 0, new AsyncCallback(ReceiveCallback), _State); } catch (Exception e) { print(e.ToString()); }
     }
 
 

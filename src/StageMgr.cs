@@ -46,6 +46,7 @@ public class StageMgr : SingleTon<StageMgr>
         if(SystemMgr.Instance.m_Mode ==  SystemMgr.GAMEMODE.NORMAL || SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.TUTO_DUNGEON)
         {
             StageUIMgr.Instance.Show();
+            FeverMgr.Instance.Show();
             DungeonUI.Instance.Hide();
             PVPUI.Instance.Hide();
         }

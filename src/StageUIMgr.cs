@@ -1,7 +1,8 @@
 /*
  * The stage HUD, shown in normal play and in the tutorial dungeon. It shows the active commander's
- * skills and the gold its gold skill brings, warns while a bomb mob is on the field, and opens the
- * popups that have no other opener: options, mail, missions, PVP rankings, total rankings and help.
+ * skills, whose slots fire them, and the gold its gold skill brings, warns while a bomb mob is on
+ * the field, and opens the popups that have no other opener: options, mail, missions, PVP
+ * rankings, total rankings and help.
  */
 using UnityEngine;
 
@@ -28,6 +29,24 @@ public class StageUIMgr : BaseWindow<StageUIMgr>
 			Sprite_Skill[i].gameObject.SetActive(bLearned);
 			if(bLearned)
 				Sprite_Skill[i].spriteName = SingleTon<TableMgr>.Instance.GetSkill(SingleTon<TableMgr>.Instance.GetCommanderSkill(nCommander, i)).icon;
+		}
+	}
+
+	// A commander skill slot pressed: in battle, with its cooldown over, a living character casts it
+	// and the cooldown starts again.
+	public void Click_Skill(int nSlot)
+	{
+		PlayerMgr kPlayer	= SingleTon<PlayerMgr>.Instance;
+		if(kPlayer.GetCommanderCool(nSlot) < 1)
+			return;
+		int nSkill	= SingleTon<TableMgr>.Instance.GetCommanderSkill(kPlayer.GetCommander(), nSlot);
+		for(int i = 0; i < SingleTon<NPCMgr>.Instance.GetCharListCnt(); i++)
+		{
+			if(SingleTon<SkillMgr>.Instance.Begin(0, SingleTon<NPCMgr>.Instance.GetCharList(i), nSlot, nSkill, true) != null)
+			{
+				kPlayer.SetCommanderCool(nSlot);
+				return;
+			}
 		}
 	}
 

@@ -81,8 +81,7 @@ public class SystemMgr : SingleTon<SystemMgr>
         Time.timeScale = 1f;
         m_Mode = GAMEMODE.NORMAL;
 
-        // What the boot scene holds: the managers and the popups that login or a network error
-        // use before a Stage scene exists, kept across scene loads.
+        // What the boot scene holds: the managers, kept across scene loads (popups keep themselves).
         MonoBehaviour[] kKeep =
         {
             SingleTon<ConfigMgr>.Instance, SingleTon<PrefsMgr>.Instance, SingleTon<TableMgr>.Instance,
@@ -90,10 +89,6 @@ public class SystemMgr : SingleTon<SystemMgr>
             SingleTon<SocketMgr>.Instance, SingleTon<NoticeMgr>.Instance, SingleTon<CWVariableMgr>.Instance,
             SingleTon<PopupMgr>.Instance, SingleTon<PvpMgr>.Instance, SingleTon<ShowProductionMgr>.Instance,
             SingleTon<OneStoreMgr>.Instance, SingleTon<DebugMgr>.Instance,
-            BaseWindow<LoadingMgr>.Instance, BaseWindow<WaitingMgr>.Instance, BaseWindow<OneButtonMgr>.Instance,
-            BaseWindow<TwoButtonMgr>.Instance, BaseWindow<NetWorkErrorMgr>.Instance, BaseWindow<AttendanceMgr>.Instance,
-            BaseWindow<AttendanceRewardMgr>.Instance, BaseWindow<RankingRewardMgr>.Instance,
-            BaseWindow<DungeonMgr>.Instance, BaseWindow<RankingMgr>.Instance, BaseWindow<PvpResultMgr>.Instance,
         };
         foreach (MonoBehaviour kMgr in kKeep)
         {

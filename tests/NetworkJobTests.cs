@@ -228,20 +228,27 @@ public class NetworkJobTests : GameSession
     public void WithTheServerDownTheErrorPopupShowsAndTheGameLogsInAgainOnceItIsBack()
     {
         int nIDX = Returning("down", 4);
-        _Srv.Stop();
-        SingleTon<NetworkMgr>.Instance.SelectMail();
+        // The socket's close races its connect callback, so a few rounds.
+        for (int i = 0; i < 3; i++)
+        {
+            _Srv.Stop();
+            SingleTon<NetworkMgr>.Instance.SelectMail();
 
-        Assert.True(Until(() => BaseWindow<NetWorkErrorMgr>.Instance.IsShow()));
-        Assert.Equal(Lang(2), BaseWindow<NetWorkErrorMgr>.Instance._Label[0].text);
-        Assert.Equal(0f, Time.timeScale);
-
-        // The request is sent again until it gets through; then the game restarts and logs in.
-        StartServer(_Srv.HttpPort, _Srv.SocketPort);
-        Assert.True(Until(() => SingleTon<PlayerMgr>.Instance.Tuto == 0));
-        Assert.True(Until(() => SingleTon<PlayerMgr>.Instance.Tuto == 2 && SceneIsStage()));
-        Assert.False(BaseWindow<NetWorkErrorMgr>.Instance.IsShow());
-        Assert.Equal(nIDX, SingleTon<PlayerMgr>.Instance.GetIDX());
-        Assert.Equal(1f, Time.timeScale);
+            Assert.True(Until(() => BaseWindow<NetWorkErrorMgr>.Instance.IsShow()));
+            Assert.Equal(Lang(2), BaseWindow<NetWorkErrorMgr>.Instance._Label[0].text);
+            Assert.Equal(0f, Time.timeScale);
+            // The button restarts; the login is sent again until it gets through, and the restart
+            // that its answer makes closes the socket that the login began.
+            BaseWindow<NetWorkErrorMgr>.Instance.Click_Close();
+            Assert.True(Until(() => BaseWindow<NetWorkErrorMgr>.Instance.IsShow()));
+            StartServer(_Srv.HttpPort, _Srv.SocketPort);
+            Assert.True(Until(() => SingleTon<PlayerMgr>.Instance.Tuto == 0));
+            Assert.True(Until(() => SingleTon<PlayerMgr>.Instance.Tuto == 2 && SceneIsStage()));
+            Assert.False(BaseWindow<NetWorkErrorMgr>.Instance.IsShow());
+            Assert.Equal(nIDX, SingleTon<PlayerMgr>.Instance.GetIDX());
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(Until(() => typeof(SocketMgr).GetField("_Socket", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SingleTon<SocketMgr>.Instance) is Socket { Connected: true }));
+        }
     }
 
     [Fact]

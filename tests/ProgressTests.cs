@@ -4,6 +4,7 @@
  * as a player would and plays on; each result is read on the client and in the server's state.json.
  */
 using System;
+using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
@@ -289,29 +290,21 @@ public class ProgressTests : GameSession
         WeaponMgr kMgr = BaseWindow<WeaponMgr>.Instance;
         kMgr.Show();
         DynamicScrollItem kRow = kMgr._DynamicScroll[1].GetItem(0);
-        GameObject gDot = new GameObject("Notice");
-        gDot.transform.parent = kRow.transform;
-        UISprite kDot = gDot.AddComponent<UISprite>();
-        gDot.AddComponent<CheckNotice>().mType = SystemMgr.TYPE.WEAPON;
         EngineLoop.Frame();
+        UISprite kDot = Assert.Single(kRow.GetComponentsInChildren<CheckNotice>()).GetComponent<UISprite>();
         Assert.True(kDot.enabled);
         kRow.OnClick();
         Assert.False(kDot.enabled);
         Assert.True(SavedWhen(p => p["Notice"].AsArray().Count == 0));
 
-        // the grade badge a button holds: shown while the points pay the next grade
-        GameObject gButton = new GameObject("Button");
-        gButton.transform.parent = new GameObject("Panel").transform;
-        GameObject gBadge = new GameObject("Badge");
-        gBadge.transform.parent = gButton.transform;
-        gButton.AddComponent<CheckUpgrade>().CHAR_GRADE = true;
-        EngineLoop.Frame();
-        Assert.True(gBadge.activeSelf);
+        // the character row's grade badge: shown while the points pay the next grade
         CharMgr kChar = BaseWindow<CharMgr>.Instance;
         kChar.Show();
+        EngineLoop.Frame();
+        GameObject gBadge = Assert.Single(kChar._DynamicScroll[0].GetItem(0).GetComponentsInChildren<CheckUpgrade>()).transform.GetChild(0).gameObject;
+        Assert.True(gBadge.activeSelf);
         kChar.Click_Grade();
         Assert.True(Until(() => Player.GetCharGrade(0) == 2));
-        kChar.Click_Close();
         CheckUpgrade.STRefresh();
         Assert.False(gBadge.activeSelf);
     }
@@ -382,6 +375,27 @@ public class ProgressTests : GameSession
         Assert.True(Player.GetCooltimeRate(0, 0) > fRate);
     }
 
+    [Fact]
+    public void ACommandersSkillFiresFromItsSlotOnceItsCooldownIsOver()
+    {
+        Post("UpdateCommander.php", new { C_IDX = 0, C_Lv = 1, C_Grade = 1, C_Skill0 = 1, C_Skill1 = 1, C_Skill2 = 0, C_Skill3 = 0 });
+        Boot(0, 0, 0);
+        StageUIMgr kHud = BaseWindow<StageUIMgr>.Instance;
+        var kCasts = (System.Collections.IList)typeof(SkillMgr).GetField("m_kData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SingleTon<SkillMgr>.Instance);
+        Assert.True(Play(() => SingleTon<StageMgr>.Instance.IsBattle(), 30f));
+        // cooling down since the login: nothing
+        kHud.Click_Skill(1);
+        Assert.Empty(kCasts);
+
+        // the heal's 90 s gone by
+        ((double[])typeof(PlayerMgr).GetField("_CommanderCool", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Player))[1] = 0;
+        kHud.Click_Skill(1);
+        Assert.Single(kCasts);
+        Assert.True(Player.GetCommanderCool(1) < 0.01);
+        kHud.Click_Skill(1);
+        Assert.Single(kCasts);
+    }
+
     // J16
     [Fact]
     public void FeverChargesFromStagesAndSpeedsTheTeamForFiveSeconds()
@@ -392,8 +406,15 @@ public class ProgressTests : GameSession
         FeverMgr kFever = BaseWindow<FeverMgr>.Instance;
         NPC kChar = SingleTon<NPCMgr>.Instance.GetCharList(0);
         float fSpeed = kChar.Fever;
-        // five stages won with a commander whose fever threshold is 5
-        for (int i = 0; i < 5; i++)
+        // the gauges show with the stage HUD: no button without a charge; two stages won of the
+        // commander's fever threshold 5 fill the first gauge partly, five give a charge
+        EngineLoop.Frame();
+        Assert.False(kFever._ButtonFever.gameObject.activeSelf);
+        Player.AddStage(1, false);
+        Player.AddStage(1, false);
+        EngineLoop.Frame();
+        Assert.InRange(kFever.m_kFever[0].fillAmount, 0.4f, 0.99f);
+        for (int i = 0; i < 3; i++)
             Player.AddStage(1, false);
         Assert.True(kFever._ButtonFever.gameObject.activeSelf);
 
@@ -443,6 +464,23 @@ public class ProgressTests : GameSession
         Assert.Same(kMob, SingleTon<UserAim>.Instance.Target);
         Assert.Same(kMob, kChar._Enemy);
         Assert.True(kMob.m_Aim.activeSelf);
+    }
+
+    [Fact]
+    public void TappingTheEventNpcGrantsItsItemOnce()
+    {
+        Post("UpdateStage.php", new { STAGE = 1, GOLD = 0.0, P_TotalStage = 1 });
+        Boot(0, 0, 0);
+        Assert.True(Play(() => SingleTon<StageMgr>.Instance.IsBattle(), 30f));
+        EventNpc kEvent = UnityEngine.Object.FindObjectOfType<EventNpc>();
+
+        Vector3 vScreen = Camera.main.WorldToScreenPoint(kEvent.transform.position);
+        Input.Tap(vScreen.x, vScreen.y);
+        EngineLoop.Frame();
+        Input.Tap(vScreen.x, vScreen.y);
+        EngineLoop.Frame();
+        Assert.Equal(10, Player.GetResource(1));
+        Assert.True(SavedWhen(p => (string)p["Player"]["P_Resource1"] == "10"));
     }
 
     // J20

@@ -276,7 +276,7 @@ public class PvpTests : GameSession
     [Fact]
     public void TotalRankingsListDungeonBestStageAndSummedStage()
     {
-        Other("deep", 5, 500, 7);
+        int deep = Other("deep", 5, 500, 7);
         Other("far", 50, 100, 1);
         Enter(20);
         // the battle held, so that no stage won or lost reloads the scene under the popup
@@ -293,6 +293,13 @@ public class PvpTests : GameSession
         kTotal.Click_SumStage();
         Assert.True(Net(() => order() == "deep,far,me"));
         Assert.Equal(string.Format("X{0}", SingleTon<TableMgr>.Instance.RankingRewardTable[0].sumstage), kTotal.RewardItemCount[0].text);
+
+        // a challenge from the top row, in range, starts the match
+        kTotal.Click_Pvp();
+        Assert.True(Net(() => order() == "deep,far,me"));
+        ((TotalRankingItem)kTotal._DynamicScroll[0].GetItem(0)).OnPVP();
+        Reload(SystemMgr.GAMEMODE.PVP);
+        Assert.Equal(deep, SingleTon<PvpMgr>.Instance.IDX);
     }
 
     // ---- J45 ----

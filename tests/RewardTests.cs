@@ -301,10 +301,9 @@ public class RewardTests : GameSession
         OptionMgr kOption = BaseWindow<OptionMgr>.Instance;
 
         BaseWindow<StageUIMgr>.Instance.Click_Option();
+        EngineLoop.Frame();
         kOption._SliderSound[0].value = 0.25f;
-        kOption.Slider_BGM();
         kOption._SliderSound[1].value = 0.5f;
-        kOption.Slider_FX();
         Assert.Equal(0.25f, SingleTon<PrefsMgr>.Instance.GetBGM());
         Assert.Equal(0.5f, SingleTon<PrefsMgr>.Instance.GetFX());
         Assert.Equal(0.5f, SingleTon<SystemMgr>.Instance._FX[0].volume);
@@ -346,6 +345,14 @@ public class RewardTests : GameSession
         Boot();
         Assert.True(Until(() => BaseWindow<AttendanceRewardMgr>.Instance.IsShow()));
         int nOld = Player.GetIDX();
+
+        // cancelled: the saved language and login stay
+        SingleTon<PrefsMgr>.Instance.SetLanguage(0);
+        BaseWindow<OptionMgr>.Instance.Show();
+        BaseWindow<OptionMgr>.Instance.Click_Out();
+        BaseWindow<TwoButtonMgr>.Instance.Click_Close();
+        Assert.Equal(0, SingleTon<PrefsMgr>.Instance.GetLanguage());
+        Assert.Equal("Guest", SingleTon<PrefsMgr>.Instance.GetLoginType());
 
         BaseWindow<OptionMgr>.Instance.Show();
         BaseWindow<OptionMgr>.Instance.Click_Out();
@@ -395,12 +402,11 @@ public class RewardTests : GameSession
         Assert.True(kShown[0].activeSelf);
         Assert.False(kShown[1].activeSelf);
 
-        // the display's end destroys it, as its prefab's animation did
-        UnityEngine.Object.Destroy(kShown[0]);
-        EngineLoop.Frame();
-        EngineLoop.Frame();
-        Assert.True(kShown[1].activeSelf);
+        // each display ends two seconds after it shows, and the next one shows
+        Assert.True(EngineLoop.RunUntil(() => kShown[0] == null, 2.5f));
+        Assert.True(EngineLoop.RunUntil(() => kShown[1] != null && kShown[1].activeSelf, 0.2f));
         Assert.Equal("X2", CyraLio.CWLib.FindChild(kShown[1], "Label_NameORCount").GetComponent<UILabel>().text);
+        Assert.True(EngineLoop.RunUntil(() => kShown[1] == null, 2.5f));
     }
 
     [Fact]

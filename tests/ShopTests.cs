@@ -108,6 +108,19 @@ public class ShopTests : GameSession
     }
 
     [Fact]
+    public void TheShopStaysOpenOverAStageEndAndStillBuys()
+    {
+        Boot(1000);
+        GameUIMgr.Instance.Click_Item1();
+        StageMgr kFirst = SingleTon<StageMgr>.Instance;
+        Assert.True(EngineLoop.RunUntil(() => kFirst == null && SceneIsStage(), 300f));
+
+        Assert.True(Shop().IsShow());
+        double dGold = SingleTon<PlayerMgr>.Instance.GetResource(0);
+        BuyByGems(Shop().Click_Gold, 1, () => SingleTon<PlayerMgr>.Instance.GetResource(0) > dGold);
+    }
+
+    [Fact]
     public void GemsBuyAWeaponBoxGoldAndAnEquipmentBox()
     {
         Boot(1000);
@@ -222,7 +235,6 @@ public class ShopTests : GameSession
     [Fact]
     public void TheStarterPackIsGrantedOnceAndRefusedTheSecondTime()
     {
-        StoreStandIn.PayForTests = true;
         Boot(0);
         GameUIMgr.Instance.Click_Item1();
         Shop().Click_Package();
@@ -230,6 +242,13 @@ public class ShopTests : GameSession
         double dGold = kPlayer.GetResource(0);
         Func<int> nOwned = () => Enumerable.Range(0, kPlayer.GetCharLvCnt()).Count(c => kPlayer.GetCharLvNumber(c) > 0);
         int nChars = nOwned();
+
+        // a payment the store refuses leaves the pack to be bought
+        Row(1).OnClick();
+        BaseWindow<PackageConfirm>.Instance.Purchase();
+        EngineLoop.Run(1f);
+        Assert.Equal(0, kPlayer.m_ChoboSet);
+        StoreStandIn.PayForTests = true;
 
         // gold, gems and a new character
         Row(1).OnClick();

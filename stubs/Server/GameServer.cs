@@ -51,6 +51,7 @@ namespace ServerStandIn
         readonly Dictionary<int, Connection> _Online = new Dictionary<int, Connection>();
         readonly List<Connection> _Connections = new List<Connection>();
         volatile bool _Stopped;
+        int _Serving;
 
         GameServer(string key, string dataDir)
         {
@@ -100,7 +101,9 @@ namespace ServerStandIn
 
         public void Stop()
         {
+            // Requests being answered finish first: a closed listener answers them empty.
             _Stopped = true;
+            SpinWait.SpinUntil(() => Volatile.Read(ref _Serving) == 0, 5000);
             _Http.Close();
             foreach (TcpListener l in _Sockets)
             {
@@ -150,8 +153,14 @@ namespace ServerStandIn
 
         void Serve(HttpListenerContext ctx)
         {
+            Interlocked.Increment(ref _Serving);
             try
             {
+                if (_Stopped)
+                {
+                    ctx.Response.Abort();
+                    return;
+                }
                 string path = ctx.Request.Url.AbsolutePath.TrimStart('/');
                 byte[] body;
                 if (path.StartsWith("download/", StringComparison.Ordinal))
@@ -191,7 +200,11 @@ namespace ServerStandIn
                 Console.Error.WriteLine("http: " + e.Message);
                 ctx.Response.StatusCode = 500;
             }
-            ctx.Response.Close();
+            finally
+            {
+                ctx.Response.Close();
+                Interlocked.Decrement(ref _Serving);
+            }
         }
 
         static string FormField(string form, string name)

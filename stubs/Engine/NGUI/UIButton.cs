@@ -16,8 +16,15 @@ public class UIButton : MonoBehaviour
         set { mIsEnabled = value; }
     }
 
-    // Name of the sprite shown while the button is in its normal state.
-    public string normalSprite { get; set; }
+    string mNormalSprite;
+
+    // Name of the sprite shown while the button is in its normal state; until set, the sprite name
+    // of the button's own sprite, its target.
+    public string normalSprite
+    {
+        get { return mNormalSprite ?? GetComponent<UISprite>()?.spriteName; }
+        set { mNormalSprite = value; }
+    }
 
     void OnClick()
     {

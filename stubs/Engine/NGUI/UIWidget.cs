@@ -25,7 +25,9 @@ public abstract class UIBasicSprite : UIWidget
 
 public class UISprite : UIBasicSprite
 {
-    public string spriteName { get; set; }
+    [SerializeField] string mSpriteName;
+
+    public string spriteName { get { return mSpriteName; } set { mSpriteName = value; } }
 }
 
 public class UITexture : UIBasicSprite

@@ -1,7 +1,8 @@
 // Stand-in for Unity's social API (UnityEngine.Social, UnityEngine.SocialPlatforms(.Impl)) and the
 // Google Play Games plug-in (GooglePlayGames). Signing in always succeeds with the local user, whose
 // id comes from the sign-in setting: environment variable SIGNIN_USER_ID, default "local-user".
-// Score and achievement reports succeed (callback(true)); the platform UIs show nothing here.
+// Score and achievement reports and the platform UIs are printed to the log with their id and
+// value; the reports succeed (callback(true)).
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -59,19 +60,27 @@ namespace GooglePlayGames
 
 		public void ReportScore(long score, string board, Action<bool> callback)
 		{
+			UnityEngine.Debug.Log("Google Play: ReportScore " + board + " " + score);
 			if (callback != null)
 				callback(true);
 		}
 
 		public void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{
+			UnityEngine.Debug.Log("Google Play: ReportProgress " + achievementID + " " + progress);
 			if (callback != null)
 				callback(true);
 		}
 
-		public void ShowAchievementsUI() { }
+		public void ShowAchievementsUI()
+		{
+			UnityEngine.Debug.Log("Google Play: ShowAchievementsUI");
+		}
 
-		public void ShowLeaderboardUI(string leaderboardId) { }
+		public void ShowLeaderboardUI(string leaderboardId)
+		{
+			UnityEngine.Debug.Log("Google Play: ShowLeaderboardUI " + leaderboardId);
+		}
 	}
 }
 

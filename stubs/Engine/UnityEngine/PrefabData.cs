@@ -1,7 +1,9 @@
 // Part of the Unity engine stand-in (Unity's prefab files): a prefab that holds level data rather
-// than art, such as a stage's paths, ships as Resources/<path>.prefab.json in its plainest form: a
-// tree of objects, each with a name, a local "position" [x,y,z], "children", and its components by
-// type name with their field values. It loads as a prefab template, like a placeholder prefab.
+// than art, such as a stage's paths or a list row's badges, ships as Resources/<path>.prefab.json in
+// its plainest form: a tree of objects, each with a name, a local "position" [x,y,z], "children", and
+// its components by type name with their field values. It loads as a prefab template, like a
+// placeholder prefab; an object given "placeholder": false holds only what its data and its
+// components' fields give.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -27,7 +29,8 @@ namespace UnityEngine
             foreach (JsonProperty p in node.EnumerateObject())
             {
                 if (p.Name == "name") continue;
-                if (p.Name == "position") g.transform.localPosition = (Vector3)Value(p.Value, typeof(Vector3));
+                if (p.Name == "placeholder") g.m_Placeholder = p.Value.GetBoolean();
+                else if (p.Name == "position") g.transform.localPosition = (Vector3)Value(p.Value, typeof(Vector3));
                 else if (p.Name == "children")
                     foreach (JsonElement c in p.Value.EnumerateArray())
                         Build(Placeholders.Child(g.transform, c.GetProperty("name").GetString()), c);
