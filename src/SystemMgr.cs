@@ -208,6 +208,7 @@ public class SystemMgr : SingleTon<SystemMgr>
         BaseWindow<DungeonMgr>.Instance.Clear();
         SingleTon<NoticeMgr>.Instance.Clear();
         SingleTon<CWVariableMgr>.Instance.Clear();
+        BaseWindow<FeverMgr>.Instance.Hide();
 
         SceneManager.LoadScene(m_szBootScene);
         StartCoroutine("Boot");
@@ -258,6 +259,8 @@ public class SystemMgr : SingleTon<SystemMgr>
     {
         // An object of the old scene: it is gone once the load has happened.
         GameObject gOldScene = new GameObject("OldScene");
+        // The gauges look for the StageMgr, which is gone until the next Stage scene shows them.
+        BaseWindow<FeverMgr>.Instance.Hide();
         SceneManager.LoadScene(szScene);
         while (gOldScene != null)
         {
