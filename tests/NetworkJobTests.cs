@@ -53,6 +53,12 @@ public class NetworkJobTests : GameSession
         typeof(T).GetField(szField, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(kObject, kValue);
     }
 
+    // The game's PVP socket, SocketMgr's own.
+    static Socket GameSocket()
+    {
+        return (Socket)typeof(SocketMgr).GetField("_Socket", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SingleTon<SocketMgr>.Instance);
+    }
+
     // ---- J02 ----
 
     [Fact]
@@ -105,16 +111,14 @@ public class NetworkJobTests : GameSession
         int nAttacker = ServerLogin("sock-a");
         int nDefender = Returning("sock-d", 3, 0, 100);
         // The socket's 60 s real-time timeout, cut so that the test takes seconds.
-        SocketMgr kSocket = SingleTon<SocketMgr>.Instance;
-        SetPrivate(kSocket, "_TimeOut", 2f);
-        FieldInfo kField = typeof(SocketMgr).GetField("_Socket", BindingFlags.NonPublic | BindingFlags.Instance);
-        Socket kOld = (Socket)kField.GetValue(kSocket);
+        SetPrivate(SingleTon<SocketMgr>.Instance, "_TimeOut", 2f);
+        Socket kOld = GameSocket();
         Assert.True(kOld.Connected);
 
         _Srv.Stop();
         StartServer(_Srv.HttpPort, _Srv.SocketPort);
         // The pings go unanswered, the timeout connects again, and the socket logs in.
-        Assert.True(Until(() => kField.GetValue(kSocket) is Socket kNew && kNew != kOld && kNew.Connected));
+        Assert.True(Until(() => GameSocket() is Socket kNew && kNew != kOld && kNew.Connected));
         Until(() => false, 1f);
 
         using Sock kAttacker = new Sock(_Srv.SocketPort, nAttacker);
@@ -247,7 +251,7 @@ public class NetworkJobTests : GameSession
             Assert.False(BaseWindow<NetWorkErrorMgr>.Instance.IsShow());
             Assert.Equal(nIDX, SingleTon<PlayerMgr>.Instance.GetIDX());
             Assert.Equal(1f, Time.timeScale);
-            Assert.True(Until(() => typeof(SocketMgr).GetField("_Socket", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SingleTon<SocketMgr>.Instance) is Socket { Connected: true }));
+            Assert.True(Until(() => GameSocket() is Socket { Connected: true }));
         }
     }
 
