@@ -13,12 +13,6 @@ public class FlagItem : DynamicScrollItem
 	}
 	public override void SetScreen()
 	{
-		if (FlagMgr.Instance.GetSelected() == m_DBnum)
-		{
-			FlagMgr.Instance.m_Select.parent = transform;
-			FlagMgr.Instance.m_Select.localPosition = Vector3.zero;
-		}
-		
 		TableMgr.Flag kFlag = SingleTon<TableMgr>.Instance.GetFlagIndex(_Num + 1);
 		
 		if (kFlag == null)
@@ -26,6 +20,11 @@ public class FlagItem : DynamicScrollItem
 
 
 		m_DBnum = kFlag.IDX;
+		if (FlagMgr.Instance.GetSelected() == m_DBnum)
+		{
+			FlagMgr.Instance.m_Select.parent = transform;
+			FlagMgr.Instance.m_Select.localPosition = Vector3.zero;
+		}
 		Texture_Flag.mainTexture = SingleTon<TableMgr>.Instance.GetFlagTexture(m_DBnum);
 
 		if (SingleTon<PlayerMgr>.Instance.GetFlag() == m_DBnum)
@@ -68,6 +67,7 @@ public class FlagMgr : ScrollPopup<FlagMgr>
 	}
 	public override void Show()
 	{
+		m_nSelectnumber = SingleTon<PlayerMgr>.Instance.GetFlag();
 		SetScreen();
 		Open();
 	}

@@ -54,11 +54,11 @@ public class GameUIMgr : BaseWindow<GameUIMgr>
         {
             if (_Resource[i] > PlayerMgr.Instance.GetResource(i))
             {
-                _Resource[i] -= (long)Mathf.Pow(10, Mathf.Log10((float)(_Resource[i] - PlayerMgr.Instance.GetResource(i))));
+                _Resource[i] -= (long)Mathf.Pow(10, (int)Mathf.Log10((float)(_Resource[i] - PlayerMgr.Instance.GetResource(i))));
             }
             else if (_Resource[i] < PlayerMgr.Instance.GetResource(i))
             {
-                _Resource[i] += (long)Mathf.Pow(10, Mathf.Log10((float)(PlayerMgr.Instance.GetResource(i) - _Resource[i])));
+                _Resource[i] += (long)Mathf.Pow(10, (int)Mathf.Log10((float)(PlayerMgr.Instance.GetResource(i) - _Resource[i])));
             }
 
             _Label[i].text = string.Format("{0}", _Resource[i]);

@@ -34,6 +34,8 @@ public class PVPUI : BaseWindow<PVPUI>
 	{
 		m_fStarttime		= Time.time;
         Sprite_GameEventStart.SetActive(true);
+        m_nAllyKill = 0;
+        m_nEnemyKill = 0;
         Label_AllyKillCount.text	= "0";
         Label_EnymyKillCount.text	= "0";
 

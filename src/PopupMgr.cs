@@ -21,6 +21,10 @@ public class PopupMgr : SingleTon<PopupMgr>
 	// Update is called once per frame
 	void Update () {
 
+        // A popup destroyed while still listed (Unity null) leaves the list, so Escape and
+        // PopupCnt see only the popups that are there.
+        _PopupList.RemoveAll(p => p == null);
+
         // Escape handling stays off until PlayerMgr exists, the tutorial step is past 1, and no
         // production root object is set.
         if (SingleTon<PlayerMgr>.Instance == null)

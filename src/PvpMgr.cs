@@ -4,7 +4,8 @@
  * must run first, because it sizes every per-character and per-weapon list from the table counts
  * and refills the equipment array; the setters then fill those slots by index. The stat getters
  * combine table base values with a level that depends on SystemMgr's current game mode. Many
- * accessors catch IndexOutOfRangeException, log it through DebugMgr and return a default instead.
+ * accessors catch an index out of range (IndexOutOfRangeException from an array,
+ * ArgumentOutOfRangeException from a list), log it through DebugMgr and return a default instead.
  */
 using System;
 using System.Collections.Generic;
@@ -198,7 +199,7 @@ public class PvpMgr : SingleTon<PvpMgr>
             _CharSkill[_Num][_Skill] = _Lv;
         }
 
-        catch (IndexOutOfRangeException ex)
+        catch (Exception ex) when (ex is IndexOutOfRangeException || ex is ArgumentOutOfRangeException)
         {
             SingleTon<DebugMgr>.Instance.SetText(string.Format("{0} - idx ={1} ", ex, _Num), false);
         }
@@ -209,7 +210,7 @@ public class PvpMgr : SingleTon<PvpMgr>
         {
             _CharLv[_Num] = _Lv;
         }
-        catch (IndexOutOfRangeException ex)
+        catch (ArgumentOutOfRangeException ex)
         {
             SingleTon<DebugMgr>.Instance.SetText(string.Format("{0} - idx ={1} ", ex, _Num), false);
         }
@@ -225,7 +226,7 @@ public class PvpMgr : SingleTon<PvpMgr>
             }
             _CharWeapon[_Num] = _Weapon;
         }
-        catch (IndexOutOfRangeException ex)
+        catch (ArgumentOutOfRangeException ex)
         {
             SingleTon<DebugMgr>.Instance.SetText(string.Format("{0} - idx ={1} ", ex, _Num), false);
         }
@@ -236,7 +237,7 @@ public class PvpMgr : SingleTon<PvpMgr>
         {
             _CharGrade[_Num] = _Grade;
         }
-        catch (IndexOutOfRangeException ex)
+        catch (ArgumentOutOfRangeException ex)
         {
             SingleTon<DebugMgr>.Instance.SetText(string.Format("{0} - idx ={1} ", ex, _Num), false);
         }
@@ -247,7 +248,7 @@ public class PvpMgr : SingleTon<PvpMgr>
         {
             _CharSelected[_Num] = _Selected;
         }
-        catch (IndexOutOfRangeException ex)
+        catch (ArgumentOutOfRangeException ex)
         {
             SingleTon<DebugMgr>.Instance.SetText(string.Format("{0} - idx ={1} ", ex, _Num), false);
         }
@@ -263,7 +264,7 @@ public class PvpMgr : SingleTon<PvpMgr>
             }
             return _CharSelected[_Num];
         }
-        catch (IndexOutOfRangeException ex)
+        catch (ArgumentOutOfRangeException ex)
         {
             SingleTon<DebugMgr>.Instance.SetText(string.Format("{0} - idx ={1} ", ex, _Num), false);
         }
@@ -276,7 +277,7 @@ public class PvpMgr : SingleTon<PvpMgr>
         {
             _WeaponLv[_IDX] = _Lv;
         }
-        catch (IndexOutOfRangeException ex)
+        catch (ArgumentOutOfRangeException ex)
         {
             SingleTon<DebugMgr>.Instance.SetText(string.Format("{0} - idx ={1} ", ex, _IDX), false);
         }
@@ -287,7 +288,7 @@ public class PvpMgr : SingleTon<PvpMgr>
         {
             _WeaponChar[_IDX] = _Char;
         }
-        catch (IndexOutOfRangeException ex)
+        catch (ArgumentOutOfRangeException ex)
         {
             SingleTon<DebugMgr>.Instance.SetText(string.Format("{0} - idx ={1} ", ex, _IDX), false);
         }
@@ -298,7 +299,7 @@ public class PvpMgr : SingleTon<PvpMgr>
         {
             _WeaponCnt[_IDX] = _Cnt;
         }
-        catch (IndexOutOfRangeException ex)
+        catch (ArgumentOutOfRangeException ex)
         {
             SingleTon<DebugMgr>.Instance.SetText(string.Format("{0} - idx ={1} ", ex, _IDX), false);
         }
@@ -422,7 +423,7 @@ public class PvpMgr : SingleTon<PvpMgr>
         {
             return _CharSkill[ncharnumber][nSkillnumber];
         }
-        catch (IndexOutOfRangeException ex)
+        catch (Exception ex) when (ex is IndexOutOfRangeException || ex is ArgumentOutOfRangeException)
         {
             SingleTon<DebugMgr>.Instance.SetText(string.Format("{0} - idx ={1} ", ex, ncharnumber), false);
         }

@@ -120,6 +120,7 @@ public class ShopMgr : ScrollPopup<ShopMgr>
 		_Button[_Selected].normalSprite = "PopupBtn11";
 		_DynamicScroll[0].SetCnt(SingleTon<TableMgr>.Instance.GetShopCnt(GetOrdertype()));
 		_DynamicScroll[0].SetList();
+		_DynamicScroll[0].PositionReset();
 	}
 
 	public int GetOrdertype()

@@ -41,6 +41,7 @@ public class TotalRankingItem : DynamicScrollItem
 	private void SetCommander()
 	{
 		int nCommander = BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nCommander;
+		Texture_Commander.mainTexture = SingleTon<ResourceMgr>.Instance.GetTexture("Commander", nCommander);
 		int num = BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nGrade;
 		if (num <= 0)
 		{

@@ -296,7 +296,9 @@ public class TotalRankingMgr : ScrollPopup<TotalRankingMgr>
 
         m_AllRanklist.Add(mr);
         if (mr._IDX == SingleTon<PlayerMgr>.Instance.GetIDX()){
-            m_nMyCursor = linenum;
+            if (TypeMode == (int)Define.TotalRanking.TYPE_STATGE) m_nMyStageCursor = linenum;
+            else if (TypeMode == (int)Define.TotalRanking.TYPE_SUMSTAGE) m_nMySumStageCursor = linenum;
+            else m_nMyCursor = linenum;
         }
     }
 	

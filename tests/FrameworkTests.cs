@@ -1,6 +1,7 @@
 /*
  * Tests of the game's framework classes: a popup opened and then closed by Escape through
- * PopupMgr, and the answers of CWLib.ConvertInt for empty and bad text.
+ * PopupMgr, also when the popup over it was destroyed, and the answers of CWLib.ConvertInt for
+ * empty and bad text.
  */
 using CyraLio;
 using UnityEngine;
@@ -24,6 +25,25 @@ public class FrameworkTests
 
         Assert.False(BaseWindow<HelpMgr>.Instance.IsShow());
         Assert.False(BaseWindow<HelpMgr>.Instance._Visible[0].activeSelf);
+        Assert.Equal(0, SingleTon<PopupMgr>.Instance.PopupCnt());
+    }
+
+    [Fact]
+    public void EscapeClosesThePopupUnderADestroyedOne()
+    {
+        EngineLoop.Reset();
+        SingleTon<PlayerMgr>.Instance.Tuto = 2;
+
+        BaseWindow<HelpMgr>.Instance.Show();
+        GameinfoMgr kInfo = BaseWindow<GameinfoMgr>.Instance;
+        kInfo.Show(1, 100);
+        Object.Destroy(kInfo.gameObject);
+        EngineLoop.Frame();
+
+        Input.PressKey(KeyCode.Escape);
+        EngineLoop.Frame();
+
+        Assert.False(BaseWindow<HelpMgr>.Instance.IsShow());
         Assert.Equal(0, SingleTon<PopupMgr>.Instance.PopupCnt());
     }
 

@@ -279,8 +279,11 @@ public class RewardTests : GameSession
 
         BaseWindow<GameUIMgr>.Instance.ClickFlag();
         Assert.True(kFlag.IsShow());
+        // the marker starts on the player's flag, then moves to the row picked
+        Assert.Equal(Player.GetFlag(), kFlag.m_Select.parent.GetComponent<FlagItem>().GetDBNum());
         FlagItem kRow = (FlagItem)kFlag._DynamicScroll[0].GetItem(2);
         kRow.OnClick();
+        Assert.Same(kRow.transform, kFlag.m_Select.parent);
         kFlag.Change_Flag();
         kFlag.Click_Close();
         int nFlag = kRow.GetDBNum();
@@ -290,6 +293,20 @@ public class RewardTests : GameSession
 
         BaseWindow<GameUIMgr>.Instance.ClickFlag();
         Assert.False(kFlag.IsShow());
+    }
+
+    [Fact]
+    public void NationFlagConfirmedWithoutAPickStaysTheSame()
+    {
+        int idx = Account("reward-flag-kept");
+        Boot("reward-flag-kept");
+        Assert.True(Until(InStage));
+        int nFlag = Player.GetFlag();
+
+        BaseWindow<GameUIMgr>.Instance.ClickFlag();
+        BaseWindow<FlagMgr>.Instance.Change_Flag();
+        Assert.Equal(nFlag, Player.GetFlag());
+        Assert.True(Server(idx, p => (int)p["Flag"] == nFlag && Field(p, "OneFlag") == "1"));
     }
 
     [Fact]
