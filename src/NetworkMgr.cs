@@ -296,7 +296,7 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
             WWWForm wWWForm = new WWWForm();
             wWWForm.AddField("Data", value);
-            Data item = new Data("UpdatePlayer.php", wWWForm, "UpdatePlayerStage", null);
+            Data item = new Data("UpdatePlayer.php", wWWForm, "UpdatePlayerName", null);
             AddDatatList(item);
         }
     }
@@ -1090,7 +1090,7 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         return szFullPath.StartsWith(szFullBase, StringComparison.Ordinal);
     }
 
-    public IEnumerator DownLoadFuc_Cor(String szDownload)
+    public IEnumerator DownLoadFuc_Cor(String szDownload, int ver)
     {
         var szSavePath = Application.persistentDataPath + "/" + szDownload;
         if (!IsInsideFolder(Application.persistentDataPath, szSavePath))
@@ -1106,6 +1106,7 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         {
             var bytes = www.bytes;
             System.IO.File.WriteAllBytes(szSavePath, bytes);
+            PlayerPrefs.SetInt(szDownload, ver);
             var szCSV = System.Text.Encoding.UTF8.GetString(bytes);
             SingleTon<TableMgr>.Instance.LoadString(szDownload, szCSV);
         }
@@ -1113,6 +1114,7 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         {
             Debug.Log("WWWW error!! " + www.error);
         }
+        www.Dispose();
     }
 
     private void CheckFile(string szfile, int ver)
@@ -1132,8 +1134,7 @@ public class NetworkMgr : SingleTon<NetworkMgr>
                     return;
                 }
             }
-            PlayerPrefs.SetInt(szfile, ver);
-            StartCoroutine(DownLoadFuc_Cor(szfile));
+            StartCoroutine(DownLoadFuc_Cor(szfile, ver));
         }
     }
 
@@ -1203,7 +1204,7 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             SingleTon<PlayerMgr>.Instance.SetEquipCnt(CWLib.ConvertInt(_Data["Equip"][m]["E_IDX"]), CWLib.ConvertInt(_Data["Equip"][m]["E_Cnt"]));
             SingleTon<PlayerMgr>.Instance.SetEquipChar1(CWLib.ConvertInt(_Data["Equip"][m]["E_IDX"]), CWLib.ConvertInt(_Data["Equip"][m]["E_Char1"]));
             SingleTon<PlayerMgr>.Instance.SetEquipChar2(CWLib.ConvertInt(_Data["Equip"][m]["E_IDX"]), CWLib.ConvertInt(_Data["Equip"][m]["E_Char2"]));
-            SingleTon<PlayerMgr>.Instance.SetEquipValue(CWLib.ConvertInt(_Data["Equip"][m]["E_IDX"]), float.Parse(_Data["Equip"][m]["E_Value"]));
+            SingleTon<PlayerMgr>.Instance.SetEquipValue(CWLib.ConvertInt(_Data["Equip"][m]["E_IDX"]), CWLib.ConvertFloat(_Data["Equip"][m]["E_Value"]));
         }
         for (int n = 0; n < _Data["Commander"].Count; n++)
         {
@@ -1380,6 +1381,7 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         else
         {
             Debug.LogError("seleve pvp error!!");
+            return;
         }
         SingleTon<SystemMgr>.Instance.m_Mode = SystemMgr.GAMEMODE.PVP;
         BaseWindow<GameUIMgr>.Instance._TweenBlind.PlayReverse();

@@ -80,7 +80,7 @@ public class NetworkTest : MonoBehaviour {
 		WWWForm form = new WWWForm();
 		form.AddField("Data", szEncData);
 
-		Data data = new Data("UpdatePlayer.php", form, "UpdatePlayerStage", null);
+		Data data = new Data("UpdatePlayer.php", form, "UpdatePlayerName", null);
 		AddDatatList(data);
 
 	}
@@ -190,6 +190,7 @@ public class NetworkTest : MonoBehaviour {
 	public void StopPost()
 	{
 		StopCoroutine("Post");
+		StopCoroutine("TimeOut");
 	}
 	bool Check(JSONNode _Check)
 	{

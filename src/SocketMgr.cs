@@ -149,6 +149,9 @@ public class SocketMgr : SingleTon<SocketMgr>
         Debug.Log("Connecting!!");
         StartCoroutine("TimeOut");
 
+        if (_Socket != null)
+            _Socket.Close();
+
         try
         {
             IPHostEntry _IPHostEntry = Dns.GetHostEntry(GetIP());
@@ -198,6 +201,8 @@ public class SocketMgr : SingleTon<SocketMgr>
                 _Socket.Close();
 
             }
+            else
+                _Socket.Close();
         _Socket = null;
 
     }
@@ -216,7 +221,10 @@ public class SocketMgr : SingleTon<SocketMgr>
         int _Count = 0;
         try { _Count = _Client.EndReceive(_AR); } catch (Exception e) { print(e.ToString()); return; }
         if (_Count == 0)
+        {
+            _Client.Close();
             return;
+        }
 
         lock (this._ReceiveArray)
         {
@@ -311,6 +319,7 @@ public class SocketMgr : SingleTon<SocketMgr>
             Login();
         }
     
+        StopCoroutine("PingFuction");
         StartCoroutine("PingFuction");
     }
     void LoginResult(JSONNode _Data)

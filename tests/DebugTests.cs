@@ -1,8 +1,11 @@
 // The debug components started on their own, as their scenes would: test's number-format button,
-// and NetworkTest's guest saves reaching the server stand-in.
+// and NetworkTest's guest saves reaching the server stand-in, and its stop while a request is out.
 extern alias Server;
 
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using ServerState = Server::ServerStandIn.ServerState;
@@ -34,5 +37,44 @@ public class DebugTests : GameSession
         Assert.True(EngineLoop.RunUntil(() => ServerState.Load(StatePath).Players.Values.Any(p =>
             p.Account.StartsWith("Guest:") && p.Player["P_Name"] == "Test" &&
             p.Player["P_Stage"] == "1" && p.Player["P_Resource0"] == "110"), 60f));
+    }
+
+    [Fact]
+    public void NetworkTestSendsANameQueuedJustBeforeAStageUpdate()
+    {
+        NetworkTest kTest = new GameObject("NetworkTest").AddComponent<NetworkTest>();
+        EngineLoop.Frame();
+        // the first pass's login only
+        kTest.StopCoroutine("Run");
+        FieldInfo kIDX = typeof(NetworkTest).GetField("m_IDX", BindingFlags.NonPublic | BindingFlags.Instance);
+        Assert.True(EngineLoop.RunUntil(() => (int)kIDX.GetValue(kTest) > 0, 30f));
+
+        kTest.UpdatePlayerName();
+        kTest.UpdatePlayerStage();
+        Assert.True(EngineLoop.RunUntil(() => ServerState.Load(StatePath).Players.Values.Single().Player["P_Stage"] == "1", 30f));
+        Assert.Equal("Test", ServerState.Load(StatePath).Players.Values.Single().Player["P_Name"]);
+    }
+
+    [Fact]
+    public void NetworkTestStoppedWithARequestOutDoesNotQuit()
+    {
+        TcpListener kSilent = new TcpListener(IPAddress.Loopback, 0);
+        kSilent.Start();
+        try
+        {
+            System.Environment.SetEnvironmentVariable("GAME_HTTP", "http://127.0.0.1:" + ((IPEndPoint)kSilent.LocalEndpoint).Port + "/");
+            NetworkTest kTest = new GameObject("NetworkTest").AddComponent<NetworkTest>();
+            // its 10 s real-time limit, cut so that the test takes seconds
+            typeof(NetworkTest).GetField("_TimeOut", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(kTest, 0.5f);
+            Assert.True(EngineLoop.RunUntil(() => kSilent.Pending(), 10f));
+
+            kTest.StopPost();
+            EngineLoop.Run(2f);
+            Assert.False(EngineLoop.QuitRequested);
+        }
+        finally
+        {
+            kSilent.Stop();
+        }
     }
 }

@@ -7,6 +7,7 @@
  */
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -64,13 +65,26 @@ public class NetworkJobTests : GameSession
     [Fact]
     public void AReturningPlayerGetsTheSavedProfileAndGoesStraightToTheStage()
     {
-        int nIDX = Returning("back", 12, 3456, 70);
+        Post("UpdateEquip.php", new { UUID = "back", IDX = ServerLogin("back"), E_IDX = 1, E_Lv = 1, E_Cnt = 1, E_Char1 = -1, E_Char2 = -1, E_Value = 1.5 });
+        // on a device whose decimal separator is a comma
+        CultureInfo kCulture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        int nIDX;
+        try
+        {
+            nIDX = Returning("back", 12, 3456, 70);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = kCulture;
+        }
 
         Assert.Equal(nIDX, SingleTon<PlayerMgr>.Instance.GetIDX());
         Assert.Equal(2, SingleTon<PlayerMgr>.Instance.Tuto);
         Assert.Equal(12, SingleTon<PlayerMgr>.Instance.GetStage());
         Assert.Equal(3456, SingleTon<PlayerMgr>.Instance.GetResource(0));
         Assert.Equal(70, SingleTon<PlayerMgr>.Instance.GetResource(2));
+        Assert.Equal(1.5f, SingleTon<PlayerMgr>.Instance.GetEquipValue(1));
         Assert.Equal(SystemMgr.GAMEMODE.NORMAL, SingleTon<SystemMgr>.Instance.m_Mode);
         Assert.False(BaseWindow<AttendanceRewardMgr>.Instance.IsShow());
     }
@@ -89,6 +103,21 @@ public class NetworkJobTests : GameSession
         string szDownload = System.IO.Path.Combine(_Dir, "server", "download");
         File.WriteAllText(System.IO.Path.Combine(szDownload, "Language.csv"), LanguageTable("Coupon v2"));
         File.WriteAllText(System.IO.Path.Combine(szDownload, "versions.txt"), "Language.csv 2\n");
+        // The first fetch fails: the server stops once it has answered the login, before the game
+        // reads the answer (frames wait while the login is out).
+        PropertyInfo kPending = typeof(WWW).GetProperty("Pending", BindingFlags.NonPublic | BindingFlags.Static);
+        Boot();
+        for (int i = 0; i < 100 && !(bool)kPending.GetValue(null); i++)
+            EngineLoop.Frame();
+        Assert.True(SpinWait.SpinUntil(() => File.Exists(StatePath) && File.ReadAllText(StatePath).Contains("Guest:"), 10000));
+        _Srv.Stop();
+        Assert.True(Until(() => BaseWindow<NetWorkErrorMgr>.Instance.IsShow()));
+        Assert.NotEqual("Coupon v2", Lang(91));
+
+        // The next login fetches it.
+        StartServer(_Srv.HttpPort, _Srv.SocketPort);
+        SingleTon<SocketMgr>.Instance.DisConnect();
+        EngineLoop.Reset();
         Boot();
         Assert.True(Until(() => SingleTon<PlayerMgr>.Instance.GetIDX() > 0 && Lang(91) == "Coupon v2"));
         Assert.Equal(2, PlayerPrefs.GetInt("Language.csv"));
@@ -110,15 +139,14 @@ public class NetworkJobTests : GameSession
     {
         int nAttacker = ServerLogin("sock-a");
         int nDefender = Returning("sock-d", 3, 0, 100);
-        // The socket's 60 s real-time timeout, cut so that the test takes seconds.
-        SetPrivate(SingleTon<SocketMgr>.Instance, "_TimeOut", 2f);
         Socket kOld = GameSocket();
         Assert.True(kOld.Connected);
 
         _Srv.Stop();
         StartServer(_Srv.HttpPort, _Srv.SocketPort);
-        // The pings go unanswered, the timeout connects again, and the socket logs in.
-        Assert.True(Until(() => GameSocket() is Socket kNew && kNew != kOld && kNew.Connected));
+        // The closed connection is seen at once, sooner than two pings (30 s apart) would find it,
+        // and the socket connects again and logs in.
+        Assert.True(EngineLoop.RunUntil(() => GameSocket() is Socket kNew && kNew != kOld && kNew.Connected, 20f));
         Until(() => false, 1f);
 
         using Sock kAttacker = new Sock(_Srv.SocketPort, nAttacker);
@@ -126,6 +154,28 @@ public class NetworkJobTests : GameSession
 
         Assert.True(Until(() => SingleTon<PlayerMgr>.Instance.GetResource(2) == 90));
         Assert.True(BaseWindow<PvpResultMgr>.Instance.IsShow());
+    }
+
+    [Fact]
+    public void ASocketServerThatNeverAnswersIsLeftByTheTimeoutAndItsSocketClosed()
+    {
+        TcpListener kSilent = new TcpListener(IPAddress.Loopback, 0);
+        kSilent.Start();
+        try
+        {
+            Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", ((IPEndPoint)kSilent.LocalEndpoint).Port.ToString());
+            // The socket's 60 s real-time timeout, cut so that the test takes seconds.
+            SetPrivate(SingleTon<SocketMgr>.Instance, "_TimeOut", 0.5f);
+            Returning("silent", 3);
+            Socket kOld = GameSocket();
+
+            Assert.True(Until(() => GameSocket() != kOld));
+            Assert.True(kOld.SafeHandle.IsClosed);
+        }
+        finally
+        {
+            kSilent.Stop();
+        }
     }
 
     // ---- J09 ----

@@ -265,6 +265,8 @@ public class RewardTests : GameSession
         Assert.True(Until(() => kName.IsShow(), 10f));
         kName._Input.value = "Bravo";
         kName.Click_Accept();
+        // a stage won before the name is posted
+        Player.AddStage(1, true);
         Assert.Equal("Bravo", Player.GetName());
         Assert.True(Server(idx, p => Field(p, "P_Name") == "Bravo" && Num(p["Player"]["P_Resource1"]) == 10));
     }
