@@ -189,6 +189,8 @@ public class CheckUpgrade : MonoBehaviour {
                         {
                             int SkillIDX = SingleTon<TableMgr>.Instance.GetCommanderSkill(i, j);
                             int SkillLv = SingleTon<PlayerMgr>.Instance.GetCommanderSkill(i, j);
+                            if (SkillLv == 0)
+                                continue;
                             if (SingleTon<PlayerMgr>.Instance.GetResource(2) > SingleTon<TableMgr>.Instance.GetSkillCost(SkillIDX, SkillLv))
                                 return true;
                         }

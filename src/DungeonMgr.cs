@@ -80,7 +80,7 @@ public class DungeonMgr : ScrollPopup<DungeonMgr> {
     
     public bool CheckNext()
     {
-        if (m_nLevel + 1 >= m_nMaxLevel)
+        if (m_nLevel + 1 > m_nMaxLevel)
         {
             return false;
         }
@@ -100,6 +100,7 @@ public class DungeonMgr : ScrollPopup<DungeonMgr> {
         if (m_nLevel >= m_nMaxLevel)
         {
             m_nLevel = m_nMaxLevel;
+            m_kSelectDungeon = SingleTon<TableMgr>.Instance.GetDungeon(m_kSelectDungeon.Group, m_nLevel);
             UpdateDungeon(m_kSelectDungeon.Group, m_nLevel);
             return false;
         }

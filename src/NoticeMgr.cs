@@ -82,8 +82,8 @@ public class NoticeMgr : SingleTon<NoticeMgr>
 		if (m_kList.ContainsKey(index))
 		{
 			SingleTon<NetworkMgr>.Instance.DeleteNotice((int)Type, m_kList[index].Group, m_kList[index].Num);
-			Refresh();
 			m_kList.Remove(index);
+			Refresh();
 		}
 	}
 

@@ -176,7 +176,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
             SingleTon<PlayerMgr>.Instance.SetEquipCnt(CWLib.ConvertInt(init_data["Equip"][i]["E_IDX"]), CWLib.ConvertInt(init_data["Equip"][i]["E_Cnt"]));
             SingleTon<PlayerMgr>.Instance.SetEquipChar1(CWLib.ConvertInt(init_data["Equip"][i]["E_IDX"]), CWLib.ConvertInt(init_data["Equip"][i]["E_Char1"]));
             SingleTon<PlayerMgr>.Instance.SetEquipChar2(CWLib.ConvertInt(init_data["Equip"][i]["E_IDX"]), CWLib.ConvertInt(init_data["Equip"][i]["E_Char2"]));
-            SingleTon<PlayerMgr>.Instance.SetEquipValue(CWLib.ConvertInt(init_data["Equip"][i]["E_IDX"]), float.Parse(init_data["Equip"][i]["E_Value"]));
+            SingleTon<PlayerMgr>.Instance.SetEquipValue(CWLib.ConvertInt(init_data["Equip"][i]["E_IDX"]), CWLib.ConvertFloat(init_data["Equip"][i]["E_Value"]));
         }
         for (int i = 0; i < init_data["Commander"].Count; i++) {
             SingleTon<PlayerMgr>.Instance.SetCommanderLv(CWLib.ConvertInt(init_data["Commander"][i]["C_IDX"]), CWLib.ConvertInt(init_data["Commander"][i]["C_Lv"]));
@@ -238,6 +238,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
         this._CharGrade.Clear();
         this._CharSkill.Clear();
         this._CharSelected.Clear();
+        this._TempCharLv.Clear();
         for (int i = 0; i < SingleTon<TableMgr>.Instance.GetCharCnt(); i++) {
             this._CharLv.Add(0);
             this._TempCharLv.Add(0);
@@ -343,13 +344,13 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
             if (GetCommanderCool(0) >= 1) {
                 SetCommanderCool(0);
                 int nskill = SingleTon<TableMgr>.Instance.GetCommanderSkill(_Commander, 0);
-                return (int)(GetStageGold() * (1.0f + SingleTon<TableMgr>.Instance.GetSkill(nskill).addgold + GetCommanderSkill(_Commander, 0) * SingleTon<TableMgr>.Instance.GetSkillUpgrade(0)));
+                return (int)(GetStageGold() * (1.0f + SingleTon<TableMgr>.Instance.GetSkill(nskill).addgold + GetCommanderSkill(_Commander, 0) * SingleTon<TableMgr>.Instance.GetSkillUpgrade(nskill)));
             } else {
                 return 0;
             }
         } else {
             int nskill = SingleTon<TableMgr>.Instance.GetCommanderSkill(_Commander, 0);
-            return (int)(GetStageGold() * (1.0f + SingleTon<TableMgr>.Instance.GetSkill(nskill).addgold + GetCommanderSkill(_Commander, 0) * SingleTon<TableMgr>.Instance.GetSkillUpgrade(0)));
+            return (int)(GetStageGold() * (1.0f + SingleTon<TableMgr>.Instance.GetSkill(nskill).addgold + GetCommanderSkill(_Commander, 0) * SingleTon<TableMgr>.Instance.GetSkillUpgrade(nskill)));
         }
     }
 
@@ -603,7 +604,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
             BaseWindow<FeverMgr>.Instance.AddCritical();
         }
 
-        Mathf.Clamp(m_Stage, 0, SingleTon<TableMgr>.Instance.GetConfigStageMax());
+        m_Stage = Mathf.Clamp(m_Stage, 0, SingleTon<TableMgr>.Instance.GetConfigStageMax());
         if (bSave) {
             SingleTon<NetworkMgr>.Instance.UpdatePlayerStage();
         }
@@ -1244,7 +1245,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
         if (nType == 1) {
             AddMissionValue(10, 1);
         }
-        if (nType == 4) {
+        if (nType == 3) {
             AddMissionValue(11, 1);
         }
         if (nType == 2) {

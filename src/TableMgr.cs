@@ -717,6 +717,7 @@ public class TableMgr : SingleTon<TableMgr>
         StringReader reader = new StringReader(szValue);
         
         _LanguageTable.Clear();
+        m_kLanguage.Clear();
 
         int nCountIdx = 0;
         while (true)
@@ -2190,7 +2191,7 @@ public class TableMgr : SingleTon<TableMgr>
             pData._Level = CWLib.ConvertInt(CWCSV.GetString(pair.Key, "Level"));
             pData._Category = CWLib.ConvertInt(CWCSV.GetString(pair.Key, "Category"));
             pData._Mission = CWLib.ConvertInt(CWCSV.GetString(pair.Key, "Mission"));
-            pData._Goal = CWLib.ConvertInt(CWCSV.GetString(pair.Key, "Goal"));
+            pData._Goal = CWLib.ConvertLong(CWCSV.GetString(pair.Key, "Goal"));
             pData._RewardType = CWLib.ConvertInt(CWCSV.GetString(pair.Key, "RewardType"));
             pData._RewardValue = CWLib.ConvertInt(CWCSV.GetString(pair.Key, "RewardValue"));
 
@@ -2239,7 +2240,7 @@ public class TableMgr : SingleTon<TableMgr>
             pData._Level = CWLib.ConvertInt(CWCSV.GetString(pair.Key, "Level"));
             pData._Category = CWLib.ConvertInt(CWCSV.GetString(pair.Key, "Category"));
             pData._Mission = CWLib.ConvertInt(CWCSV.GetString(pair.Key, "Mission"));
-            pData._Goal = CWLib.ConvertInt(CWCSV.GetString(pair.Key, "Goal"));
+            pData._Goal = CWLib.ConvertLong(CWCSV.GetString(pair.Key, "Goal"));
             pData._RewardType = CWLib.ConvertInt(CWCSV.GetString(pair.Key, "RewardType"));
             pData._RewardValue = CWLib.ConvertInt(CWCSV.GetString(pair.Key, "RewardValue"));
             pData.m_szAchive = CWCSV.GetString(pair.Key, "GoogleAchive");
@@ -2434,7 +2435,7 @@ public class TableMgr : SingleTon<TableMgr>
             pData.mg_damage = CWLib.ConvertFloat(CWCSV.GetString(pair.Key, "mg_damage"));
             pData.sg_damage = CWLib.ConvertFloat(CWCSV.GetString(pair.Key, "sg_damage"));
             pData.damage = CWLib.ConvertFloat(CWCSV.GetString(pair.Key, "damage"));
-            pData.attackspeed = CWLib.ConvertInt(CWCSV.GetString(pair.Key, "attackspeed"));
+            pData.attackspeed = CWLib.ConvertFloat(CWCSV.GetString(pair.Key, "attackspeed"));
             pData.defense = CWLib.ConvertInt(CWCSV.GetString(pair.Key, "defense"));
             pData.hitrate = CWLib.ConvertFloat(CWCSV.GetString(pair.Key, "hitrate"));
             pData.crirate = CWLib.ConvertFloat(CWCSV.GetString(pair.Key, "crirate"));
@@ -2899,6 +2900,8 @@ public class TableMgr : SingleTon<TableMgr>
     void LoadGrade(bool _Crypt, string szfile = null)
     {
         GradeTable.Clear();
+        m_nMaxGrade0 = 0;
+        m_nMaxGrade1 = 0;
 
         CWLoadCSV CWCSV = new CWLoadCSV();
         string szValue = szfile;

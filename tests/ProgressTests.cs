@@ -353,6 +353,12 @@ public class ProgressTests : GameSession
         Player.RegAutoLevel(600);
         Assert.True(Play(() => Player.GetCharLv(0) >= 3, 30f));
         Assert.True(Player.GetResource(0) < dGold);
+
+        // ten stages from the one before the last end at the last, on the server too
+        Player.SetStage(9998);
+        Player.AddStage(1, true);
+        Assert.Equal(9999, Player.GetStage());
+        Assert.True(SavedWhen(p => (string)p["Player"]["P_Stage"] == "9999"));
     }
 
     // J15

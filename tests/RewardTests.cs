@@ -102,6 +102,22 @@ public class RewardTests : GameSession
     }
 
     [Fact]
+    public void WeaponsCountOnceForTheMissionOfTheirType()
+    {
+        int idx = Account("reward-weapons");
+        Boot("reward-weapons");
+        Assert.True(Until(InStage));
+
+        // a machine gun counts for its achievement (category 11), a shotgun not
+        Player.AddWeaponCnt(9, 1);
+        Assert.Equal(1.0, Player.GetMissionValue(2, 11));
+        Player.AddWeaponCnt(13, 1);
+        Assert.Equal(1.0, Player.GetMissionValue(2, 11));
+        Assert.Equal(2.0, Player.GetMissionValue(2, 9));
+        Assert.True(Server(idx, p => Num(p["Rows"]["MissionAchieve"]["11"]?["MA_Value"]) == 1 && Num(p["Rows"]["MissionAchieve"]["9"]?["MA_Value"]) == 2));
+    }
+
+    [Fact]
     public void GoldAndStageMissionProgressReachesTheServerWithTheStageUnderItsOwnMission()
     {
         // the weekly gold mission already holds 5000 from earlier days; today's daily none

@@ -53,27 +53,41 @@ public class StageTests : GameSession
     [Fact]
     public void ATeamWipedOutReloadsTheSameStage()
     {
-        // mobs at this level outlast and outgun a new team
-        Boot("stage-lose", 200000);
+        // mobs at the next to last stage outlast and outgun a new team
+        Boot("stage-lose", 9998);
         Assert.True(Play(() => SceneIsStage() && SingleTon<StageMgr>.Instance.m_StageReady, 30f));
         StageMgr kFirst = SingleTon<StageMgr>.Instance;
 
         Assert.True(Play(() => kFirst == null, 300f));
         Assert.True(Play(() => SceneIsStage() && SingleTon<StageMgr>.Instance.m_StageReady, 30f));
-        Assert.Equal(200000, SingleTon<PlayerMgr>.Instance.GetStage());
+        Assert.Equal(9998, SingleTon<PlayerMgr>.Instance.GetStage());
         Assert.Equal(SystemMgr.GAMEMODE.NORMAL, SingleTon<SystemMgr>.Instance.m_Mode);
     }
 
     [Fact]
     public void TheTutorialDungeonClearedEndsTheTutorial()
     {
-        Boot("stage-tuto");
-        Assert.True(Play(() => SceneIsStage() && SingleTon<StageMgr>.Instance.m_StageReady, 30f));
-        Assert.Equal(SystemMgr.GAMEMODE.TUTO_DUNGEON, SingleTon<SystemMgr>.Instance.m_Mode);
+        // on a device whose decimal separator is a comma, with an equipment value saved
+        int idx = int.Parse((string)ServerLogin("stage-tuto")["IDX"]);
+        Post("UpdateEquip.php", new { UUID = SystemInfo.deviceUniqueIdentifier, IDX = idx, E_IDX = 0, E_Lv = 1, E_Cnt = 1, E_Char1 = -1, E_Char2 = -1, E_Value = 1.5 });
+        System.Globalization.CultureInfo kCulture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Boot("stage-tuto");
+            Assert.True(Play(() => SceneIsStage() && SingleTon<StageMgr>.Instance.m_StageReady, 30f));
+            Assert.Equal(SystemMgr.GAMEMODE.TUTO_DUNGEON, SingleTon<SystemMgr>.Instance.m_Mode);
 
-        Assert.True(Play(() => SingleTon<SystemMgr>.Instance.m_Mode == SystemMgr.GAMEMODE.NORMAL, 300f));
+            Assert.True(Play(() => SingleTon<SystemMgr>.Instance.m_Mode == SystemMgr.GAMEMODE.NORMAL, 300f));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = kCulture;
+        }
         Assert.Equal(2, SingleTon<PlayerMgr>.Instance.Tuto);
         Assert.Equal(0, SingleTon<PlayerMgr>.Instance.GetStage());
+        // the saved profile put back after the tutorial reads the value as saved
+        Assert.Equal(1.5f, SingleTon<PlayerMgr>.Instance.GetEquipValue(0));
         StageMgr kTutorial = SingleTon<StageMgr>.Instance;
         Assert.True(Play(() => kTutorial == null && SceneIsStage() && SingleTon<StageMgr>.Instance.m_StageReady, 30f));
         Assert.True(Play(() => (string)ServerLogin("stage-tuto")["Tuto"] == "2", 30f));
