@@ -159,7 +159,8 @@ public class CWAI : MonoBehaviour
         Vector3 vDir = m_gEnemy.transform.position - transform.position;
         float fdist = Vector3.Distance(m_gEnemy.transform.position,transform.position) - (m_Range-1f);
 
-        Vector3 vEnd = m_gEnemy.transform.position + vDir*fdist;
+        // The end point lies on the way to the target, m_Range - 1 short of it.
+        Vector3 vEnd = transform.position + vDir.normalized*fdist;
         vEnd.y = transform.position.y;
 
         while (true)
@@ -167,14 +168,9 @@ public class CWAI : MonoBehaviour
             if (m_gEnemy == null)
                 break;
 
-            vDir = m_gEnemy.transform.position - transform.position;
+            transform.position = Vector3.MoveTowards(transform.position, vEnd, m_Speed * Time.deltaTime);
 
-            vDir.y = 0;
-
-            // vDir is not normalized, so each frame's step grows with the distance to the target.
-            transform.position += vDir * m_Speed * Time.deltaTime;
-
-            fdist = Vector3.Distance(m_gEnemy.transform.position, vEnd);
+            fdist = Vector3.Distance(transform.position, vEnd);
             if (fdist < 0.2)
                 break;
 

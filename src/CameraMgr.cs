@@ -88,12 +88,14 @@ public class CameraMgr : SingleTon<CameraMgr>
             // second of shaking.
             transform.localPosition = _Position + Random.insideUnitSphere * 0.05f;
             _Shake -= Time.deltaTime * 1f;
+            // The shake is over: a second later ShakeEnd lets the next one start.
+            if (_Shake <= 0f)
+                Invoke("ShakeEnd", 1f);
         }
         else
         {
             _Shake = 0f;
             transform.localPosition = _Position;
-            Invoke("ShakeEnd", 1f);
         }
         if (Focus != null && Focus.IsCameraFollow() )
         {

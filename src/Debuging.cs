@@ -71,13 +71,14 @@ public class Debuging : MonoBehaviour {
     {
         while (true)
         {
-            // A null slot makes Run wait, collect all SkillBtt objects again, and restart from the
-            // first one.
-            if(m_SkillBtt[m_nCount] == null)
+            // No list yet, an empty one or a null slot makes Run wait, collect all SkillBtt objects
+            // again, and restart from the first one.
+            if(m_SkillBtt == null || m_SkillBtt.Length == 0 || m_SkillBtt[m_nCount] == null)
             {
                 yield return new WaitForSeconds(Delaytime);
                 m_SkillBtt = GameObject.FindGameObjectsWithTag("SkillBtt");
                 m_nCount = 0;
+                continue;
             }
             
             m_SkillBtt[m_nCount].SendMessage("OnClick");

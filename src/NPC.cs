@@ -426,7 +426,7 @@ public class NPC : MonoBehaviour
         {
             if(_EnemyList[i] == null)
             {
-                return;
+                continue;
             }
             if (UnityEngine.Random.Range(0, 10000) / 100.0f <= GetHitRate() - _EnemyList[i].GetEvasionRate())
             {

@@ -35,7 +35,7 @@ public class NPCMgr : SingleTon<NPCMgr>
             if(kChar == _NPC)
             {
                 Debug.Log("중복 ");
-                return _CharList.Count - 1;
+                return _CharList.IndexOf(_NPC);
             }
         }
         _CharList.Add(_NPC);

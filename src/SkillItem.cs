@@ -167,7 +167,7 @@ public class SkillItem : DynamicScrollItem
 			TableMgr.Grade grade = SingleTon<TableMgr>.Instance.GetGrade(0, num);
 			int num2 = SingleTon<PlayerMgr>.Instance.AddCommanderSkill(selectedCommander, _Num, 1, skill.maxupgrade_grade * grade._Grade_Step);
 			string msg = string.Format("Level: {0}", num2);
-			SingleTon<ShowProductionMgr>.Instance.Show(ShowProductionMgr.TYPE.SKILLGET, msg, _Num, null);
+			SingleTon<ShowProductionMgr>.Instance.Show(ShowProductionMgr.TYPE.SKILLGET, msg, _SkillNum, null);
 			SetScreen();
 			BaseWindow<StageUIMgr>.Instance.SkillCheck();
 			BaseWindow<CommanderMgr>.Instance.CommanderSelect(BaseWindow<CommanderMgr>.Instance.GetSelectedCommander());

@@ -27,6 +27,8 @@ public class SkillMgr : SingleTon<SkillMgr> {
 		public TableMgr.Skill       m_kSkill;
 		bool            m_bPlayed;
 		bool			m_bClosed;
+		// This cast's apply time: the table's, or a projectile's flight time.
+		float			m_fApplaytime;
 
 		public Skilldata()
 		{
@@ -73,7 +75,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 		{
 			m_kNPC.SetRange (m_kSkill.range);
 
-			int n = m_kNPC.GetNumber ();
+			int n = m_kNPC._PrefabNum;
 			int nSkillLv = FindCharSkillLv(n,m_kSkill._IDX);
 
 			float fdamage = m_kSkill.damage + nSkillLv * m_kSkill._Upgrade;
@@ -169,8 +171,8 @@ public class SkillMgr : SingleTon<SkillMgr> {
 			CWAI ai = gSpw.GetComponent<CWAI>();
 			if(ai != null)
 			{
-				int n = m_kNPC.GetNumber();
-                int powerlv = SingleTon<PlayerMgr>.Instance.GetCharSkill(n, m_nSkillUIIndex );
+				int n = m_kNPC._PrefabNum;
+                int powerlv = FindCharSkillLv(n, m_kSkill._IDX);
 				ai.SetDamage(m_kSkill.damage  * powerlv );
                 ai.m_gOwner = m_kNPC;
 			}
@@ -215,6 +217,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
             m_bflag = false;
 			m_kNPC = kNPC;
 			m_kSkill = kSkill;
+			m_fApplaytime = kSkill.applaytime;
 
 
 			Vector3 vstart;
@@ -330,9 +333,9 @@ public class SkillMgr : SingleTon<SkillMgr> {
             vend = m_kNPC._Enemy.transform.position;
 			if(weapon != null)
             {
-				// Shoot returns the flight time, which replaces applaytime. Run then applies the
-				// skill, and the target-effect timer fires, when the projectile arrives.
-				m_kSkill.applaytime = SingleTon<SkillMgr>.Instance.Shoot (weapon, vstart, vend, m_kSkill.shoottype, m_kSkill.shooter_speed, m_kSkill.applaytime,m_kSkill.target_effect,new CallBackCloseEvent(ShootClose));				
+				// Shoot returns the flight time, which replaces this cast's apply time. Run then
+				// applies the skill, and the target-effect timer fires, when the projectile arrives.
+				m_fApplaytime = SingleTon<SkillMgr>.Instance.Shoot (weapon, vstart, vend, m_kSkill.shoottype, m_kSkill.shooter_speed, m_kSkill.applaytime,m_kSkill.target_effect,new CallBackCloseEvent(ShootClose));				
             }
 			if ( m_kSkill.target_effect > 0 )
 			{
@@ -347,7 +350,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
                 if ( m_kNPC._Enemy)
 				{
 					m_vTargetTrans = m_kNPC._Enemy.transform;
-					CWLib.TimerFuc(m_kSkill.applaytime,new CallBackCloseEvent(TargetEffectRun));
+					CWLib.TimerFuc(m_fApplaytime,new CallBackCloseEvent(TargetEffectRun));
 				}
 			}
 			m_kNPC.BeginSkill(m_kSkill);
@@ -413,7 +416,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 			// m_bflag limits the apply step to a single call per cast.
 			if (!m_bflag)
             {
-				if (m_fPasstime >= m_kSkill.applaytime)
+				if (m_fPasstime >= m_fApplaytime)
 				{
 					m_bflag = true;
                 

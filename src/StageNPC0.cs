@@ -50,6 +50,7 @@ public class StageNPC0 : NPC
 		if( skill.hp > 0f )
 		{
 			_HP += GetHPMax() * skill.hp;
+			_HP = Mathf.Clamp( _HP, 0f, GetHPMax() );
 		}
 		
 		if( skill.hitrate > 0f )
@@ -77,7 +78,7 @@ public class StageNPC0 : NPC
 		if( _HP > 0f  )
 		{
 			_HP += SingleTon<PlayerMgr>.Instance.GetCharHP(_PrefabNum) *_Per + starthp;
-			_HP = Mathf.Clamp( _HP, 0f, SingleTon<PlayerMgr>.Instance.GetCharHP(_PrefabNum) );
+			_HP = Mathf.Clamp( _HP, 0f, GetHPMax() );
 		}
 	}
 

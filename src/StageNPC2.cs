@@ -62,6 +62,7 @@ public class StageNPC2 : StageNPC1
 		if( skill.hp > 0f )
 		{
 			_HP += GetHPMax() * skill.hp;
+			_HP = Mathf.Clamp( _HP, 0f, GetHPMax() );
 		}
 	}
 

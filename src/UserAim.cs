@@ -45,12 +45,11 @@ public class UserAim : SingleTon<UserAim> {
 		kNPC.SetAim(flag);
     }
 	/// <summary>
-	/// Puts farther hits first. The difference is truncated, so hits less than a unit apart compare
-	/// as equal.
+	/// Puts farther hits first.
 	/// </summary>
 	static int CompareData(RaycastHit a , RaycastHit b)
 	{
-		return (int)(b.distance - a.distance);
+		return b.distance.CompareTo(a.distance);
 	}
 	void Update () {
 

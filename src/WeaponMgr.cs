@@ -327,16 +327,13 @@ public class WeaponMgr : ScrollPopup<WeaponMgr>
     }
 
     /// <summary>
-    /// Passes nWeapon to the scene NPC of every listed character that NPCMgr finds.
+    /// Passes nWeapon to the scene NPC of character nChar, if NPCMgr finds one.
     /// </summary>
-    private void ChangeWeapon(int nWeapon)
+    private void ChangeWeapon(int nChar, int nWeapon)
     {
-        for (int i = 0; i < _CharIDXList.Count; i++)
-        {
-            NPC _npc = SingleTon<NPCMgr>.Instance.FindCharNPC(_CharIDXList[i]);
-            if (_npc)
-                _npc.ChangeWeapon(nWeapon);
-        }
+        NPC _npc = SingleTon<NPCMgr>.Instance.FindCharNPC(nChar);
+        if (_npc)
+            _npc.ChangeWeapon(nWeapon);
     }
 
     protected override void Close()
@@ -351,7 +348,7 @@ public class WeaponMgr : ScrollPopup<WeaponMgr>
                 SingleTon<PlayerMgr>.Instance.UpdateCharWeapon(_CharIDXList[i], _CharWeaponList[i]);
 
                 // 씬에서도 변경
-                ChangeWeapon(_CharWeaponList[i]);
+                ChangeWeapon(_CharIDXList[i], _CharWeaponList[i]);
             }
         }
 

@@ -119,6 +119,7 @@ public class ProgressTests : GameSession
     [Fact]
     public void SkillsLevelUpWithinTheGradeAndTheActiveSkillIsChosen()
     {
+        Post("UpdateCommander.php", new { C_IDX = 1, C_Lv = 1, C_Grade = 5, C_Skill0 = 1, C_Skill1 = 1, C_Skill2 = 1, C_Skill3 = 1 });
         Boot(0, 0, 1000);
         CharMgr kChar = BaseWindow<CharMgr>.Instance;
         kChar.Show();
@@ -150,6 +151,13 @@ public class ProgressTests : GameSession
         Assert.True(Until(() => Player.GetCommanderLv(0) == 1));
         ((SkillItem)kCommander._DynamicScroll[1].GetItem(0)).Click_SkillUp();
         Assert.True(Until(() => Player.GetCommanderSkill(0, 0) == 2));
+        // commander 1's second slot holds another skill number: the display shows that skill's icon
+        kCommander._DynamicScroll[0].GetItem(1).OnClick();
+        ((SkillItem)kCommander._DynamicScroll[1].GetItem(1)).Click_SkillUp();
+        Assert.True(Until(() => Player.GetCommanderSkill(1, 1) == 2));
+        Transform kShows = SingleTon<ShowProductionMgr>.Instance.transform;
+        GameObject gShown = kShows.GetChild(kShows.childCount - 1).gameObject;
+        Assert.Equal(SingleTon<TableMgr>.Instance.GetSkill(SingleTon<TableMgr>.Instance.GetCommanderSkill(1, 1)).icon, CyraLio.CWLib.FindChild(gShown, "Sprite_Item").GetComponentInChildren<UISprite>().spriteName);
 
         Assert.True(SavedWhen(p => (string)p["Rows"]["Commander"]?["0"]?["C_Skill0"] == "2"));
         JsonNode kSaved = Saved()["Rows"]["Char"]["0"];
@@ -190,7 +198,10 @@ public class ProgressTests : GameSession
     public void AWeaponIsEquippedAndUpgradedOnlyWithEnoughParts()
     {
         Post("UpdateWeapon.php", new { W_IDX = 1, W_Lv = 1, W_Cnt = 2, W_Char = -1 });
+        Post("UpdateChar.php", new { C_IDX = 1, C_Lv = 1, C_Weapon = 5, C_Grade = 1, C_Selected = -1 });
+        Post("UpdatePlayer.php", new { P_Char1 = 1 });
         Boot(0, 0, 0);
+        Weapon kOther = SingleTon<NPCMgr>.Instance.FindCharNPC(1).GetComponentInChildren<Weapon>();
         WeaponMgr kMgr = BaseWindow<WeaponMgr>.Instance;
         kMgr.Show();
         kMgr._DynamicScroll[1].GetItem(0).OnClick();
@@ -204,6 +215,9 @@ public class ProgressTests : GameSession
 
         kMgr.Click_OK();
         Assert.Equal(1, Player.GetCharWeapon(0));
+        // the other character in the scene keeps its weapon
+        EngineLoop.Frame();
+        Assert.True(kOther != null);
         Assert.True(SavedWhen(p => (string)p["Rows"]["Char"]["0"]["C_Weapon"] == "1" && (string)p["Rows"]["Weapon"]["1"]["W_Char"] == "0"));
         JsonNode kSaved = Saved()["Rows"]["Weapon"]["1"];
         Assert.Equal("2", (string)kSaved["W_Lv"]);
@@ -376,10 +390,29 @@ public class ProgressTests : GameSession
     }
 
     [Fact]
+    public void AProjectileSkillLeavesItsTableTimingAsItIs()
+    {
+        Boot(0, 0, 0);
+        // the first character's skill as a projectile skill (none ships)
+        TableMgr.Skill kSkill = SingleTon<TableMgr>.Instance.GetSkill(SingleTon<TableMgr>.Instance.GetCharSkill(0, 0));
+        kSkill.shooter_prefrb = 1;
+        kSkill.shooter_speed = 20f;
+        float fApply = kSkill.applaytime;
+        Assert.True(Play(() => SingleTon<StageMgr>.Instance.IsBattle(), 30f));
+
+        BaseWindow<GameUIMgr>.Instance._CharBtn[0].Click_Skill();
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<Shooter>());
+        Assert.Equal(fApply, kSkill.applaytime);
+    }
+
+    [Fact]
     public void ACommandersSkillFiresFromItsSlotOnceItsCooldownIsOver()
     {
         Post("UpdateCommander.php", new { C_IDX = 0, C_Lv = 1, C_Grade = 1, C_Skill0 = 1, C_Skill1 = 1, C_Skill2 = 0, C_Skill3 = 0 });
         Boot(0, 0, 0);
+        // no hits: the character stays at full health
+        NPC kChar = SingleTon<NPCMgr>.Instance.GetCharList(0);
+        kChar.Mujuk = true;
         StageUIMgr kHud = BaseWindow<StageUIMgr>.Instance;
         var kCasts = (System.Collections.IList)typeof(SkillMgr).GetField("m_kData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SingleTon<SkillMgr>.Instance);
         Assert.True(Play(() => SingleTon<StageMgr>.Instance.IsBattle(), 30f));
@@ -394,6 +427,9 @@ public class ProgressTests : GameSession
         Assert.True(Player.GetCommanderCool(1) < 0.01);
         kHud.Click_Skill(1);
         Assert.Single(kCasts);
+        // the heal applied: no more than the maximum
+        EngineLoop.Run(0.5f);
+        Assert.Equal(kChar.GetHPMax(), kChar.GetNowHP());
     }
 
     // J16
@@ -443,6 +479,12 @@ public class ProgressTests : GameSession
         Assert.Equal(1, CameraMgr.m_Select);
         Assert.Same(kChar, SingleTon<CameraMgr>.Instance.Focus);
         Assert.Equal(kChar.GetCameraDummy().position, SingleTon<CameraMgr>.Instance.transform.position);
+
+        // a shake asked for after idle frames runs its half second
+        EngineLoop.Run(2f);
+        SingleTon<CameraMgr>.Instance.ShakeStart(0.5f);
+        EngineLoop.Run(0.2f);
+        Assert.True((float)typeof(CameraMgr).GetField("_Shake", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SingleTon<CameraMgr>.Instance) > 0f);
     }
 
     // J14
@@ -452,12 +494,17 @@ public class ProgressTests : GameSession
         Boot(0, 0, 0);
         Assert.True(Play(() => SingleTon<StageMgr>.Instance.IsBattle(), 30f));
         NPC kChar = SingleTon<NPCMgr>.Instance.GetCharList(0);
-        StageNPC1 kMob = null;
+        StageNPC1 kMob = null, kFar = null;
         for (int i = 0; i < SingleTon<NPCMgr>.Instance.GetMobNPCCnt(); i++)
             if (SingleTon<NPCMgr>.Instance.GetMobNPC(i) != kChar._Enemy)
-                kMob = (StageNPC1)SingleTon<NPCMgr>.Instance.GetMobNPC(i);
+            {
+                if (kMob == null) kMob = (StageNPC1)SingleTon<NPCMgr>.Instance.GetMobNPC(i);
+                else kFar = (StageNPC1)SingleTon<NPCMgr>.Instance.GetMobNPC(i);
+            }
 
         kMob.transform.position = new Vector3(6f, 0f, 4f); // clear of the other mobs' points
+        // another mob on the same ray, half a unit behind: the nearer one is taken
+        kFar.transform.position = kMob.transform.position + (kMob.transform.position - Camera.main.transform.position).normalized * 0.5f;
         Vector3 vScreen = Camera.main.WorldToScreenPoint(kMob.transform.position);
         Input.Tap(vScreen.x, vScreen.y);
         EngineLoop.Frame();

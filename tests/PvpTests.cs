@@ -209,6 +209,37 @@ public class PvpTests : GameSession
         Assert.Contains((string)mine["POINT"], new[] { "30", "10", "15" });
     }
 
+    [Fact]
+    public void AnOpponentsSummonHitsAtItsSkillLevelAndStopsShortOfItsTarget()
+    {
+        // the opponent fields character 1 with its first skill at level 3 and casts it by auto-skill
+        int foe = Other("foe");
+        Post("UpdateChar.php", new { UUID = "foe", IDX = foe, C_IDX = 1, C_Lv = 1, C_Weapon = 5, C_Grade = 1, C_Skill0 = 3, C_Skill1 = 0, C_Selected = -1 });
+        Post("UpdatePlayer.php", new { UUID = "foe", IDX = foe, P_Char0 = 1, p_AutoSkilltime = DateTime.Now.AddHours(1).Ticks });
+        Enter();
+        // that skill summons a helper (none ships)
+        TableMgr.Skill kSkill = SingleTon<TableMgr>.Instance.GetSkill(SingleTon<TableMgr>.Instance.GetCharSkill(1, 0));
+        kSkill.summon = "Helper";
+        Challenge(foe);
+        // the battle held and my character unhurt by the skill's own hit
+        SingleTon<StageMgr>.Instance.Play(false);
+        SingleTon<NPCMgr>.Instance.GetCharList(0).Mujuk = true;
+
+        CWAI kUnit = null;
+        // the first auto-skill round comes before the battle and fails; the next one casts
+        Assert.True(Play(() => (kUnit = UnityEngine.Object.FindObjectOfType<CWAI>()) != null, 90f));
+        Assert.Equal(10f + kSkill.damage * 3, kUnit.m_Damage);
+
+        // 6 units off my only character, its target: after a second it follows and stops 4 short
+        Vector3 vChar = SingleTon<NPCMgr>.Instance.GetCharList(0).transform.position;
+        kUnit.transform.position = vChar + new Vector3(6f, 0f, 0f);
+        EngineLoop.Run(1.8f);
+        Vector3 vAt = kUnit.transform.position;
+        EngineLoop.Run(0.1f);
+        Assert.Equal(vAt, kUnit.transform.position);
+        Assert.InRange(Vector3.Distance(new Vector3(vAt.x, vChar.y, vAt.z), vChar), 2.5f, 4f);
+    }
+
     // The goal reached by one side: what NPC.Die counts as units go down.
     void Finish(int idx, bool bWin)
     {
