@@ -4,7 +4,6 @@ extern alias Server;
 
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -58,9 +57,7 @@ public class DebugTests : GameSession
     [Fact]
     public void NetworkTestStoppedWithARequestOutDoesNotQuit()
     {
-        TcpListener kSilent = new TcpListener(IPAddress.Loopback, 0);
-        kSilent.Start();
-        try
+        Silent(kSilent =>
         {
             System.Environment.SetEnvironmentVariable("GAME_HTTP", "http://127.0.0.1:" + ((IPEndPoint)kSilent.LocalEndpoint).Port + "/");
             NetworkTest kTest = new GameObject("NetworkTest").AddComponent<NetworkTest>();
@@ -71,10 +68,6 @@ public class DebugTests : GameSession
             kTest.StopPost();
             EngineLoop.Run(2f);
             Assert.False(EngineLoop.QuitRequested);
-        }
-        finally
-        {
-            kSilent.Stop();
-        }
+        });
     }
 }

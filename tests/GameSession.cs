@@ -4,13 +4,16 @@
  * the game is pointed at it (GAME_HTTP, GAME_SOCKET_PORT) and keeps its PlayerPrefs in the same
  * folder (UNITY_DATA). Dispose ends the session and removes the folder; a class with more to undo
  * overrides it and calls base.Dispose(). Beside that: requests to the server, the game's boot, frames
- * of play, the server's state.json and another player's socket.
+ * of play, the server's state.json, another player's socket, a device's culture and a port that
+ * never answers.
  */
 extern alias Server;
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
@@ -95,6 +98,24 @@ public abstract class GameSession : IDisposable
     protected static bool SceneIsStage()
     {
         return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Stage" && GameObject.Find("StageMgr") != null;
+    }
+
+    // The body run as on a device of this culture (de-DE: a comma as decimal separator).
+    protected static void InCulture(string name, Action body)
+    {
+        CultureInfo kCulture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo(name);
+        try { body(); }
+        finally { CultureInfo.CurrentCulture = kCulture; }
+    }
+
+    // The body given a listener on a free loopback port that takes connections and never answers.
+    protected static void Silent(Action<TcpListener> body)
+    {
+        TcpListener kSilent = new TcpListener(IPAddress.Loopback, 0);
+        kSilent.Start();
+        try { body(kSilent); }
+        finally { kSilent.Stop(); }
     }
 
     protected static PlayerMgr Player { get { return SingleTon<PlayerMgr>.Instance; } }

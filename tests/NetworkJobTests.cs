@@ -7,7 +7,6 @@
  */
 using System;
 using System.Diagnostics;
-using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -67,17 +66,8 @@ public class NetworkJobTests : GameSession
     {
         Post("UpdateEquip.php", new { UUID = "back", IDX = ServerLogin("back"), E_IDX = 1, E_Lv = 1, E_Cnt = 1, E_Char1 = -1, E_Char2 = -1, E_Value = 1.5 });
         // on a device whose decimal separator is a comma
-        CultureInfo kCulture = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-        int nIDX;
-        try
-        {
-            nIDX = Returning("back", 12, 3456, 70);
-        }
-        finally
-        {
-            CultureInfo.CurrentCulture = kCulture;
-        }
+        int nIDX = 0;
+        InCulture("de-DE", () => nIDX = Returning("back", 12, 3456, 70));
 
         Assert.Equal(nIDX, SingleTon<PlayerMgr>.Instance.GetIDX());
         Assert.Equal(2, SingleTon<PlayerMgr>.Instance.Tuto);
@@ -159,9 +149,7 @@ public class NetworkJobTests : GameSession
     [Fact]
     public void ASocketServerThatNeverAnswersIsLeftByTheTimeoutAndItsSocketClosed()
     {
-        TcpListener kSilent = new TcpListener(IPAddress.Loopback, 0);
-        kSilent.Start();
-        try
+        Silent(kSilent =>
         {
             Environment.SetEnvironmentVariable("GAME_SOCKET_PORT", ((IPEndPoint)kSilent.LocalEndpoint).Port.ToString());
             // The socket's 60 s real-time timeout, cut so that the test takes seconds.
@@ -171,11 +159,7 @@ public class NetworkJobTests : GameSession
 
             Assert.True(Until(() => GameSocket() != kOld));
             Assert.True(kOld.SafeHandle.IsClosed);
-        }
-        finally
-        {
-            kSilent.Stop();
-        }
+        });
     }
 
     // ---- J09 ----
@@ -308,9 +292,7 @@ public class NetworkJobTests : GameSession
     [Fact]
     public void AServerThatNeverAnswersTimesOutToTheErrorPopup()
     {
-        TcpListener kSilent = new TcpListener(IPAddress.Loopback, 0);
-        kSilent.Start();
-        try
+        Silent(kSilent =>
         {
             Environment.SetEnvironmentVariable("GAME_HTTP", "http://127.0.0.1:" + ((IPEndPoint)kSilent.LocalEndpoint).Port + "/");
             // The 10 s real-time timeout, cut so that the test takes seconds.
@@ -320,10 +302,6 @@ public class NetworkJobTests : GameSession
             Assert.True(Until(() => BaseWindow<NetWorkErrorMgr>.Instance.IsShow()));
             Assert.Equal(Lang(3), BaseWindow<NetWorkErrorMgr>.Instance._Label[0].text);
             Assert.Equal(0f, Time.timeScale);
-        }
-        finally
-        {
-            kSilent.Stop();
-        }
+        });
     }
 }

@@ -70,20 +70,14 @@ public class StageTests : GameSession
         // on a device whose decimal separator is a comma, with an equipment value saved
         int idx = int.Parse((string)ServerLogin("stage-tuto")["IDX"]);
         Post("UpdateEquip.php", new { UUID = SystemInfo.deviceUniqueIdentifier, IDX = idx, E_IDX = 0, E_Lv = 1, E_Cnt = 1, E_Char1 = -1, E_Char2 = -1, E_Value = 1.5 });
-        System.Globalization.CultureInfo kCulture = System.Globalization.CultureInfo.CurrentCulture;
-        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-        try
+        InCulture("de-DE", () =>
         {
             Boot("stage-tuto");
             Assert.True(Play(() => SceneIsStage() && SingleTon<StageMgr>.Instance.m_StageReady, 30f));
             Assert.Equal(SystemMgr.GAMEMODE.TUTO_DUNGEON, SingleTon<SystemMgr>.Instance.m_Mode);
 
             Assert.True(Play(() => SingleTon<SystemMgr>.Instance.m_Mode == SystemMgr.GAMEMODE.NORMAL, 300f));
-        }
-        finally
-        {
-            System.Globalization.CultureInfo.CurrentCulture = kCulture;
-        }
+        });
         Assert.Equal(2, SingleTon<PlayerMgr>.Instance.Tuto);
         Assert.Equal(0, SingleTon<PlayerMgr>.Instance.GetStage());
         // the saved profile put back after the tutorial reads the value as saved
