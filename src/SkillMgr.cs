@@ -57,8 +57,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
             }
 			else if(m_kSkill.attacktype == 0)
 			{
-				NPC n = m_kNPC;
-                n.ApplaySkill(m_kSkill);
+                m_kNPC.ApplaySkill(m_kSkill);
             }
 			else
 			{
@@ -75,8 +74,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 		{
 			m_kNPC.SetRange (m_kSkill.range);
 
-			int n = m_kNPC._PrefabNum;
-			int nSkillLv = FindCharSkillLv(n,m_kSkill._IDX);
+			int nSkillLv = FindCharSkillLv(m_kNPC._PrefabNum,m_kSkill._IDX);
 
 			float fdamage = m_kSkill.damage + nSkillLv * m_kSkill._Upgrade;
             m_kNPC.Judgement (fdamage);
@@ -103,8 +101,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
             }
             else if (m_kSkill.attacktype == 0)
             {
-                NPC n = m_kNPC;
-                n.ApplaySkill(m_kSkill);
+                m_kNPC.ApplaySkill(m_kSkill);
             }
             else
             {
@@ -139,8 +136,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 			}
 			else if(m_kSkill.attacktype == 0 )
 			{
-				NPC n = m_kNPC;
-				SingleTon<EffectMgr>.Instance.CreateEffect(n.transform,m_kSkill.target_effect);					
+				SingleTon<EffectMgr>.Instance.CreateEffect(m_kNPC.transform,m_kSkill.target_effect);					
 
 			}
 			else
@@ -171,8 +167,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 			CWAI ai = gSpw.GetComponent<CWAI>();
 			if(ai != null)
 			{
-				int n = m_kNPC._PrefabNum;
-                int powerlv = FindCharSkillLv(n, m_kSkill._IDX);
+                int powerlv = FindCharSkillLv(m_kNPC._PrefabNum, m_kSkill._IDX);
 				ai.SetDamage(m_kSkill.damage  * powerlv );
                 ai.m_gOwner = m_kNPC;
 			}
