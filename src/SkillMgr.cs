@@ -20,7 +20,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 		CallBackCloseEvent closeEvent;
 		int		m_nSkillUIIndex;
 		bool    m_bCommnder;
-        bool m_bflag;
+        bool m_bApplied;
 		public NPC		m_kNPC;
 		public float m_ftime;
 		public float m_fPasstime;
@@ -108,7 +108,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
                 Applay_Enemy(m_kNPC._Enemy);
             }
         }
-        void CloseFuc1()
+        void ShowWeaponFuc()
 		{
 			m_kNPC.ShowWeapon(true);
 
@@ -152,7 +152,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 		/// Runs at applaytime for summon skills. It picks an enemy if none is set, scales the
 		/// summon's damage by the caster's skill power level, and places the summon near the enemy.
 		/// </summary>
-		void CloseFuc3()
+		void SummonFuc()
 		{
             if (m_kNPC._Enemy == null)
             {
@@ -209,7 +209,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 			m_bClosed = false;
 			closeEvent = _CloseEvent;
 			m_ftime = Time.time;
-            m_bflag = false;
+            m_bApplied = false;
 			m_kNPC = kNPC;
 			m_kSkill = kSkill;
 			m_fApplaytime = kSkill.applaytime;
@@ -257,7 +257,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
                 weapon = SingleTon<ResourceMgr>.Instance.GetPrefab("Shooter", m_kSkill.shooter_prefrb);
 
 				// With a body dummy, the spawned weapon is attached to the NPC and destroyed when
-				// the animation ends. Without one, CloseFuc1 shows the NPC's own weapon again
+				// the animation ends. Without one, ShowWeaponFuc shows the NPC's own weapon again
 				// after the animation time.
 				if( m_kSkill.shooter_body.Length > 0 )
 				{
@@ -266,7 +266,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 				}
 				else
 				{
-					CWLib.TimerFuc(ft,new CallBackCloseEvent(CloseFuc1));
+					CWLib.TimerFuc(ft,new CallBackCloseEvent(ShowWeaponFuc));
 				}
             }
 			if(  m_kSkill.shooter_body.Length > 0 && weapon)
@@ -302,7 +302,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 			
 			if( m_kSkill.summon.Length > 0 )
 			{
-				CWLib.TimerFuc(m_kSkill.applaytime,new CallBackCloseEvent(CloseFuc3));
+				CWLib.TimerFuc(m_kSkill.applaytime,new CallBackCloseEvent(SummonFuc));
 			}
             if (m_kSkill.stun == 1 && m_kNPC._Enemy)
             {
@@ -408,12 +408,12 @@ public class SkillMgr : SingleTon<SkillMgr> {
                 m_ftime = Time.time;
             }
 			m_fPasstime = Time.time - m_ftime;
-			// m_bflag limits the apply step to a single call per cast.
-			if (!m_bflag)
+			// m_bApplied limits the apply step to a single call per cast.
+			if (!m_bApplied)
             {
 				if (m_fPasstime >= m_fApplaytime)
 				{
-					m_bflag = true;
+					m_bApplied = true;
                 
                     if(m_nSkillUIIndex == -1)
                     {
