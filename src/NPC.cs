@@ -652,10 +652,10 @@ public class NPC : MonoBehaviour
     {
         _Enemy = gEnemy;
         TurnChar(_Enemy.transform.position - transform.position);
-        Vector3 zangle = _Weapon.transform.localEulerAngles;
-        float nqq = _Enemy.transform.position.y - transform.position.y;
-        zangle.x = nqq * 5;
-        _Weapon.transform.localEulerAngles = zangle;
+        Vector3 vAngle = _Weapon.transform.localEulerAngles;
+        float fHeight = _Enemy.transform.position.y - transform.position.y;
+        vAngle.x = fHeight * 5;
+        _Weapon.transform.localEulerAngles = vAngle;
     }
     public void AimEnd()
     {
@@ -697,10 +697,10 @@ public class NPC : MonoBehaviour
                 }
 
                 TurnChar(_Enemy.transform.position - transform.position);
-                Vector3 zangle = _Weapon.transform.localEulerAngles;
-                float nqq = _Enemy.transform.position.y - transform.position.y;
-                zangle.x = nqq * 5;
-                _Weapon.transform.localEulerAngles = zangle;
+                Vector3 vAngle = _Weapon.transform.localEulerAngles;
+                float fHeight = _Enemy.transform.position.y - transform.position.y;
+                vAngle.x = fHeight * 5;
+                _Weapon.transform.localEulerAngles = vAngle;
                 break;
             case NPCState.Die:
                 DieFuc();
@@ -743,8 +743,8 @@ public class NPC : MonoBehaviour
         float fstart = Time.time;
         while (m_bStopAni == false)
         {
-            float ff = Time.time - fstart;
-            if (ff >= fdelaytime)
+            float fElapsed = Time.time - fstart;
+            if (fElapsed >= fdelaytime)
             {
                 break;
             }
@@ -823,7 +823,6 @@ public class NPC : MonoBehaviour
                 {
                     SetAni(NPCState.Aim);
                 }
-                float fff = Time.time;
                 yield return new WaitForSeconds(ftime);
             }
             else
