@@ -96,8 +96,7 @@ public class NPCMgr : SingleTon<NPCMgr>
 	public List<NPC> GetRangeCharNPC(NPC _Center, float _DamageRange)
 	{
 		if (_Center == null) return null;
-		List<NPC> _Return = _CharNPC.FindAll(_Char => Vector3.Distance(_Char.transform.localPosition, _Center.transform.localPosition) <= _DamageRange);
-		return _Return;
+		return _CharNPC.FindAll(_Char => Vector3.Distance(_Char.transform.localPosition, _Center.transform.localPosition) <= _DamageRange);
 	}
     
     public void ClearChar()
@@ -185,8 +184,7 @@ public class NPCMgr : SingleTon<NPCMgr>
 	public List<NPC> GetRangeMobNPC(NPC _Center, float _DamageRange)
 	{
 		if (_Center == null) return null;
-		List<NPC> _Return = _MobNPC.FindAll(_Mob => Vector3.Distance(_Mob.transform.localPosition, _Center.transform.localPosition) <= _DamageRange);
-		return _Return;
+		return _MobNPC.FindAll(_Mob => Vector3.Distance(_Mob.transform.localPosition, _Center.transform.localPosition) <= _DamageRange);
 	}
 
     public void RemoveMobNPC(NPC _Mob)
