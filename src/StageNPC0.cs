@@ -394,9 +394,7 @@ public class StageNPC0 : NPC
 	
 	protected override float GetAttackSpeed()
 	{
-		float fTotal = GetSkillTotal_attackspeed();
-		
-		return fTotal;
+		return GetSkillTotal_attackspeed();
 	}
 	
 	protected override int GetEquipBullet()
