@@ -37,9 +37,7 @@ public class FeverMgr : BaseWindow<FeverMgr>
     /// </summary>
     public float GetFeverRate()
     {
-        float iFeverCnt = (float)m_nCriticalCount / SingleTon<TableMgr>.Instance.GetCommanderFerver(SingleTon<PlayerMgr>.Instance.GetCommander());
-
-        return iFeverCnt;
+        return (float)m_nCriticalCount / SingleTon<TableMgr>.Instance.GetCommanderFerver(SingleTon<PlayerMgr>.Instance.GetCommander());
     }
 
     public void AddCritical()
@@ -154,10 +152,10 @@ public class FeverMgr : BaseWindow<FeverMgr>
             return;
         if (m_nFeverCount < 3)
         {
-            float fCriticalRateFag = GetFeverRate();
+            float fFeverRate = GetFeverRate();
             // The charge being filled shows partial progress: with one charge and a rate of 0.25
             // the gauges read 1, 0.25, 0.
-            m_kFever[m_nFeverCount].fillAmount = Mathf.Clamp(fCriticalRateFag, 0.0f, 1.0f);
+            m_kFever[m_nFeverCount].fillAmount = Mathf.Clamp(fFeverRate, 0.0f, 1.0f);
             for (int i = 0; i < m_nFeverCount; i++)
             {
                 m_kFever[i].fillAmount = 1.0f;
