@@ -85,7 +85,6 @@ public class StageMgr : SingleTon<StageMgr>
 		if(SingleTon<PlayerMgr>.Instance.GetRestGOLD10() > 0)
 		{
 			m_gGOLD10.SetActive(true);
-			int nTime    = SingleTon<PlayerMgr>.Instance.GetRestAutoSkill();
 			UILabel pLabel    = m_gGOLD10.GetComponentInChildren<UILabel>();
 			if(pLabel != null)
 			{
@@ -106,7 +105,6 @@ public class StageMgr : SingleTon<StageMgr>
         if(SingleTon<PlayerMgr>.Instance.GetRest10Stage() > 0)
         {
             m_g10Stage.SetActive(true);
-            int nTime    = SingleTon<PlayerMgr>.Instance.GetRestAutoSkill();
             UILabel pLabel    = m_g10Stage.GetComponentInChildren<UILabel>();
             if(pLabel != null)
             {
@@ -127,7 +125,6 @@ public class StageMgr : SingleTon<StageMgr>
         if(SingleTon<PlayerMgr>.Instance.GetRestAutoSkill() > 0)
         {
             m_gAutoskill.SetActive(true);
-            int nTime    = SingleTon<PlayerMgr>.Instance.GetRestAutoSkill();
             UILabel pLabel    = m_gAutoskill.GetComponentInChildren<UILabel>();
             if(pLabel != null)
             {
@@ -148,7 +145,6 @@ public class StageMgr : SingleTon<StageMgr>
         if(SingleTon<PlayerMgr>.Instance.GetRestAutoLevel() > 0)
         {
             m_gAutoLevel.SetActive(true);
-            int nTime    = SingleTon<PlayerMgr>.Instance.GetRestAutoLevel();
             UILabel pLabel    = m_gAutoLevel.GetComponentInChildren<UILabel>();
             if(pLabel != null)
             {
