@@ -1,7 +1,7 @@
 /*
  * Debug component whose inspector fields drive game state. Run2 wakes every two seconds, applies a
  * changed m_Stage through ChangeStage, and pushes each changed Resource entry to both PlayerMgr
- * and NetworkMgr. It uses m_PreStage and Resource2 as the last-applied copies. Run presses the
+ * and NetworkMgr. It uses m_PreStage and m_PreResource as the last-applied copies. Run presses the
  * objects tagged SkillBtt in turn, sending OnClick to one every Delaytime seconds. NStop forwards
  * changes of its stop state to StageMgr.Play.
  */
@@ -26,7 +26,7 @@ public class Debuging : MonoBehaviour {
     /// Last values pushed by Run2, indexed like Resource, so it must be at least as long as
     /// Resource. Entries start at zero, so a Resource entry that stays at zero is never pushed.
     /// </summary>
-    long[] Resource2 = new long[100];
+    long[] m_PreResource = new long[100];
 
 
     public int m_TutoNumber = 0;
@@ -56,9 +56,9 @@ public class Debuging : MonoBehaviour {
 
             for (int i = 0; i < Resource.Length; ++i)
             {
-                if (Resource2[i] != Resource[i])
+                if (m_PreResource[i] != Resource[i])
                 {
-                    Resource2[i] = Resource[i];                        
+                    m_PreResource[i] = Resource[i];                        
                     SingleTon<PlayerMgr>.Instance.SetResource(i, Resource[i]);
                     SingleTon<NetworkMgr>.Instance.SetSafeResource(i, Resource[i]);
                 }
