@@ -69,10 +69,10 @@ public class CWAI : MonoBehaviour
     protected void TurnChar(Vector3 _Way)
     {
         // Turns the direction into a yaw from +Z toward +X, in degrees.
-        float f = Mathf.Atan2(_Way.x, _Way.z) * Mathf.Rad2Deg;
+        float fAngle = Mathf.Atan2(_Way.x, _Way.z) * Mathf.Rad2Deg;
 
         m_TweenRotation.from = transform.eulerAngles;
-        m_TweenRotation.to = new Vector3(0, f, 0);
+        m_TweenRotation.to = new Vector3(0, fAngle, 0);
 
         // Shifts the start angle so the tween turns the short way round. Example: from 350 to 10
         // is a difference of 340, so from becomes -10 and the turn is 20 degrees.
