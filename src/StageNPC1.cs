@@ -90,8 +90,8 @@ public class StageNPC1 : NPC
 		{
 			if(_Enemy.GetNowHP() < 0f) return false;
 			
-			float fPos = Vector3.Distance(_Enemy.transform.position,transform.position);
-			if(fPos < 4f) return true;
+			float fDist = Vector3.Distance(_Enemy.transform.position,transform.position);
+			if(fDist < 4f) return true;
 		}
 		
 		return false;
