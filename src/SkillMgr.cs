@@ -20,7 +20,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 		CallBackCloseEvent closeEvent;
 		int		m_nSkillUIIndex;
 		bool    m_bCommnder;
-        bool m_bflag;
+        bool m_bApplied;
 		public NPC		m_kNPC;
 		public float m_ftime;
 		public float m_fPasstime;
@@ -57,8 +57,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
             }
 			else if(m_kSkill.attacktype == 0)
 			{
-				NPC n = m_kNPC;
-                n.ApplaySkill(m_kSkill);
+                m_kNPC.ApplaySkill(m_kSkill);
             }
 			else
 			{
@@ -75,8 +74,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 		{
 			m_kNPC.SetRange (m_kSkill.range);
 
-			int n = m_kNPC._PrefabNum;
-			int nSkillLv = FindCharSkillLv(n,m_kSkill._IDX);
+			int nSkillLv = FindCharSkillLv(m_kNPC._PrefabNum,m_kSkill._IDX);
 
 			float fdamage = m_kSkill.damage + nSkillLv * m_kSkill._Upgrade;
             m_kNPC.Judgement (fdamage);
@@ -103,15 +101,14 @@ public class SkillMgr : SingleTon<SkillMgr> {
             }
             else if (m_kSkill.attacktype == 0)
             {
-                NPC n = m_kNPC;
-                n.ApplaySkill(m_kSkill);
+                m_kNPC.ApplaySkill(m_kSkill);
             }
             else
             {
                 Applay_Enemy(m_kNPC._Enemy);
             }
         }
-        void CloseFuc1()
+        void ShowWeaponFuc()
 		{
 			m_kNPC.ShowWeapon(true);
 
@@ -139,8 +136,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 			}
 			else if(m_kSkill.attacktype == 0 )
 			{
-				NPC n = m_kNPC;
-				SingleTon<EffectMgr>.Instance.CreateEffect(n.transform,m_kSkill.target_effect);					
+				SingleTon<EffectMgr>.Instance.CreateEffect(m_kNPC.transform,m_kSkill.target_effect);					
 
 			}
 			else
@@ -156,7 +152,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 		/// Runs at applaytime for summon skills. It picks an enemy if none is set, scales the
 		/// summon's damage by the caster's skill power level, and places the summon near the enemy.
 		/// </summary>
-		void CloseFuc3()
+		void SummonFuc()
 		{
             if (m_kNPC._Enemy == null)
             {
@@ -171,8 +167,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 			CWAI ai = gSpw.GetComponent<CWAI>();
 			if(ai != null)
 			{
-				int n = m_kNPC._PrefabNum;
-                int powerlv = FindCharSkillLv(n, m_kSkill._IDX);
+                int powerlv = FindCharSkillLv(m_kNPC._PrefabNum, m_kSkill._IDX);
 				ai.SetDamage(m_kSkill.damage  * powerlv );
                 ai.m_gOwner = m_kNPC;
 			}
@@ -214,7 +209,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 			m_bClosed = false;
 			closeEvent = _CloseEvent;
 			m_ftime = Time.time;
-            m_bflag = false;
+            m_bApplied = false;
 			m_kNPC = kNPC;
 			m_kSkill = kSkill;
 			m_fApplaytime = kSkill.applaytime;
@@ -262,7 +257,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
                 weapon = SingleTon<ResourceMgr>.Instance.GetPrefab("Shooter", m_kSkill.shooter_prefrb);
 
 				// With a body dummy, the spawned weapon is attached to the NPC and destroyed when
-				// the animation ends. Without one, CloseFuc1 shows the NPC's own weapon again
+				// the animation ends. Without one, ShowWeaponFuc shows the NPC's own weapon again
 				// after the animation time.
 				if( m_kSkill.shooter_body.Length > 0 )
 				{
@@ -271,7 +266,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 				}
 				else
 				{
-					CWLib.TimerFuc(ft,new CallBackCloseEvent(CloseFuc1));
+					CWLib.TimerFuc(ft,new CallBackCloseEvent(ShowWeaponFuc));
 				}
             }
 			if(  m_kSkill.shooter_body.Length > 0 && weapon)
@@ -307,7 +302,7 @@ public class SkillMgr : SingleTon<SkillMgr> {
 			
 			if( m_kSkill.summon.Length > 0 )
 			{
-				CWLib.TimerFuc(m_kSkill.applaytime,new CallBackCloseEvent(CloseFuc3));
+				CWLib.TimerFuc(m_kSkill.applaytime,new CallBackCloseEvent(SummonFuc));
 			}
             if (m_kSkill.stun == 1 && m_kNPC._Enemy)
             {
@@ -413,12 +408,12 @@ public class SkillMgr : SingleTon<SkillMgr> {
                 m_ftime = Time.time;
             }
 			m_fPasstime = Time.time - m_ftime;
-			// m_bflag limits the apply step to a single call per cast.
-			if (!m_bflag)
+			// m_bApplied limits the apply step to a single call per cast.
+			if (!m_bApplied)
             {
 				if (m_fPasstime >= m_fApplaytime)
 				{
-					m_bflag = true;
+					m_bApplied = true;
                 
                     if(m_nSkillUIIndex == -1)
                     {
