@@ -83,9 +83,8 @@ public class CWVariableMgr : SingleTon<CWVariableMgr> {
     {
         if (m_kData.ContainsKey(szname))
         {
-            double value = CWLib.ConvertFloat(m_Vars[m_kData[szname]].Value);
             // The float is cut toward zero, so "3.7" gives 3.
-            return (int)value;
+            return (int)CWLib.ConvertFloat(m_Vars[m_kData[szname]].Value);
         }
 
         return 0;

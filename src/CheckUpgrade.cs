@@ -69,7 +69,7 @@ public class CheckUpgrade : MonoBehaviour {
         if(m_gVisiable == null)
         {
             if (transform.GetChild(0))
-                m_gVisiable = transform.GetChild(0).gameObject as GameObject;
+                m_gVisiable = transform.GetChild(0).gameObject;
         }
         // Registered before the first Refresh, so later STRefresh calls include this instance.
         g_Data.Add(this);

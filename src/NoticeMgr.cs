@@ -53,9 +53,7 @@ public class NoticeMgr : SingleTon<NoticeMgr>
 
 	private int GetIndex(SystemMgr.TYPE Type, int Group, int Num)
 	{
-		int index = (((int)Type * 100) + Num) * 10000 + Group;
-
-		return index;
+		return (((int)Type * 100) + Num) * 10000 + Group;
 	}
 
 	public void SetStageGold(int nStage, double nGold)
@@ -117,7 +115,7 @@ public class NoticeMgr : SingleTon<NoticeMgr>
 		{
 			foreach (KeyValuePair<int, NOTICE> items in m_kList)
 			{
-				if (items.Value.Type == (int)Type && items.Value.Group == Group)
+				if (items.Value.Type == Type && items.Value.Group == Group)
 				{
 					return 0;
 				}

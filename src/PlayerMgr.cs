@@ -380,8 +380,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public TimeSpan GetRestSpan10Stage() {
-        TimeSpan dt = m_10StageDatatime - DateTime.Now;
-        return dt;
+        return m_10StageDatatime - DateTime.Now;
     }
 
     public double Get10StageTime() {
@@ -438,8 +437,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public TimeSpan GetRestSpanGOLD10() {
-        TimeSpan dt = m_GOLD10Datatime - DateTime.Now;
-        return dt;
+        return m_GOLD10Datatime - DateTime.Now;
     }
 
     public void RegGOLD10(int nSec) {
@@ -461,8 +459,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public TimeSpan GetRestSpan() {
-        TimeSpan dt = m_AutoSkillDatatime - DateTime.Now;
-        return dt;
+        return m_AutoSkillDatatime - DateTime.Now;
     }
 
     public int GetRestAutoSkill() {
@@ -499,8 +496,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public TimeSpan GetRestSpanAutoLevel() {
-        TimeSpan dt = m_AutoLevelDatatime - DateTime.Now;
-        return dt;
+        return m_AutoLevelDatatime - DateTime.Now;
     }
 
     public int GetRestAutoLevel() {
@@ -639,7 +635,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
         }
         this._Resource[_Num].Self = _Data;
         if (_Num == 4) {
-            this._Resource[_Num].Self = Mathf.Clamp((float)this._Resource[_Num].Self, 0.0f, (float)SingleTon<SystemMgr>.Instance.m_max_auto_energy);
+            this._Resource[_Num].Self = Mathf.Clamp((float)this._Resource[_Num].Self, 0.0f, SingleTon<SystemMgr>.Instance.m_max_auto_energy);
         }
     }
 
@@ -650,7 +646,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     public void AddResource(int _Num, double _Data, bool bgoldsave = false) {
         this._Resource[_Num].Self += _Data;
         if (_Num == 4) {
-            this._Resource[_Num].Self = Mathf.Clamp((float)this._Resource[_Num].Self, 0.0f, (float)SingleTon<SystemMgr>.Instance.m_max_auto_energy);
+            this._Resource[_Num].Self = Mathf.Clamp((float)this._Resource[_Num].Self, 0.0f, SingleTon<SystemMgr>.Instance.m_max_auto_energy);
         }
         if (_Num == 0) {
             if (_Data < 0) {

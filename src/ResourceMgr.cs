@@ -35,7 +35,7 @@ public class ResourceMgr : SingleTon<ResourceMgr>
             Debug.LogError(szmsg);
         }
 
-        return (GameObject)GameObject.Instantiate(_Prefab[_Type + _Num]);
+        return GameObject.Instantiate(_Prefab[_Type + _Num]);
     }
 
     public Texture2D GetTexture(string _Type, int _Num)
@@ -72,6 +72,6 @@ public class ResourceMgr : SingleTon<ResourceMgr>
             _Prefab.Add(szname, Resources.Load("Prefabs/" + szdir + "/" + szname) as GameObject);
         }
 
-        return (GameObject)GameObject.Instantiate(_Prefab[szname]);
+        return GameObject.Instantiate(_Prefab[szname]);
     }
 }

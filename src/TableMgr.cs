@@ -1566,7 +1566,7 @@ public class TableMgr : SingleTon<TableMgr>
                 return _WeaponTable[_Num]._DistanceDamage[i] / 100.0f;
         }
 
-        return _WeaponTable[_Num]._DistanceDamage[(int)(_WeaponTable[_Num]._Distance.Length - 1)] / 100.0f;
+        return _WeaponTable[_Num]._DistanceDamage[_WeaponTable[_Num]._Distance.Length - 1] / 100.0f;
     }
     public float GetWeaponDamageRange(int _Num)
     {
@@ -3124,7 +3124,7 @@ public class TableMgr : SingleTon<TableMgr>
     {
         Flag pData = this.GetFlag(nID);
         if (null != pData)
-            return (Texture2D)SingleTon<ResourceMgr>.Instance.GetTexture("Flag", pData.Resource);
+            return SingleTon<ResourceMgr>.Instance.GetTexture("Flag", pData.Resource);
 
         return null;
     }
