@@ -58,9 +58,9 @@ public class NoticeMgr : SingleTon<NoticeMgr>
 
 	public void SetStageGold(int nStage, double nGold)
 	{
-		SingleTon<PlayerMgr>.Instance.SetMissionValue(0, 0, SingleTon<PlayerMgr>.Instance.GetStage());
-		SingleTon<PlayerMgr>.Instance.SetMissionValue(1, 0, SingleTon<PlayerMgr>.Instance.GetStage());
-		SingleTon<PlayerMgr>.Instance.SetMissionValue(2, 0, SingleTon<PlayerMgr>.Instance.GetStage());
+		SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.DAILY, 0, SingleTon<PlayerMgr>.Instance.GetStage());
+		SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.WEEKLY, 0, SingleTon<PlayerMgr>.Instance.GetStage());
+		SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.ACHIEVE, 0, SingleTon<PlayerMgr>.Instance.GetStage());
 	}
 
 	public void SetNotice(SystemMgr.TYPE Type, int Group, int Num)

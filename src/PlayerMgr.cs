@@ -189,20 +189,20 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
         if (init_data["MissionDaily"].Count > 0) {
             for (int m = 0; m < init_data["MissionDaily"].Count; m++) {
                 SingleTon<PlayerMgr>.Instance.SetMissionDaily(CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_IDX"]), CWLib.ConvertInt(init_data["MissionDaily"][m]["MD"]));
-                SingleTon<PlayerMgr>.Instance.SetMissionLv(0, CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_IDX"]), CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_Lv"]));
-                SingleTon<PlayerMgr>.Instance.SetMissionValue(0, CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_IDX"]), CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_Value"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionLv(MISSION.DAILY, CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_IDX"]), CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_Lv"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.DAILY, CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_IDX"]), CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_Value"]));
             }
         }
         if (init_data["MissionWeekly"].Count > 0) {
             for (int m = 0; m < init_data["MissionWeekly"].Count; m++) {
                 SingleTon<PlayerMgr>.Instance.SetMissionWeekly(CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_IDX"]), CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW"]));
-                SingleTon<PlayerMgr>.Instance.SetMissionLv(1, CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_IDX"]), CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_Lv"]));
-                SingleTon<PlayerMgr>.Instance.SetMissionValue(1, CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_IDX"]), CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_Value"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionLv(MISSION.WEEKLY, CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_IDX"]), CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_Lv"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.WEEKLY, CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_IDX"]), CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_Value"]));
             }
         }
         for (int m = 0; m < init_data["MissionAchieve"].Count; m++) {
-            SingleTon<PlayerMgr>.Instance.SetMissionLv(2, CWLib.ConvertInt(init_data["MissionAchieve"][m]["MA_IDX"]), CWLib.ConvertInt(init_data["MissionAchieve"][m]["MA_Lv"]));
-            SingleTon<PlayerMgr>.Instance.SetMissionValue(2, CWLib.ConvertInt(init_data["MissionAchieve"][m]["MA_IDX"]), CWLib.ConvertInt(init_data["MissionAchieve"][m]["MA_Value"]));
+            SingleTon<PlayerMgr>.Instance.SetMissionLv(MISSION.ACHIEVE, CWLib.ConvertInt(init_data["MissionAchieve"][m]["MA_IDX"]), CWLib.ConvertInt(init_data["MissionAchieve"][m]["MA_Lv"]));
+            SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.ACHIEVE, CWLib.ConvertInt(init_data["MissionAchieve"][m]["MA_IDX"]), CWLib.ConvertInt(init_data["MissionAchieve"][m]["MA_Value"]));
         }
         if (init_data["Notice"].Count > 0) {
             for (int m = 0; m < init_data["Notice"].Count; m++) {
@@ -266,7 +266,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
         this._MissionDaily.Clear();
         this._MissionDailyLv.Clear();
         this._MissionDailyValue.Clear();
-        for (int i = 0; i < SingleTon<TableMgr>.Instance.GetMissionCnt(0); i++) {
+        for (int i = 0; i < SingleTon<TableMgr>.Instance.GetMissionCnt(MISSION.DAILY); i++) {
             this._MissionDaily.Add(0);
             this._MissionDailyLv.Add(0);
             this._MissionDailyValue.Add(0.0);
@@ -274,14 +274,14 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
         this._MissionWeekly.Clear();
         this._MissionWeeklyLv.Clear();
         this._MissionWeeklyValue.Clear();
-        for (int i = 0; i < SingleTon<TableMgr>.Instance.GetMissionCnt(1); i++) {
+        for (int i = 0; i < SingleTon<TableMgr>.Instance.GetMissionCnt(MISSION.WEEKLY); i++) {
             this._MissionWeekly.Add(0);
             this._MissionWeeklyLv.Add(0);
             this._MissionWeeklyValue.Add(0.0);
         }
         this._MissionAchieveLv.Clear();
         this._MissionAchieveValue.Clear();
-        for (int i = 0; i < SingleTon<TableMgr>.Instance.GetMissionCnt(2); i++) {
+        for (int i = 0; i < SingleTon<TableMgr>.Instance.GetMissionCnt(MISSION.ACHIEVE); i++) {
             this._MissionAchieveLv.Add(0);
             this._MissionAchieveValue.Add(0.0);
         }
@@ -1645,18 +1645,18 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public int GetMission(int _Type, int _IDX, int lv) {
-        if (_Type == 0) {
+        if (_Type == MISSION.DAILY) {
             return SingleTon<TableMgr>.Instance.GetMission(_Type, _IDX, lv);
-        } else if (_Type == 1) {
+        } else if (_Type == MISSION.WEEKLY) {
             return SingleTon<TableMgr>.Instance.GetMission(_Type, _IDX, lv);
         }
         return SingleTon<TableMgr>.Instance.GetMission(_Type, _IDX, lv);
     }
 
     public void SetMissionLv(int _Type, int _IDX, int _Lv) {
-        if (_Type == 0) {
+        if (_Type == MISSION.DAILY) {
             _MissionDailyLv[_IDX] = _Lv;
-        } else if (_Type == 1) {
+        } else if (_Type == MISSION.WEEKLY) {
             _MissionWeeklyLv[_IDX] = _Lv;
         } else {
             _MissionAchieveLv[_IDX] = _Lv;
@@ -1664,10 +1664,10 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public void AddMissionLv(int _Type, int _IDX) {
-        if (_Type == 0) {
+        if (_Type == MISSION.DAILY) {
             _MissionDailyLv[_IDX]++;
             SingleTon<NetworkMgr>.Instance.UpdateMissionDaily(_IDX, true);
-        } else if (_Type == 1) {
+        } else if (_Type == MISSION.WEEKLY) {
             _MissionWeeklyLv[_IDX]++;
             SingleTon<NetworkMgr>.Instance.UpdateMissionWeekly(_IDX, true);
         } else {
@@ -1677,9 +1677,9 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public int GetMissionLv(int _Type, int _IDX) {
-        if (_Type == 0) {
+        if (_Type == MISSION.DAILY) {
             return _MissionDailyLv[_IDX];
-        } else if (_Type == 1) {
+        } else if (_Type == MISSION.WEEKLY) {
             return _MissionWeeklyLv[_IDX];
         } else {
             return _MissionAchieveLv[_IDX];
@@ -1687,9 +1687,9 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public void SetMissionValue(int _Type, int _IDX, int _Value) {
-        if (_Type == 0) {
+        if (_Type == MISSION.DAILY) {
             _MissionDailyValue[_IDX] = _Value;
-        } else if (_Type == 1) {
+        } else if (_Type == MISSION.WEEKLY) {
             _MissionWeeklyValue[_IDX] = _Value;
         } else {
             _MissionAchieveValue[_IDX] = _Value;
@@ -1733,12 +1733,12 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public double GetMissionValue(int _Type, int _IDX) {
-        if (_Type == 0) {
+        if (_Type == MISSION.DAILY) {
             if (_MissionDailyValue.Count <= _IDX) {
                 return 0;
             }
             return _MissionDailyValue[_IDX];
-        } else if (_Type == 1) {
+        } else if (_Type == MISSION.WEEKLY) {
             if (_MissionWeeklyValue.Count <= _IDX) {
                 return 0;
             }
