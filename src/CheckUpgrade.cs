@@ -276,7 +276,7 @@ public class CheckUpgrade : MonoBehaviour {
             {
                 for (int i = 0; i < 6; ++i)
                 {
-                    if (IsCheckGrade(1, i))
+                    if (IsCheckGrade((int)eWindowType.CHAR, i))
                         return true;
                 }
             }
@@ -298,7 +298,7 @@ public class CheckUpgrade : MonoBehaviour {
 
         if (CHAR_GRADE)
         {
-            if (IsCheckGrade(1, ds.GetNum()))
+            if (IsCheckGrade((int)eWindowType.CHAR, ds.GetNum()))
                 return true;
         }
         if(COMMAND_GRADE)

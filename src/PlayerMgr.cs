@@ -554,7 +554,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
 
     public void UpdateName(string _Data) {
         this._Name = _Data;
-        m_NameChanged = 1;
+        m_NameChanged = (int)CODE.VALUE.ONE;
         SingleTon<NetworkMgr>.Instance.UpdatePlayerName();
     }
 
@@ -634,7 +634,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
             _Data = 0;
         }
         this._Resource[_Num].Self = _Data;
-        if (_Num == 4) {
+        if (_Num == (int)RESOURCE.ENERGY) {
             this._Resource[_Num].Self = Mathf.Clamp((float)this._Resource[_Num].Self, 0.0f, SingleTon<SystemMgr>.Instance.m_max_auto_energy);
         }
     }
@@ -645,7 +645,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
 
     public void AddResource(int _Num, double _Data, bool bgoldsave = false) {
         this._Resource[_Num].Self += _Data;
-        if (_Num == 4) {
+        if (_Num == (int)RESOURCE.ENERGY) {
             this._Resource[_Num].Self = Mathf.Clamp((float)this._Resource[_Num].Self, 0.0f, SingleTon<SystemMgr>.Instance.m_max_auto_energy);
         }
         if (_Num == 0) {
@@ -848,8 +848,8 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     public void UpdateCharGrade(int _Num) {
         try {
             this._CharGrade[_Num]++;
-            if (this._CharGrade[_Num] >= SingleTon<TableMgr>.Instance.GetMaxGrade(1)) {
-                this._CharGrade[_Num] = SingleTon<TableMgr>.Instance.GetMaxGrade(1);
+            if (this._CharGrade[_Num] >= SingleTon<TableMgr>.Instance.GetMaxGrade((int)eWindowType.CHAR)) {
+                this._CharGrade[_Num] = SingleTon<TableMgr>.Instance.GetMaxGrade((int)eWindowType.CHAR);
             }
             SingleTon<NetworkMgr>.Instance.UpdateChar(_Num);
         } catch (IndexOutOfRangeException _Exception) {
