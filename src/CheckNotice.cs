@@ -26,21 +26,21 @@ public class CheckNotice : MonoBehaviour
     {
         if (SingleTon<NoticeMgr>.Instance) { SingleTon<NoticeMgr>.Instance.AddCheck(this); }
 
-        DynamicScrollItem group = this.gameObject.GetComponentInParent<DynamicScrollItem>();
+        DynamicScrollItem item = this.gameObject.GetComponentInParent<DynamicScrollItem>();
 
-        if (group != null)
+        if (item != null)
         {
-            group.CBDisplayFuc = this.Refresh;
-            group.CBClick = this.ClearData;
+            item.CBDisplayFuc = this.Refresh;
+            item.CBClick = this.ClearData;
         }
 
-        UIButton group2 = this.gameObject.GetComponentInParent<UIButton>();
-        if (group2 != null)
+        UIButton button = this.gameObject.GetComponentInParent<UIButton>();
+        if (button != null)
         {
             // NGUI looks up the method by its name, so renaming ClearData silently breaks this
             // hook.
             EventDelegate ed = new EventDelegate(this, "ClearData");
-            EventDelegate.Add(group2.onClick, ed);
+            EventDelegate.Add(button.onClick, ed);
         }
 
 
@@ -54,9 +54,9 @@ public class CheckNotice : MonoBehaviour
 
         if (Group > 0) return (int)Group;
 
-        DynamicScrollItem group = this.gameObject.GetComponentInParent<DynamicScrollItem>();
+        DynamicScrollItem item = this.gameObject.GetComponentInParent<DynamicScrollItem>();
 
-        if (group != null) return group.GetGroup();
+        if (item != null) return item.GetGroup();
 
         return 0;
     }
@@ -92,10 +92,10 @@ public class CheckNotice : MonoBehaviour
 
 
 
-        DynamicScrollItem group = this.gameObject.GetComponentInParent<DynamicScrollItem>();
+        DynamicScrollItem item = this.gameObject.GetComponentInParent<DynamicScrollItem>();
 
         // An item inside a scroll list takes its DB number from the list item, overriding m_Num.
-        if (group != null) DBnumber = group.GetDBNum();
+        if (item != null) DBnumber = item.GetDBNum();
 
         m_DBNumber = DBnumber;
 
