@@ -53,16 +53,14 @@ public class NoticeMgr : SingleTon<NoticeMgr>
 
 	private int GetIndex(SystemMgr.TYPE Type, int Group, int Num)
 	{
-		int index = (((int)Type * 100) + Num) * 10000 + Group;
-
-		return index;
+		return (((int)Type * 100) + Num) * 10000 + Group;
 	}
 
 	public void SetStageGold(int nStage, double nGold)
 	{
-		SingleTon<PlayerMgr>.Instance.SetMissionValue(0, 0, SingleTon<PlayerMgr>.Instance.GetStage());
-		SingleTon<PlayerMgr>.Instance.SetMissionValue(1, 0, SingleTon<PlayerMgr>.Instance.GetStage());
-		SingleTon<PlayerMgr>.Instance.SetMissionValue(2, 0, SingleTon<PlayerMgr>.Instance.GetStage());
+		SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.DAILY, 0, SingleTon<PlayerMgr>.Instance.GetStage());
+		SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.WEEKLY, 0, SingleTon<PlayerMgr>.Instance.GetStage());
+		SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.ACHIEVE, 0, SingleTon<PlayerMgr>.Instance.GetStage());
 	}
 
 	public void SetNotice(SystemMgr.TYPE Type, int Group, int Num)
@@ -117,7 +115,7 @@ public class NoticeMgr : SingleTon<NoticeMgr>
 		{
 			foreach (KeyValuePair<int, NOTICE> items in m_kList)
 			{
-				if (items.Value.Type == (int)Type && items.Value.Group == Group)
+				if (items.Value.Type == Type && items.Value.Group == Group)
 				{
 					return 0;
 				}

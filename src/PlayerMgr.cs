@@ -189,20 +189,20 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
         if (init_data["MissionDaily"].Count > 0) {
             for (int m = 0; m < init_data["MissionDaily"].Count; m++) {
                 SingleTon<PlayerMgr>.Instance.SetMissionDaily(CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_IDX"]), CWLib.ConvertInt(init_data["MissionDaily"][m]["MD"]));
-                SingleTon<PlayerMgr>.Instance.SetMissionLv(0, CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_IDX"]), CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_Lv"]));
-                SingleTon<PlayerMgr>.Instance.SetMissionValue(0, CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_IDX"]), CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_Value"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionLv(MISSION.DAILY, CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_IDX"]), CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_Lv"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.DAILY, CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_IDX"]), CWLib.ConvertInt(init_data["MissionDaily"][m]["MD_Value"]));
             }
         }
         if (init_data["MissionWeekly"].Count > 0) {
             for (int m = 0; m < init_data["MissionWeekly"].Count; m++) {
                 SingleTon<PlayerMgr>.Instance.SetMissionWeekly(CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_IDX"]), CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW"]));
-                SingleTon<PlayerMgr>.Instance.SetMissionLv(1, CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_IDX"]), CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_Lv"]));
-                SingleTon<PlayerMgr>.Instance.SetMissionValue(1, CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_IDX"]), CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_Value"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionLv(MISSION.WEEKLY, CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_IDX"]), CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_Lv"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.WEEKLY, CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_IDX"]), CWLib.ConvertInt(init_data["MissionWeekly"][m]["MW_Value"]));
             }
         }
         for (int m = 0; m < init_data["MissionAchieve"].Count; m++) {
-            SingleTon<PlayerMgr>.Instance.SetMissionLv(2, CWLib.ConvertInt(init_data["MissionAchieve"][m]["MA_IDX"]), CWLib.ConvertInt(init_data["MissionAchieve"][m]["MA_Lv"]));
-            SingleTon<PlayerMgr>.Instance.SetMissionValue(2, CWLib.ConvertInt(init_data["MissionAchieve"][m]["MA_IDX"]), CWLib.ConvertInt(init_data["MissionAchieve"][m]["MA_Value"]));
+            SingleTon<PlayerMgr>.Instance.SetMissionLv(MISSION.ACHIEVE, CWLib.ConvertInt(init_data["MissionAchieve"][m]["MA_IDX"]), CWLib.ConvertInt(init_data["MissionAchieve"][m]["MA_Lv"]));
+            SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.ACHIEVE, CWLib.ConvertInt(init_data["MissionAchieve"][m]["MA_IDX"]), CWLib.ConvertInt(init_data["MissionAchieve"][m]["MA_Value"]));
         }
         if (init_data["Notice"].Count > 0) {
             for (int m = 0; m < init_data["Notice"].Count; m++) {
@@ -266,7 +266,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
         this._MissionDaily.Clear();
         this._MissionDailyLv.Clear();
         this._MissionDailyValue.Clear();
-        for (int i = 0; i < SingleTon<TableMgr>.Instance.GetMissionCnt(0); i++) {
+        for (int i = 0; i < SingleTon<TableMgr>.Instance.GetMissionCnt(MISSION.DAILY); i++) {
             this._MissionDaily.Add(0);
             this._MissionDailyLv.Add(0);
             this._MissionDailyValue.Add(0.0);
@@ -274,14 +274,14 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
         this._MissionWeekly.Clear();
         this._MissionWeeklyLv.Clear();
         this._MissionWeeklyValue.Clear();
-        for (int i = 0; i < SingleTon<TableMgr>.Instance.GetMissionCnt(1); i++) {
+        for (int i = 0; i < SingleTon<TableMgr>.Instance.GetMissionCnt(MISSION.WEEKLY); i++) {
             this._MissionWeekly.Add(0);
             this._MissionWeeklyLv.Add(0);
             this._MissionWeeklyValue.Add(0.0);
         }
         this._MissionAchieveLv.Clear();
         this._MissionAchieveValue.Clear();
-        for (int i = 0; i < SingleTon<TableMgr>.Instance.GetMissionCnt(2); i++) {
+        for (int i = 0; i < SingleTon<TableMgr>.Instance.GetMissionCnt(MISSION.ACHIEVE); i++) {
             this._MissionAchieveLv.Add(0);
             this._MissionAchieveValue.Add(0.0);
         }
@@ -380,8 +380,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public TimeSpan GetRestSpan10Stage() {
-        TimeSpan dt = m_10StageDatatime - DateTime.Now;
-        return dt;
+        return m_10StageDatatime - DateTime.Now;
     }
 
     public double Get10StageTime() {
@@ -438,8 +437,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public TimeSpan GetRestSpanGOLD10() {
-        TimeSpan dt = m_GOLD10Datatime - DateTime.Now;
-        return dt;
+        return m_GOLD10Datatime - DateTime.Now;
     }
 
     public void RegGOLD10(int nSec) {
@@ -461,8 +459,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public TimeSpan GetRestSpan() {
-        TimeSpan dt = m_AutoSkillDatatime - DateTime.Now;
-        return dt;
+        return m_AutoSkillDatatime - DateTime.Now;
     }
 
     public int GetRestAutoSkill() {
@@ -499,8 +496,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public TimeSpan GetRestSpanAutoLevel() {
-        TimeSpan dt = m_AutoLevelDatatime - DateTime.Now;
-        return dt;
+        return m_AutoLevelDatatime - DateTime.Now;
     }
 
     public int GetRestAutoLevel() {
@@ -558,7 +554,7 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
 
     public void UpdateName(string _Data) {
         this._Name = _Data;
-        m_NameChanged = 1;
+        m_NameChanged = (int)CODE.VALUE.ONE;
         SingleTon<NetworkMgr>.Instance.UpdatePlayerName();
     }
 
@@ -638,8 +634,8 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
             _Data = 0;
         }
         this._Resource[_Num].Self = _Data;
-        if (_Num == 4) {
-            this._Resource[_Num].Self = Mathf.Clamp((float)this._Resource[_Num].Self, 0.0f, (float)SingleTon<SystemMgr>.Instance.m_max_auto_energy);
+        if (_Num == (int)RESOURCE.ENERGY) {
+            this._Resource[_Num].Self = Mathf.Clamp((float)this._Resource[_Num].Self, 0.0f, SingleTon<SystemMgr>.Instance.m_max_auto_energy);
         }
     }
 
@@ -649,8 +645,8 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
 
     public void AddResource(int _Num, double _Data, bool bgoldsave = false) {
         this._Resource[_Num].Self += _Data;
-        if (_Num == 4) {
-            this._Resource[_Num].Self = Mathf.Clamp((float)this._Resource[_Num].Self, 0.0f, (float)SingleTon<SystemMgr>.Instance.m_max_auto_energy);
+        if (_Num == (int)RESOURCE.ENERGY) {
+            this._Resource[_Num].Self = Mathf.Clamp((float)this._Resource[_Num].Self, 0.0f, SingleTon<SystemMgr>.Instance.m_max_auto_energy);
         }
         if (_Num == 0) {
             if (_Data < 0) {
@@ -852,8 +848,8 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     public void UpdateCharGrade(int _Num) {
         try {
             this._CharGrade[_Num]++;
-            if (this._CharGrade[_Num] >= SingleTon<TableMgr>.Instance.GetMaxGrade(1)) {
-                this._CharGrade[_Num] = SingleTon<TableMgr>.Instance.GetMaxGrade(1);
+            if (this._CharGrade[_Num] >= SingleTon<TableMgr>.Instance.GetMaxGrade((int)eWindowType.CHAR)) {
+                this._CharGrade[_Num] = SingleTon<TableMgr>.Instance.GetMaxGrade((int)eWindowType.CHAR);
             }
             SingleTon<NetworkMgr>.Instance.UpdateChar(_Num);
         } catch (IndexOutOfRangeException _Exception) {
@@ -1649,18 +1645,18 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public int GetMission(int _Type, int _IDX, int lv) {
-        if (_Type == 0) {
+        if (_Type == MISSION.DAILY) {
             return SingleTon<TableMgr>.Instance.GetMission(_Type, _IDX, lv);
-        } else if (_Type == 1) {
+        } else if (_Type == MISSION.WEEKLY) {
             return SingleTon<TableMgr>.Instance.GetMission(_Type, _IDX, lv);
         }
         return SingleTon<TableMgr>.Instance.GetMission(_Type, _IDX, lv);
     }
 
     public void SetMissionLv(int _Type, int _IDX, int _Lv) {
-        if (_Type == 0) {
+        if (_Type == MISSION.DAILY) {
             _MissionDailyLv[_IDX] = _Lv;
-        } else if (_Type == 1) {
+        } else if (_Type == MISSION.WEEKLY) {
             _MissionWeeklyLv[_IDX] = _Lv;
         } else {
             _MissionAchieveLv[_IDX] = _Lv;
@@ -1668,10 +1664,10 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public void AddMissionLv(int _Type, int _IDX) {
-        if (_Type == 0) {
+        if (_Type == MISSION.DAILY) {
             _MissionDailyLv[_IDX]++;
             SingleTon<NetworkMgr>.Instance.UpdateMissionDaily(_IDX, true);
-        } else if (_Type == 1) {
+        } else if (_Type == MISSION.WEEKLY) {
             _MissionWeeklyLv[_IDX]++;
             SingleTon<NetworkMgr>.Instance.UpdateMissionWeekly(_IDX, true);
         } else {
@@ -1681,9 +1677,9 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public int GetMissionLv(int _Type, int _IDX) {
-        if (_Type == 0) {
+        if (_Type == MISSION.DAILY) {
             return _MissionDailyLv[_IDX];
-        } else if (_Type == 1) {
+        } else if (_Type == MISSION.WEEKLY) {
             return _MissionWeeklyLv[_IDX];
         } else {
             return _MissionAchieveLv[_IDX];
@@ -1691,9 +1687,9 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public void SetMissionValue(int _Type, int _IDX, int _Value) {
-        if (_Type == 0) {
+        if (_Type == MISSION.DAILY) {
             _MissionDailyValue[_IDX] = _Value;
-        } else if (_Type == 1) {
+        } else if (_Type == MISSION.WEEKLY) {
             _MissionWeeklyValue[_IDX] = _Value;
         } else {
             _MissionAchieveValue[_IDX] = _Value;
@@ -1737,12 +1733,12 @@ public class PlayerMgr : SingleTon<PlayerMgr> {
     }
 
     public double GetMissionValue(int _Type, int _IDX) {
-        if (_Type == 0) {
+        if (_Type == MISSION.DAILY) {
             if (_MissionDailyValue.Count <= _IDX) {
                 return 0;
             }
             return _MissionDailyValue[_IDX];
-        } else if (_Type == 1) {
+        } else if (_Type == MISSION.WEEKLY) {
             if (_MissionWeeklyValue.Count <= _IDX) {
                 return 0;
             }
