@@ -23,9 +23,9 @@ namespace CyraLio
 
     public class CWMath
     {
-        public static Vector3 ConvertMousePos(GameObject gg)
+        public static Vector3 ConvertMousePos(GameObject gObject)
         {
-            return ConvertMousePos(gg.transform.localPosition);
+            return ConvertMousePos(gObject.transform.localPosition);
         }
 
         /// <summary>
@@ -36,11 +36,11 @@ namespace CyraLio
         {
             Vector3 v3Ret = new Vector3();
 
-            float _fWRatio = (float)Screen.width / (float)1280.0f;
-            float _fHRatio = (float)Screen.height / (float)720.0f;
+            float _fWRatio = (float)Screen.width / 1280.0f;
+            float _fHRatio = (float)Screen.height / 720.0f;
 
-            v3Ret.x = vPos.x + (float)640.0f;
-            v3Ret.y = vPos.y + (float)360.0f;
+            v3Ret.x = vPos.x + 640.0f;
+            v3Ret.y = vPos.y + 360.0f;
 
             v3Ret.x *= _fWRatio;
             v3Ret.y *= _fHRatio;
@@ -56,8 +56,8 @@ namespace CyraLio
         {
             Vector3 v3Ret = new Vector3();
 
-            float _fWRatio = (float)1280.0f / (float)Screen.width;
-            float _fHRatio = (float)720.0f / (float)Screen.height;
+            float _fWRatio = 1280.0f / (float)Screen.width;
+            float _fHRatio = 720.0f / (float)Screen.height;
 
             vMousePos.x *= _fWRatio;
             vMousePos.y *= _fHRatio;
@@ -72,9 +72,7 @@ namespace CyraLio
         {
             // Squared distance on the XZ plane only. Height is ignored and no square root is
             // taken.
-            float _fX = ((v1.x - v2.x) * (v1.x - v2.x)) + ((v1.z - v2.z) * (v1.z - v2.z));
-
-            return _fX;
+            return ((v1.x - v2.x) * (v1.x - v2.x)) + ((v1.z - v2.z) * (v1.z - v2.z));
         }
 
         // 특정예에 관한 각도
