@@ -186,7 +186,7 @@ public class SocketMgr : SingleTon<SocketMgr>
 
         StateObject _State = new StateObject();
         _State._WorkSocket = _Socket;
-        try { client.BeginReceive(_State._ReceiveBuffer, 0, 1024, 0, new AsyncCallback(ReceiveCallback), _State); } catch (Exception e) { print(e.ToString()); }
+        try { client.BeginReceive(_State._ReceiveBuffer, 0, StateObject._BufferSize, 0, new AsyncCallback(ReceiveCallback), _State); } catch (Exception e) { print(e.ToString()); }
     }
 
 
@@ -232,7 +232,7 @@ public class SocketMgr : SingleTon<SocketMgr>
             this._ReceiveDone.Set();
         }
 
-        _Client.BeginReceive(_State._ReceiveBuffer, 0, 1024, 0, new AsyncCallback(ReceiveCallback), _State);
+        _Client.BeginReceive(_State._ReceiveBuffer, 0, StateObject._BufferSize, 0, new AsyncCallback(ReceiveCallback), _State);
     }
 
     void Update()
@@ -284,9 +284,9 @@ public class SocketMgr : SingleTon<SocketMgr>
         (SingleTon<PlayerMgr>.Instance).SetResource(2, (int)CWLib.ConvertFloat(_Data["Res2"]));
         (SingleTon<PlayerMgr>.Instance).SetResource(3, (int)CWLib.ConvertFloat(_Data["Res3"]));
 
-        int nList = CWLib.ConvertInt(_Data["Result"]);
+        int nResult = CWLib.ConvertInt(_Data["Result"]);
 
-        BaseWindow<PvpResultMgr>.Instance.AddData(CWLib.ConvertInt(_Data["tIDX"]), _Data["Name"], (int)CWLib.ConvertFloat(_Data["ResSub2"]), (int)CWLib.ConvertFloat(_Data["ResSub3"]), nList);
+        BaseWindow<PvpResultMgr>.Instance.AddData(CWLib.ConvertInt(_Data["tIDX"]), _Data["Name"], (int)CWLib.ConvertFloat(_Data["ResSub2"]), (int)CWLib.ConvertFloat(_Data["ResSub3"]), nResult);
         BaseWindow<PvpResultMgr>.Instance.Show();
     }
 
