@@ -653,8 +653,8 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
             hashtable["MD_IDX"] = _Num;
             hashtable["MD"] = SingleTon<PlayerMgr>.Instance.GetMissionDaily(_Num);
-            hashtable["MD_Lv"] = SingleTon<PlayerMgr>.Instance.GetMissionLv(0, _Num);
-            hashtable["MD_Value"] = SingleTon<PlayerMgr>.Instance.GetMissionValue(0, _Num);
+            hashtable["MD_Lv"] = SingleTon<PlayerMgr>.Instance.GetMissionLv(MISSION.DAILY, _Num);
+            hashtable["MD_Value"] = SingleTon<PlayerMgr>.Instance.GetMissionValue(MISSION.DAILY, _Num);
             string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
             WWWForm wWWForm = new WWWForm();
             wWWForm.AddField("Data", value);
@@ -667,8 +667,8 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             m_kTemp1.m_Type = 0;
             m_kTemp1.MD_IDX = _Num;
             m_kTemp1.MD = SingleTon<PlayerMgr>.Instance.GetMissionDaily(_Num);
-            m_kTemp1.MD_Lv = SingleTon<PlayerMgr>.Instance.GetMissionLv(0, _Num);
-            m_kTemp1.MD_Value = SingleTon<PlayerMgr>.Instance.GetMissionValue(0, _Num);
+            m_kTemp1.MD_Lv = SingleTon<PlayerMgr>.Instance.GetMissionLv(MISSION.DAILY, _Num);
+            m_kTemp1.MD_Value = SingleTon<PlayerMgr>.Instance.GetMissionValue(MISSION.DAILY, _Num);
         }
     }
 
@@ -681,8 +681,8 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
             hashtable["MW_IDX"] = _Num;
             hashtable["MW"] = SingleTon<PlayerMgr>.Instance.GetMissionWeekly(_Num);
-            hashtable["MW_Lv"] = SingleTon<PlayerMgr>.Instance.GetMissionLv(1, _Num);
-            hashtable["MW_Value"] = SingleTon<PlayerMgr>.Instance.GetMissionValue(1, _Num);
+            hashtable["MW_Lv"] = SingleTon<PlayerMgr>.Instance.GetMissionLv(MISSION.WEEKLY, _Num);
+            hashtable["MW_Value"] = SingleTon<PlayerMgr>.Instance.GetMissionValue(MISSION.WEEKLY, _Num);
             string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
             WWWForm wWWForm = new WWWForm();
             wWWForm.AddField("Data", value);
@@ -695,8 +695,8 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             m_kTemp2.m_Type = 0;
             m_kTemp2.MD_IDX = _Num;
             m_kTemp2.MD = SingleTon<PlayerMgr>.Instance.GetMissionWeekly(_Num);
-            m_kTemp2.MD_Lv = SingleTon<PlayerMgr>.Instance.GetMissionLv(1, _Num);
-            m_kTemp2.MD_Value = SingleTon<PlayerMgr>.Instance.GetMissionValue(1, _Num);
+            m_kTemp2.MD_Lv = SingleTon<PlayerMgr>.Instance.GetMissionLv(MISSION.WEEKLY, _Num);
+            m_kTemp2.MD_Value = SingleTon<PlayerMgr>.Instance.GetMissionValue(MISSION.WEEKLY, _Num);
         }
     }
 
@@ -708,8 +708,8 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
             hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
             hashtable["MA_IDX"] = _Num;
-            hashtable["MA_Lv"] = SingleTon<PlayerMgr>.Instance.GetMissionLv(2, _Num);
-            hashtable["MA_Value"] = SingleTon<PlayerMgr>.Instance.GetMissionValue(2, _Num);
+            hashtable["MA_Lv"] = SingleTon<PlayerMgr>.Instance.GetMissionLv(MISSION.ACHIEVE, _Num);
+            hashtable["MA_Value"] = SingleTon<PlayerMgr>.Instance.GetMissionValue(MISSION.ACHIEVE, _Num);
             string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
             WWWForm wWWForm = new WWWForm();
             wWWForm.AddField("Data", value);
@@ -722,8 +722,8 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             m_kTemp3.m_Type = 0;
             m_kTemp3.MD_IDX = _Num;
             m_kTemp3.MD = SingleTon<PlayerMgr>.Instance.GetMissionDaily(_Num);
-            m_kTemp3.MD_Lv = SingleTon<PlayerMgr>.Instance.GetMissionLv(2, _Num);
-            m_kTemp3.MD_Value = SingleTon<PlayerMgr>.Instance.GetMissionValue(2, _Num);
+            m_kTemp3.MD_Lv = SingleTon<PlayerMgr>.Instance.GetMissionLv(MISSION.ACHIEVE, _Num);
+            m_kTemp3.MD_Value = SingleTon<PlayerMgr>.Instance.GetMissionValue(MISSION.ACHIEVE, _Num);
         }
     }
 
@@ -1220,8 +1220,8 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             for (int num = 0; num < _Data["MissionDaily"].Count; num++)
             {
                 SingleTon<PlayerMgr>.Instance.SetMissionDaily(CWLib.ConvertInt(_Data["MissionDaily"][num]["MD_IDX"]), CWLib.ConvertInt(_Data["MissionDaily"][num]["MD"]));
-                SingleTon<PlayerMgr>.Instance.SetMissionLv(0, CWLib.ConvertInt(_Data["MissionDaily"][num]["MD_IDX"]), CWLib.ConvertInt(_Data["MissionDaily"][num]["MD_Lv"]));
-                SingleTon<PlayerMgr>.Instance.SetMissionValue(0, CWLib.ConvertInt(_Data["MissionDaily"][num]["MD_IDX"]), CWLib.ConvertInt(_Data["MissionDaily"][num]["MD_Value"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionLv(MISSION.DAILY, CWLib.ConvertInt(_Data["MissionDaily"][num]["MD_IDX"]), CWLib.ConvertInt(_Data["MissionDaily"][num]["MD_Lv"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.DAILY, CWLib.ConvertInt(_Data["MissionDaily"][num]["MD_IDX"]), CWLib.ConvertInt(_Data["MissionDaily"][num]["MD_Value"]));
             }
         }
         if (_Data["MissionWeekly"].Count > 0)
@@ -1229,14 +1229,14 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             for (int num2 = 0; num2 < _Data["MissionWeekly"].Count; num2++)
             {
                 SingleTon<PlayerMgr>.Instance.SetMissionWeekly(CWLib.ConvertInt(_Data["MissionWeekly"][num2]["MW_IDX"]), CWLib.ConvertInt(_Data["MissionWeekly"][num2]["MW"]));
-                SingleTon<PlayerMgr>.Instance.SetMissionLv(1, CWLib.ConvertInt(_Data["MissionWeekly"][num2]["MW_IDX"]), CWLib.ConvertInt(_Data["MissionWeekly"][num2]["MW_Lv"]));
-                SingleTon<PlayerMgr>.Instance.SetMissionValue(1, CWLib.ConvertInt(_Data["MissionWeekly"][num2]["MW_IDX"]), CWLib.ConvertInt(_Data["MissionWeekly"][num2]["MW_Value"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionLv(MISSION.WEEKLY, CWLib.ConvertInt(_Data["MissionWeekly"][num2]["MW_IDX"]), CWLib.ConvertInt(_Data["MissionWeekly"][num2]["MW_Lv"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.WEEKLY, CWLib.ConvertInt(_Data["MissionWeekly"][num2]["MW_IDX"]), CWLib.ConvertInt(_Data["MissionWeekly"][num2]["MW_Value"]));
             }
         }
         for (int num3 = 0; num3 < _Data["MissionAchieve"].Count; num3++)
         {
-            SingleTon<PlayerMgr>.Instance.SetMissionLv(2, CWLib.ConvertInt(_Data["MissionAchieve"][num3]["MA_IDX"]), CWLib.ConvertInt(_Data["MissionAchieve"][num3]["MA_Lv"]));
-            SingleTon<PlayerMgr>.Instance.SetMissionValue(2, CWLib.ConvertInt(_Data["MissionAchieve"][num3]["MA_IDX"]), CWLib.ConvertInt(_Data["MissionAchieve"][num3]["MA_Value"]));
+            SingleTon<PlayerMgr>.Instance.SetMissionLv(MISSION.ACHIEVE, CWLib.ConvertInt(_Data["MissionAchieve"][num3]["MA_IDX"]), CWLib.ConvertInt(_Data["MissionAchieve"][num3]["MA_Lv"]));
+            SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.ACHIEVE, CWLib.ConvertInt(_Data["MissionAchieve"][num3]["MA_IDX"]), CWLib.ConvertInt(_Data["MissionAchieve"][num3]["MA_Value"]));
         }
         if (_Data["Notice"].Count > 0)
         {
