@@ -262,11 +262,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
             hashtable["Type"] = SingleTon<PrefsMgr>.Instance.GetLoginType();
             hashtable["ID"] = SingleTon<PrefsMgr>.Instance.GetLoginID();
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("Login.php", wWWForm, "Login", LoginReceive);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("Login.php", form, "Login", LoginReceive);
+            AddDatatList(data);
             SingleTon<NoticeMgr>.Instance.Clear();
         }
     }
@@ -277,11 +277,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
         hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
         hashtable["Tuto"] = SingleTon<PlayerMgr>.Instance.Tuto;
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("UpdateTuto.php", wWWForm, "UpdateTuto", null);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("UpdateTuto.php", form, "UpdateTuto", null);
+        AddDatatList(data);
     }
 
     public void UpdatePlayerName()
@@ -293,11 +293,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
             hashtable["P_Name"] = SingleTon<PlayerMgr>.Instance.GetName();
             hashtable["p_NameChange"] = SingleTon<PlayerMgr>.Instance.m_NameChanged;
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("UpdatePlayer.php", wWWForm, "UpdatePlayerName", null);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("UpdatePlayer.php", form, "UpdatePlayerName", null);
+            AddDatatList(data);
         }
     }
 
@@ -307,11 +307,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
         hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
         hashtable["Flag"] = SingleTon<PlayerMgr>.Instance.GetFlag();
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("Flag.php", wWWForm, "Flag", null);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("Flag.php", form, "Flag", null);
+        AddDatatList(data);
     }
 
     public void UpdateSystemData()
@@ -323,11 +323,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
             hashtable["OneFlag"] = SingleTon<PlayerMgr>.Instance.m_bOnceFlag;
             hashtable["ChoboSet"] = SingleTon<PlayerMgr>.Instance.m_ChoboSet;
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("UpdateSystem.php", wWWForm, "UpdateSystem", null);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("UpdateSystem.php", form, "UpdateSystem", null);
+            AddDatatList(data);
         }
     }
 
@@ -342,11 +342,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
                 hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
                 hashtable["Type"] = nType;
                 hashtable["Count"] = nCount;
-                string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-                WWWForm wWWForm = new WWWForm();
-                wWWForm.AddField("Data", value);
-                Data item = new Data("UseResource.php", wWWForm, "UseResource", _OnReceve);
-                AddDatatList(item);
+                string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+                WWWForm form = new WWWForm();
+                form.AddField("Data", szEncData);
+                Data data = new Data("UseResource.php", form, "UseResource", _OnReceve);
+                AddDatatList(data);
             }
         }
     }
@@ -360,11 +360,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
             hashtable["Type"] = nType;
             hashtable["Count"] = nCount;
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("AddResource.php", wWWForm, null, OnReceiveResource);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("AddResource.php", form, null, OnReceiveResource);
+            AddDatatList(data);
         }
     }
 
@@ -377,11 +377,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
             hashtable["D_Group"] = nGroup;
             hashtable["D_Level"] = nLevel;
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("UpdateDungeon.php", wWWForm, "UpdateDungeon", null);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("UpdateDungeon.php", form, "UpdateDungeon", null);
+            AddDatatList(data);
         }
     }
 
@@ -430,11 +430,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
                 hashtable["MD_Value3"] = m_kTemp3.MD_Value;
                 m_kTemp3 = null;
             }
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("UpdateStage.php", wWWForm, "UpdatePlayerStage", null);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("UpdateStage.php", form, "UpdatePlayerStage", null);
+            AddDatatList(data);
         }
     }
 
@@ -446,11 +446,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
             hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
             hashtable["p_10Stage"] = SingleTon<PlayerMgr>.Instance.Get10StageTime();
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("UpdatePlayer.php", wWWForm, "UpdatePlayer10Stage", null);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("UpdatePlayer.php", form, "UpdatePlayer10Stage", null);
+            AddDatatList(data);
         }
     }
 
@@ -462,11 +462,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
             hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
             hashtable["p_GOLD10time"] = SingleTon<PlayerMgr>.Instance.GetGOLD10Time();
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("UpdatePlayer.php", wWWForm, "UpdatePlayerGOLD10", null);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("UpdatePlayer.php", form, "UpdatePlayerGOLD10", null);
+            AddDatatList(data);
         }
     }
 
@@ -478,11 +478,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
             hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
             hashtable["p_AutoSkilltime"] = SingleTon<PlayerMgr>.Instance.GetAutoSkillTime();
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("UpdatePlayer.php", wWWForm, "UpdatePlayerAutoSkill", null);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("UpdatePlayer.php", form, "UpdatePlayerAutoSkill", null);
+            AddDatatList(data);
         }
     }
 
@@ -494,11 +494,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
             hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
             hashtable["p_AutoLeveltime"] = SingleTon<PlayerMgr>.Instance.GetAutoLevelTime();
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("UpdatePlayer.php", wWWForm, "UpdatePlayerAutoLevel", null);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("UpdatePlayer.php", form, "UpdatePlayerAutoLevel", null);
+            AddDatatList(data);
         }
     }
 
@@ -511,11 +511,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["M_Info"] = SingleTon<TableMgr>.Instance.GetLanguage(ninfo);
         hashtable["M_ItemIDX"] = nItemtype;
         hashtable["M_ItemValue"] = nCount;
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("InsertMail.php", wWWForm, "InsertMail", null);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("InsertMail.php", form, "InsertMail", null);
+        AddDatatList(data);
         SingleTon<PlayerMgr>.Instance.SetMailNotice(SingleTon<PlayerMgr>.Instance.GetMailCount() + 1);
     }
 
@@ -539,11 +539,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["M_Info"] = SingleTon<TableMgr>.Instance.GetLanguage(ninfo);
             hashtable["M_ItemIDX"] = nItemtype;
             hashtable["M_ItemValue"] = nCount;
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("UpdateDiatime.php", wWWForm, "UpdatePlayerDiatime", null);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("UpdateDiatime.php", form, "UpdatePlayerDiatime", null);
+            AddDatatList(data);
         }
     }
 
@@ -555,11 +555,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
             hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
             hashtable["P_Commander"] = SingleTon<PlayerMgr>.Instance.GetCommander();
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("UpdatePlayer.php", wWWForm, "UpdatePlayerCommander", null);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("UpdatePlayer.php", form, "UpdatePlayerCommander", null);
+            AddDatatList(data);
         }
     }
 
@@ -571,11 +571,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
             hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
             hashtable["C_SEASON"] = season;
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("RankingUpdate.php", wWWForm, "RankingUpdate", null);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("RankingUpdate.php", form, "RankingUpdate", null);
+            AddDatatList(data);
         }
     }
 
@@ -590,11 +590,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["P_Char1"] = SingleTon<PlayerMgr>.Instance.GetChar(1);
             hashtable["P_Char2"] = SingleTon<PlayerMgr>.Instance.GetChar(2);
             hashtable["P_Char3"] = SingleTon<PlayerMgr>.Instance.GetChar(3);
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("UpdatePlayer.php", wWWForm, "UpdatePlayerChar", null);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("UpdatePlayer.php", form, "UpdatePlayerChar", null);
+            AddDatatList(data);
         }
     }
 
@@ -614,11 +614,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
                 hashtable["C_Skill" + i] = SingleTon<PlayerMgr>.Instance.GetCharSkill(_Num, i);
             }
             hashtable["C_Selected"] = SingleTon<PlayerMgr>.Instance.GetCharSelected(_Num);
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("UpdateChar.php", wWWForm, "UpdateChar" + _Num, null);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("UpdateChar.php", form, "UpdateChar" + _Num, null);
+            AddDatatList(data);
         }
     }
 
@@ -636,11 +636,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["C_Skill1"] = SingleTon<PlayerMgr>.Instance.GetCommanderSkill(_Num, 1);
             hashtable["C_Skill2"] = SingleTon<PlayerMgr>.Instance.GetCommanderSkill(_Num, 2);
             hashtable["C_Skill3"] = SingleTon<PlayerMgr>.Instance.GetCommanderSkill(_Num, 3);
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("UpdateCommander.php", wWWForm, "UpdateCommander" + _Num, null);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("UpdateCommander.php", form, "UpdateCommander" + _Num, null);
+            AddDatatList(data);
         }
     }
 
@@ -655,11 +655,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["MD"] = SingleTon<PlayerMgr>.Instance.GetMissionDaily(_Num);
             hashtable["MD_Lv"] = SingleTon<PlayerMgr>.Instance.GetMissionLv(MISSION.DAILY, _Num);
             hashtable["MD_Value"] = SingleTon<PlayerMgr>.Instance.GetMissionValue(MISSION.DAILY, _Num);
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("UpdateMissionDaily.php", wWWForm, "UpdateMissionDaily" + _Num, null);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("UpdateMissionDaily.php", form, "UpdateMissionDaily" + _Num, null);
+            AddDatatList(data);
         }
         else
         {
@@ -683,11 +683,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["MW"] = SingleTon<PlayerMgr>.Instance.GetMissionWeekly(_Num);
             hashtable["MW_Lv"] = SingleTon<PlayerMgr>.Instance.GetMissionLv(MISSION.WEEKLY, _Num);
             hashtable["MW_Value"] = SingleTon<PlayerMgr>.Instance.GetMissionValue(MISSION.WEEKLY, _Num);
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("UpdateMissionWeekly.php", wWWForm, "UpdateMissionWeekly" + _Num, null);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("UpdateMissionWeekly.php", form, "UpdateMissionWeekly" + _Num, null);
+            AddDatatList(data);
         }
         else
         {
@@ -710,11 +710,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             hashtable["MA_IDX"] = _Num;
             hashtable["MA_Lv"] = SingleTon<PlayerMgr>.Instance.GetMissionLv(MISSION.ACHIEVE, _Num);
             hashtable["MA_Value"] = SingleTon<PlayerMgr>.Instance.GetMissionValue(MISSION.ACHIEVE, _Num);
-            string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-            WWWForm wWWForm = new WWWForm();
-            wWWForm.AddField("Data", value);
-            Data item = new Data("UpdateMissionAchieve.php", wWWForm, "UpdateMissionAchieve" + _Num, null);
-            AddDatatList(item);
+            string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+            WWWForm form = new WWWForm();
+            form.AddField("Data", szEncData);
+            Data data = new Data("UpdateMissionAchieve.php", form, "UpdateMissionAchieve" + _Num, null);
+            AddDatatList(data);
         }
         else
         {
@@ -736,11 +736,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["W_Lv"] = SingleTon<PlayerMgr>.Instance.GetWeaponLv(_Num);
         hashtable["W_Cnt"] = SingleTon<PlayerMgr>.Instance.GetWeaponCnt(_Num);
         hashtable["W_Char"] = SingleTon<PlayerMgr>.Instance.GetWeaponChar(_Num);
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("UpdateWeapon.php", wWWForm, "UpdateWeapon" + _Num, null);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("UpdateWeapon.php", form, "UpdateWeapon" + _Num, null);
+        AddDatatList(data);
     }
 
     public void UpdateADCount()
@@ -754,11 +754,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["Daycount4"] = SingleTon<PlayerMgr>.Instance.m_DayCount[3];
         hashtable["Daycount5"] = SingleTon<PlayerMgr>.Instance.m_DayCount[4];
         hashtable["Daycount6"] = SingleTon<PlayerMgr>.Instance.m_DayCount[5];
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("UpdateADCount.php", wWWForm, "UpdateADCount", null);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("UpdateADCount.php", form, "UpdateADCount", null);
+        AddDatatList(data);
     }
 
     public void UpdateEquip(int _Num)
@@ -772,11 +772,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["E_Char1"] = SingleTon<PlayerMgr>.Instance.GetEquipChar1(_Num);
         hashtable["E_Char2"] = SingleTon<PlayerMgr>.Instance.GetEquipChar2(_Num);
         hashtable["E_Value"] = SingleTon<PlayerMgr>.Instance.GetEquipValue(_Num);
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("UpdateEquip.php", wWWForm, "UpdateEquip" + _Num, null);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("UpdateEquip.php", form, "UpdateEquip" + _Num, null);
+        AddDatatList(data);
     }
 
     public void SendSql(string szsql, Action<JSONNode> _OnFinished)
@@ -785,11 +785,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
         hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
         hashtable["SQL"] = szsql;
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("Listdlg.php", wWWForm, "Listdlg", _OnFinished);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("Listdlg.php", form, "Listdlg", _OnFinished);
+        AddDatatList(data);
     }
 
     public void SendAskPVP(int _Num)
@@ -799,11 +799,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
         hashtable["T_IDX"] = _Num;
         SingleTon<PvpMgr>.Instance.IDX = _Num;
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("PVPAsk.php", wWWForm, "PVPAsk" + _Num, SelectPVP);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("PVPAsk.php", form, "PVPAsk" + _Num, SelectPVP);
+        AddDatatList(data);
     }
 
     public void InsertMail()
@@ -815,11 +815,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["M_Info"] = "테스트";
         hashtable["M_ItemIDX"] = "1";
         hashtable["M_ItemValue"] = "100";
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("InsertMail.php", wWWForm, "InsertMail", null);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("InsertMail.php", form, "InsertMail", null);
+        AddDatatList(data);
     }
 
     public void DeleteMail(int _M_IDX)
@@ -828,11 +828,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
         hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
         hashtable["M_IDX"] = _M_IDX;
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("DeleteMail.php", wWWForm, "DeleteMail" + _M_IDX, null);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("DeleteMail.php", form, "DeleteMail" + _M_IDX, null);
+        AddDatatList(data);
     }
 
     public void SelectRanking(int nPage = 0)
@@ -841,11 +841,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
         hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
         hashtable["Number"] = nPage;
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("Ranking.php", wWWForm, "Ranking", SelectRankingReceive);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("Ranking.php", form, "Ranking", SelectRankingReceive);
+        AddDatatList(data);
     }
 
     public void MyAttackList()
@@ -853,11 +853,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         Hashtable hashtable = new Hashtable();
         hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
         hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("MyAttack.php", wWWForm, "Ranking", MyAttackReceive);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("MyAttack.php", form, "Ranking", MyAttackReceive);
+        AddDatatList(data);
     }
 
     public void SelectRanking_Total(int nPage = 0)
@@ -866,11 +866,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
         hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
         hashtable["Number"] = nPage;
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("Ranking.php", wWWForm, "Ranking", SelectRankingReceive_Total);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("Ranking.php", form, "Ranking", SelectRankingReceive_Total);
+        AddDatatList(data);
     }
 
     public void SelectDungeonRanking_Total(int nPage = 0)
@@ -879,11 +879,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
         hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
         hashtable["Number"] = nPage;
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("RankingDungeon.php", wWWForm, "RankingDungeon", SelectDungeonRankingReceive);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("RankingDungeon.php", form, "RankingDungeon", SelectDungeonRankingReceive);
+        AddDatatList(data);
     }
 
     public void SelectSumStageRanking_Total(int nPage = 0)
@@ -892,11 +892,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
         hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
         hashtable["Number"] = nPage;
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("RankingSumstage.php", wWWForm, "RankingSumstage", SelectSumStageRankingReceive);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("RankingSumstage.php", form, "RankingSumstage", SelectSumStageRankingReceive);
+        AddDatatList(data);
     }
 
     public void SelectStageRanking_Total(int nPage = 0)
@@ -905,11 +905,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
         hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
         hashtable["Number"] = nPage;
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("Rankingstage.php", wWWForm, "Rankingstage", SelectStageRankingReceive);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("Rankingstage.php", form, "Rankingstage", SelectStageRankingReceive);
+        AddDatatList(data);
     }
 
     public void SendCoupon(string szValue)
@@ -918,11 +918,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
         hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
         hashtable["C_VALUE"] = szValue;
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("Coupon.php", wWWForm, "Coupon", CouponReceive);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("Coupon.php", form, "Coupon", CouponReceive);
+        AddDatatList(data);
     }
 
     public void SelectMail()
@@ -930,11 +930,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         Hashtable hashtable = new Hashtable();
         hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
         hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("SelectMail.php", wWWForm, "SelectMail", SelectMailReceive);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("SelectMail.php", form, "SelectMail", SelectMailReceive);
+        AddDatatList(data);
     }
 
     public void Rebirth()
@@ -945,11 +945,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["P_Stage"] = SingleTon<PlayerMgr>.Instance.GetStage();
         hashtable["P_Rebirth"] = SingleTon<PlayerMgr>.Instance.GetRebirth();
         hashtable["P_Resource2"] = SingleTon<PlayerMgr>.Instance.GetResource(2);
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("Rebirth.php", wWWForm, "Rebirth", null);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("Rebirth.php", form, "Rebirth", null);
+        AddDatatList(data);
         SingleTon<PlayerMgr>.Instance.UpdateMissionValue(5, SingleTon<PlayerMgr>.Instance.GetRebirth());
     }
 
@@ -958,11 +958,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         Hashtable hashtable = new Hashtable();
         hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
         hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("Out.php", wWWForm, "Out", OutReceive);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("Out.php", form, "Out", OutReceive);
+        AddDatatList(data);
     }
 
     public void DeleteNotice(int nType, int Group, int Num)
@@ -974,11 +974,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["N_Group"] = Group;
         hashtable["N_Num"] = Num;
         hashtable["DELETE"] = 1;
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("UpdateNotice.php", wWWForm, "DeleteNotice", null);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("UpdateNotice.php", form, "DeleteNotice", null);
+        AddDatatList(data);
     }
 
     public void UpdateRebirthlog(int t_char1, int t_char2, int t_char3, int t_char4, int t_char5, int t_char6, int t_stage)
@@ -993,11 +993,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["t_char5"] = t_char5;
         hashtable["t_char6"] = t_char6;
         hashtable["t_stage"] = t_stage;
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("Rebirthlog.php", wWWForm, "Rebirthlog", null);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("Rebirthlog.php", form, "Rebirthlog", null);
+        AddDatatList(data);
     }
 
     public void UpdateShoplog(int nshopnum, int nResourceType, int nCount, string szlog)
@@ -1009,11 +1009,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["t_count"] = nCount;
         hashtable["t_IDX"] = nshopnum;
         hashtable["t_log"] = szlog;
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("Shoplog.php", wWWForm, "Sholog", null);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("Shoplog.php", form, "Sholog", null);
+        AddDatatList(data);
     }
 
     public void UpdateNotice(int nType, int Group, int Num)
@@ -1025,11 +1025,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["N_Group"] = Group;
         hashtable["N_Num"] = Num;
         hashtable["DELETE"] = 0;
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("UpdateNotice.php", wWWForm, "UpdateNotice", null);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("UpdateNotice.php", form, "UpdateNotice", null);
+        AddDatatList(data);
     }
 
     public void CheckReceipt(string _Receipt)
@@ -1038,11 +1038,11 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         hashtable["UUID"] = SingleTon<SystemMgr>.Instance.GetdeviceUniqueIdentifier();
         hashtable["IDX"] = SingleTon<PlayerMgr>.Instance.GetIDX();
         hashtable["Receipt"] = _Receipt;
-        string value = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
-        WWWForm wWWForm = new WWWForm();
-        wWWForm.AddField("Data", value);
-        Data item = new Data("Receipt.php", wWWForm, "CheckReceipt", CheckReceiptReceive);
-        AddDatatList(item);
+        string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
+        WWWForm form = new WWWForm();
+        form.AddField("Data", szEncData);
+        Data data = new Data("Receipt.php", form, "CheckReceipt", CheckReceiptReceive);
+        AddDatatList(data);
     }
 
     private void TimeReceive(JSONNode _Data)
