@@ -399,10 +399,10 @@ public class NetworkMgr : SingleTon<NetworkMgr>
             {
                 if (SingleTon<PlayerMgr>.Instance._TempCharLv[i] != 0)
                 {
-                    string key = string.Format("C_IDX{0}", i + 1);
-                    string key2 = string.Format("C_Lv{0}", i + 1);
-                    hashtable[key] = i;
-                    hashtable[key2] = SingleTon<PlayerMgr>.Instance._TempCharLv[i];
+                    string szIdxKey = string.Format("C_IDX{0}", i + 1);
+                    string szLvKey = string.Format("C_Lv{0}", i + 1);
+                    hashtable[szIdxKey] = i;
+                    hashtable[szLvKey] = SingleTon<PlayerMgr>.Instance._TempCharLv[i];
                     SingleTon<PlayerMgr>.Instance._TempCharLv[i] = 0;
                 }
             }
@@ -1075,8 +1075,8 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         {
             rdate = DateTime.Now.Ticks;
         }
-        DateTime dateTime2 = new DateTime(ltime);
-        if ((dateTime2 - DateTime.Now).TotalDays >= 0.0)
+        DateTime kDiaTime = new DateTime(ltime);
+        if ((kDiaTime - DateTime.Now).TotalDays >= 0.0)
         {
             SingleTon<PlayerMgr>.Instance.SetMailDia(rdate);
             UpdatePlayerDiatime(ltime, nCount, 1, 437, 438);
@@ -1123,13 +1123,13 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         {
             return;
         }
-        int num = SingleTon<TableMgr>.Instance.GetVersionfile(szfile);
-        if (num == 0 || num != ver)
+        int nTableVer = SingleTon<TableMgr>.Instance.GetVersionfile(szfile);
+        if (nTableVer == 0 || nTableVer != ver)
         {
             if (PlayerPrefs.HasKey(szfile))
             {
-                int @int = PlayerPrefs.GetInt(szfile);
-                if (@int >= ver)
+                int nSavedVer = PlayerPrefs.GetInt(szfile);
+                if (nSavedVer >= ver)
                 {
                     return;
                 }
@@ -1217,61 +1217,61 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         }
         if (_Data["MissionDaily"].Count > 0)
         {
-            for (int num = 0; num < _Data["MissionDaily"].Count; num++)
+            for (int i = 0; i < _Data["MissionDaily"].Count; i++)
             {
-                SingleTon<PlayerMgr>.Instance.SetMissionDaily(CWLib.ConvertInt(_Data["MissionDaily"][num]["MD_IDX"]), CWLib.ConvertInt(_Data["MissionDaily"][num]["MD"]));
-                SingleTon<PlayerMgr>.Instance.SetMissionLv(MISSION.DAILY, CWLib.ConvertInt(_Data["MissionDaily"][num]["MD_IDX"]), CWLib.ConvertInt(_Data["MissionDaily"][num]["MD_Lv"]));
-                SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.DAILY, CWLib.ConvertInt(_Data["MissionDaily"][num]["MD_IDX"]), CWLib.ConvertInt(_Data["MissionDaily"][num]["MD_Value"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionDaily(CWLib.ConvertInt(_Data["MissionDaily"][i]["MD_IDX"]), CWLib.ConvertInt(_Data["MissionDaily"][i]["MD"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionLv(MISSION.DAILY, CWLib.ConvertInt(_Data["MissionDaily"][i]["MD_IDX"]), CWLib.ConvertInt(_Data["MissionDaily"][i]["MD_Lv"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.DAILY, CWLib.ConvertInt(_Data["MissionDaily"][i]["MD_IDX"]), CWLib.ConvertInt(_Data["MissionDaily"][i]["MD_Value"]));
             }
         }
         if (_Data["MissionWeekly"].Count > 0)
         {
-            for (int num2 = 0; num2 < _Data["MissionWeekly"].Count; num2++)
+            for (int i = 0; i < _Data["MissionWeekly"].Count; i++)
             {
-                SingleTon<PlayerMgr>.Instance.SetMissionWeekly(CWLib.ConvertInt(_Data["MissionWeekly"][num2]["MW_IDX"]), CWLib.ConvertInt(_Data["MissionWeekly"][num2]["MW"]));
-                SingleTon<PlayerMgr>.Instance.SetMissionLv(MISSION.WEEKLY, CWLib.ConvertInt(_Data["MissionWeekly"][num2]["MW_IDX"]), CWLib.ConvertInt(_Data["MissionWeekly"][num2]["MW_Lv"]));
-                SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.WEEKLY, CWLib.ConvertInt(_Data["MissionWeekly"][num2]["MW_IDX"]), CWLib.ConvertInt(_Data["MissionWeekly"][num2]["MW_Value"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionWeekly(CWLib.ConvertInt(_Data["MissionWeekly"][i]["MW_IDX"]), CWLib.ConvertInt(_Data["MissionWeekly"][i]["MW"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionLv(MISSION.WEEKLY, CWLib.ConvertInt(_Data["MissionWeekly"][i]["MW_IDX"]), CWLib.ConvertInt(_Data["MissionWeekly"][i]["MW_Lv"]));
+                SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.WEEKLY, CWLib.ConvertInt(_Data["MissionWeekly"][i]["MW_IDX"]), CWLib.ConvertInt(_Data["MissionWeekly"][i]["MW_Value"]));
             }
         }
-        for (int num3 = 0; num3 < _Data["MissionAchieve"].Count; num3++)
+        for (int i = 0; i < _Data["MissionAchieve"].Count; i++)
         {
-            SingleTon<PlayerMgr>.Instance.SetMissionLv(MISSION.ACHIEVE, CWLib.ConvertInt(_Data["MissionAchieve"][num3]["MA_IDX"]), CWLib.ConvertInt(_Data["MissionAchieve"][num3]["MA_Lv"]));
-            SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.ACHIEVE, CWLib.ConvertInt(_Data["MissionAchieve"][num3]["MA_IDX"]), CWLib.ConvertInt(_Data["MissionAchieve"][num3]["MA_Value"]));
+            SingleTon<PlayerMgr>.Instance.SetMissionLv(MISSION.ACHIEVE, CWLib.ConvertInt(_Data["MissionAchieve"][i]["MA_IDX"]), CWLib.ConvertInt(_Data["MissionAchieve"][i]["MA_Lv"]));
+            SingleTon<PlayerMgr>.Instance.SetMissionValue(MISSION.ACHIEVE, CWLib.ConvertInt(_Data["MissionAchieve"][i]["MA_IDX"]), CWLib.ConvertInt(_Data["MissionAchieve"][i]["MA_Value"]));
         }
         if (_Data["Notice"].Count > 0)
         {
-            for (int num4 = 0; num4 < _Data["Notice"].Count; num4++)
+            for (int i = 0; i < _Data["Notice"].Count; i++)
             {
-                SingleTon<NoticeMgr>.Instance.SetNotice((SystemMgr.TYPE)CWLib.ConvertInt(_Data["Notice"][num4]["N_TYPE"]), CWLib.ConvertInt(_Data["Notice"][num4]["N_Group"]), CWLib.ConvertInt(_Data["Notice"][num4]["N_NUM"]));
+                SingleTon<NoticeMgr>.Instance.SetNotice((SystemMgr.TYPE)CWLib.ConvertInt(_Data["Notice"][i]["N_TYPE"]), CWLib.ConvertInt(_Data["Notice"][i]["N_Group"]), CWLib.ConvertInt(_Data["Notice"][i]["N_NUM"]));
             }
         }
         if (_Data["Dungeon"].Count > 0)
         {
-            for (int num5 = 0; num5 < _Data["Dungeon"].Count; num5++)
+            for (int i = 0; i < _Data["Dungeon"].Count; i++)
             {
-                BaseWindow<DungeonMgr>.Instance.SetDungeon(CWLib.ConvertInt(_Data["Dungeon"][num5]["D_Group"]), CWLib.ConvertInt(_Data["Dungeon"][num5]["D_Level"]));
+                BaseWindow<DungeonMgr>.Instance.SetDungeon(CWLib.ConvertInt(_Data["Dungeon"][i]["D_Group"]), CWLib.ConvertInt(_Data["Dungeon"][i]["D_Level"]));
             }
         }
         if (_Data["System"].Count > 0)
         {
-            for (int num6 = 0; num6 < _Data["System"].Count; num6++)
+            for (int i = 0; i < _Data["System"].Count; i++)
             {
-                SingleTon<SystemMgr>.Instance.SetSystem(_Data["System"][num6]["rankingday"], CWLib.ConvertInt(_Data["System"][num6]["season"]), CWLib.ConvertInt(_Data["System"][num6]["max_auto_energy"]));
-                BaseWindow<RankingMgr>.Instance.m_nLimitAttack = CWLib.ConvertInt(_Data["System"][num6]["attacklimit"]);
+                SingleTon<SystemMgr>.Instance.SetSystem(_Data["System"][i]["rankingday"], CWLib.ConvertInt(_Data["System"][i]["season"]), CWLib.ConvertInt(_Data["System"][i]["max_auto_energy"]));
+                BaseWindow<RankingMgr>.Instance.m_nLimitAttack = CWLib.ConvertInt(_Data["System"][i]["attacklimit"]);
             }
         }
         if (_Data["Pvp"].Count > 0)
         {
-            for (int num7 = 0; num7 < _Data["Pvp"].Count; num7++)
+            for (int i = 0; i < _Data["Pvp"].Count; i++)
             {
-                SingleTon<PlayerMgr>.Instance.SetRank(CWLib.ConvertInt(_Data["Pvp"][num7]["C_SEASON"]));
+                SingleTon<PlayerMgr>.Instance.SetRank(CWLib.ConvertInt(_Data["Pvp"][i]["C_SEASON"]));
             }
         }
         if (_Data["UPDATE"].Count > 0)
         {
-            for (int num8 = 0; num8 < _Data["UPDATE"].Count; num8++)
+            for (int i = 0; i < _Data["UPDATE"].Count; i++)
             {
-                CheckFile(_Data["UPDATE"][num8]["name"], CWLib.ConvertInt(_Data["UPDATE"][num8]["ver"]));
+                CheckFile(_Data["UPDATE"][i]["name"], CWLib.ConvertInt(_Data["UPDATE"][i]["ver"]));
             }
         }
         BaseWindow<AttendanceMgr>.Instance.CountDay = CWLib.ConvertInt(_Data["Attend"]["Count"]);
@@ -1293,23 +1293,23 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         }
         else
         {
-            float num10 = CWLib.ConvertFloat(_Data["offstage"]);
-            float num11 = CWLib.ConvertFloat(_Data["Offtime"]);
-            float num12 = CWLib.ConvertFloat(_Data["Offtimeper"]);
-            if (num12 > 0f && num11 / num12 >= 1f)
+            float fOffStage = CWLib.ConvertFloat(_Data["offstage"]);
+            float fOffTime = CWLib.ConvertFloat(_Data["Offtime"]);
+            float fOffTimePer = CWLib.ConvertFloat(_Data["Offtimeper"]);
+            if (fOffTimePer > 0f && fOffTime / fOffTimePer >= 1f)
             {
-                num11 /= num12;
-                float num13 = SingleTon<PlayerMgr>.Instance.GetSkillGold(false);
-                num13 *= num11 * 4f * 0.7f;
+                fOffTime /= fOffTimePer;
+                float fGold = SingleTon<PlayerMgr>.Instance.GetSkillGold(false);
+                fGold *= fOffTime * 4f * 0.7f;
                 m_GameInfo.SetActive(true);
                 GameinfoMgr component = m_GameInfo.GetComponent<GameinfoMgr>();
                 if (component != null)
                 {
-                    component.Show((int)num10, (int)num13);
+                    component.Show((int)fOffStage, (int)fGold);
                 }
             }
             SingleTon<PlayerMgr>.Instance.m_nNationRank = CWLib.ConvertInt(_Data["NationRank"]);
-            SingleTon<PlayerMgr>.Instance.AddStage((int)num10, false);
+            SingleTon<PlayerMgr>.Instance.AddStage((int)fOffStage, false);
             SingleTon<SystemMgr>.Instance.SetSeasonRank(CWLib.ConvertInt(_Data["RANK"]), CWLib.ConvertInt(_Data["SUMRANK"]), CWLib.ConvertInt(_Data["TOTALRANK"]));
             if (CWLib.ConvertInt(_Data["Attend"]["lastdays"]) != 0)
             {
