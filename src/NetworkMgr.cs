@@ -1140,7 +1140,7 @@ public class NetworkMgr : SingleTon<NetworkMgr>
 
     public void LoginReceive(JSONNode _Data)
     {
-        if (!(_Data != null))
+        if (_Data == null)
         {
             return;
         }
