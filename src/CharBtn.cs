@@ -228,7 +228,7 @@ public class CharBtn : MonoBehaviour
 
     public void Click_Texture()
     {
-        SystemMgr.Instance._FX[0].Play();	
+        SystemMgr.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();	
 		CameraMgr.Instance.SetCamera(_Num);
     }
     public void OnButtonON()
@@ -246,7 +246,7 @@ public class CharBtn : MonoBehaviour
         if (SystemMgr.Instance.m_Mode != SystemMgr.GAMEMODE.NORMAL) return false;
         if (NPCMgr.Instance.GetCharList(_Num) == null) return false;
 
-        SystemMgr.Instance._FX[0].Play();
+        SystemMgr.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
 		int MAX_LEVEL = PlayerMgr.Instance.GetMaxCharLv();
 

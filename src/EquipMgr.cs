@@ -239,7 +239,7 @@ public class EquipMgr : ScrollPopup<EquipMgr>
 
     public void Click_Char()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
         Close();
         CharMgr.Instance.Show();
     }
@@ -286,7 +286,7 @@ public class EquipMgr : ScrollPopup<EquipMgr>
 
     public void Click_Upgrade()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
         if (Button_Upgrade.normalSprite == "PopupBtn04")
             return;
         EquipUpgradeMgr.Instance.Show();
@@ -294,13 +294,13 @@ public class EquipMgr : ScrollPopup<EquipMgr>
 
     public override void Click_Close()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
         Close();
     }
 
     public void Click_OK()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
         Close();
     }
 

@@ -116,28 +116,28 @@ public class GameUIMgr : BaseWindow<GameUIMgr>
 
     public void Click_Commander()
     {
-        SystemMgr.Instance._FX[0].Play();
+        SystemMgr.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
         CommanderMgr.Instance.Show();
     }
 
     public void Click_Item0()
     {
-        SystemMgr.Instance._FX[0].Play();
+        SystemMgr.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
         ShopMgr.Instance.Show(1);
     }
 
     public void Click_Item1()
     {
-        SystemMgr.Instance._FX[0].Play();
+        SystemMgr.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
         ShopMgr.Instance.Show(2);
     }
 
     public void Click_Item2()
     {
-        SystemMgr.Instance._FX[0].Play();
+        SystemMgr.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
         if (PlayerMgr.Instance.GetStage() > 0)
             RebirthMgr.Instance.Show();

@@ -60,7 +60,7 @@ public class OneButtonMgr : NormalPopup<OneButtonMgr>
 
 	public override void Click_Close()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		Close();
 		if (_OnFinished != null)
 		{

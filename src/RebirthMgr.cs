@@ -22,7 +22,7 @@ public class RebirthMgr : NormalPopup<RebirthMgr>
 
 	public void Click_Accept()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		Close();
 
 		for (int i = 0; i < SingleTon<TableMgr>.Instance.GetCharCnt(); i++)
@@ -60,7 +60,7 @@ public class RebirthMgr : NormalPopup<RebirthMgr>
 
 	public override void Click_Close()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		Close();
 	}
 }

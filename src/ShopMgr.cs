@@ -53,13 +53,13 @@ public class ShopMgr : ScrollPopup<ShopMgr>
 
 	public override void Click_Close()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		Close();
 	}
 
 	public void Click_Weapon()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		_Button[_Selected].normalSprite = "PopupBtn09";
 		_Selected = 0;
 		_Button[_Selected].normalSprite = "PopupBtn11";
@@ -70,7 +70,7 @@ public class ShopMgr : ScrollPopup<ShopMgr>
 
 	public void Click_Gold()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		_Button[_Selected].normalSprite = "PopupBtn09";
 		_Selected = 1;
 		_Button[_Selected].normalSprite = "PopupBtn11";
@@ -81,7 +81,7 @@ public class ShopMgr : ScrollPopup<ShopMgr>
 
 	public void Click_Diamond()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		_Button[_Selected].normalSprite = "PopupBtn09";
 		_Selected = 2;
 		_Button[_Selected].normalSprite = "PopupBtn11";
@@ -92,7 +92,7 @@ public class ShopMgr : ScrollPopup<ShopMgr>
 
 	public void Click_CombatEquipBox()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		_Button[_Selected].normalSprite = "PopupBtn09";
 		_Selected = 3;
 		_Button[_Selected].normalSprite = "PopupBtn11";
@@ -103,7 +103,7 @@ public class ShopMgr : ScrollPopup<ShopMgr>
 
 	public void Click_Package()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		_Button[_Selected].normalSprite = "PopupBtn09";
 		_Selected = 4;
 		_Button[_Selected].normalSprite = "PopupBtn11";
@@ -114,7 +114,7 @@ public class ShopMgr : ScrollPopup<ShopMgr>
 
 	public void Click_Package2()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		_Button[_Selected].normalSprite = "PopupBtn09";
 		_Selected = 5;
 		_Button[_Selected].normalSprite = "PopupBtn11";

@@ -195,7 +195,7 @@ public class SkillItem : DynamicScrollItem
 
 	public void Click_SkillUp()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		if (!CheckChar())
 		{
 			return;
@@ -249,7 +249,7 @@ public class SkillItem : DynamicScrollItem
 		{
 			return;
 		}
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		if (_SkillLv > 0 && SingleTon<TableMgr>.Instance.GetSkillType(_SkillNum) == 1 && BaseWindow<CharMgr>.Instance._Visible[0].activeSelf)
 		{
 			int charIDXList = BaseWindow<CharMgr>.Instance.GetCharIDXList(selectedChar);

@@ -25,7 +25,7 @@ public class TwoButtonMgr : NormalPopup<TwoButtonMgr>
 
 	public void Click_Accept()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		Close();
 		if (_OnAccept != null)
 		{
@@ -35,7 +35,7 @@ public class TwoButtonMgr : NormalPopup<TwoButtonMgr>
 
 	public override void Click_Close()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		Close();
 		if (_OnCancel != null)
 		{

@@ -130,7 +130,7 @@ public class WeaponMgr : ScrollPopup<WeaponMgr>
 
     public override void Click_Close()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
         Close();
     }
     /// <summary>
@@ -166,7 +166,7 @@ public class WeaponMgr : ScrollPopup<WeaponMgr>
     }
     public void Click_AR()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
         // Sets the old tab's button back to the normal sprite before _Selected changes, then marks
         // the new tab.
@@ -181,7 +181,7 @@ public class WeaponMgr : ScrollPopup<WeaponMgr>
 
     public void Click_SR()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
         _Button[_Selected].normalSprite = "PopupBtn07";
         _Selected = 1;
@@ -194,7 +194,7 @@ public class WeaponMgr : ScrollPopup<WeaponMgr>
 
     public void Click_MG()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
         _Button[_Selected].normalSprite = "PopupBtn07";
         _Selected = 2;
@@ -207,7 +207,7 @@ public class WeaponMgr : ScrollPopup<WeaponMgr>
 
     public void Click_SG()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
         _Button[_Selected].normalSprite = "PopupBtn07";
         _Selected = 3;
@@ -220,7 +220,7 @@ public class WeaponMgr : ScrollPopup<WeaponMgr>
 
     public void Click_Char()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
         Close();
         CharMgr.Instance.Show();
@@ -228,7 +228,7 @@ public class WeaponMgr : ScrollPopup<WeaponMgr>
 
     public void Click_Shop()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
         Close();
         ShopMgr.Instance.Show(0);
@@ -237,7 +237,7 @@ public class WeaponMgr : ScrollPopup<WeaponMgr>
     // 장착 처리
     public void Click_Equip()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
         // 무기 선택은 없다
         if (_Selected == -1)
@@ -304,7 +304,7 @@ public class WeaponMgr : ScrollPopup<WeaponMgr>
     // 무기 강화 처리
     public void Click_Upgrade()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
         // The upgrade button gets this sprite from WeaponSelect only when the part count covers
         // the upgrade cost.
@@ -338,7 +338,7 @@ public class WeaponMgr : ScrollPopup<WeaponMgr>
 
     protected override void Close()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
         // 캐릭터 변경된 것은 변경 시킨다 (최대한 조심 조심)
         for (int i = 0; i < _CharIDXList.Count; i++)
