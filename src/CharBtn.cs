@@ -48,7 +48,7 @@ public class CharBtn : MonoBehaviour
 
 		var _Grade = PlayerMgr.Instance.GetCharGrade(_IDX);
 		if (_Grade <= 0) _Grade = 1;
-		TableMgr.Grade kTableGrade = TableMgr.Instance.GetGrade(1, _Grade);
+		TableMgr.Grade kTableGrade = TableMgr.Instance.GetGrade((int)eWindowType.CHAR, _Grade);
 		if (kTableGrade != null)
 		{
             if (kTableGrade._Step == 0)

@@ -44,10 +44,10 @@ public class CharMgr : ScrollPopup<CharMgr> {
 			return false;
 
 		int nGrade = SingleTon<PlayerMgr>.Instance.GetCharGrade(_CharIDX);
-		if( nGrade >= SingleTon<TableMgr>.Instance.GetMaxGrade(1) )
+		if( nGrade >= SingleTon<TableMgr>.Instance.GetMaxGrade((int)eWindowType.CHAR) )
 			return false;
 
-		TableMgr.Grade kTable = SingleTon<TableMgr>.Instance.GetGrade(1, nGrade+1);
+		TableMgr.Grade kTable = SingleTon<TableMgr>.Instance.GetGrade((int)eWindowType.CHAR, nGrade+1);
 		if( kTable != null )
 		{
 			int Amount = (int)SingleTon<PlayerMgr>.Instance.GetResource(2);
@@ -272,7 +272,7 @@ public class CharMgr : ScrollPopup<CharMgr> {
 
 			int Grade = SingleTon<PlayerMgr>.Instance.GetCharGrade(_CharIDX);
 
-			TableMgr.Grade kTable = SingleTon<TableMgr>.Instance.GetGrade(1, Grade);
+			TableMgr.Grade kTable = SingleTon<TableMgr>.Instance.GetGrade((int)eWindowType.CHAR, Grade);
 			string Text = string.Format("Level: {0}", kTable._Step);
 			if( kTable != null )
 			{
@@ -296,14 +296,14 @@ public class CharMgr : ScrollPopup<CharMgr> {
 		{
 			int nGrade = SingleTon<PlayerMgr>.Instance.GetCharGrade(_CharIDX);
 			TableMgr.Grade kTable;
-			if( nGrade >= SingleTon<TableMgr>.Instance.GetMaxGrade(1) )
+			if( nGrade >= SingleTon<TableMgr>.Instance.GetMaxGrade((int)eWindowType.CHAR) )
 			{
 				BaseWindow<OneButtonMgr>.Instance.Show(null, 0, 235);  							
 				return;
 			}
 			else
 			{
-				kTable = SingleTon<TableMgr>.Instance.GetGrade(1, nGrade+1);
+				kTable = SingleTon<TableMgr>.Instance.GetGrade((int)eWindowType.CHAR, nGrade+1);
 				if( kTable != null )
 				{
 					m_kGrade.text = string.Format("{0}", kTable._Cost);
@@ -352,7 +352,7 @@ public class CharMgr : ScrollPopup<CharMgr> {
 
 		//- 그리드 가격
 		int nGrade = SingleTon<PlayerMgr>.Instance.GetCharGrade(_CharIDX);		
-		TableMgr.Grade kTable = SingleTon<TableMgr>.Instance.GetGrade(1, nGrade+1);
+		TableMgr.Grade kTable = SingleTon<TableMgr>.Instance.GetGrade((int)eWindowType.CHAR, nGrade+1);
 		if( kTable != null )
 		{
 			m_kGrade.text = string.Format("{0}", kTable._Cost);

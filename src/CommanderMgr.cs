@@ -37,19 +37,19 @@ public class CommanderItem : DynamicScrollItem {
 
 		if( SingleTon<PlayerMgr>.Instance.GetCommanderLv(nCommander) == 0 )
 		{
-			_Texture.shader = SingleTon<SystemMgr>.Instance._Shader[1];
+			_Texture.shader = SingleTon<SystemMgr>.Instance._Shader[(int)eShader.GRAY];
 			_Sprite.gameObject.SetActive(false);
 		}
 		else
 		{
 			if( SingleTon<PlayerMgr>.Instance.GetCommander() == nCommander )
 			{
-				_Texture.shader = SingleTon<SystemMgr>.Instance._Shader[0];
+				_Texture.shader = SingleTon<SystemMgr>.Instance._Shader[(int)eShader.DEFAULT];
 				_Sprite.gameObject.SetActive(true);
 			}
 			else
 			{
-				_Texture.shader = SingleTon<SystemMgr>.Instance._Shader[0];
+				_Texture.shader = SingleTon<SystemMgr>.Instance._Shader[(int)eShader.DEFAULT];
 				_Sprite.gameObject.SetActive(false);
 			}
 		}

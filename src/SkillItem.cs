@@ -65,7 +65,7 @@ public class SkillItem : DynamicScrollItem
 			{
 				num3 = 1;
 			}
-			TableMgr.Grade grade2 = SingleTon<TableMgr>.Instance.GetGrade(1, num3);
+			TableMgr.Grade grade2 = SingleTon<TableMgr>.Instance.GetGrade((int)eWindowType.CHAR, num3);
 			TableMgr.Skill skill2 = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
 			if (skill2.maxupgrade_grade * grade2._Grade_Step <= _SkillLv)
 			{
@@ -180,7 +180,7 @@ public class SkillItem : DynamicScrollItem
 			{
 				charGrade = 1;
 			}
-			TableMgr.Grade grade2 = SingleTon<TableMgr>.Instance.GetGrade(1, charGrade);
+			TableMgr.Grade grade2 = SingleTon<TableMgr>.Instance.GetGrade((int)eWindowType.CHAR, charGrade);
 			int num3 = SingleTon<PlayerMgr>.Instance.AddCharSkill(selectedChar, _Num, 1, skill2.maxupgrade_grade * grade2._Grade_Step);
 			string msg2 = string.Format("Level: {0}", num3);
 			SingleTon<ShowProductionMgr>.Instance.Show(ShowProductionMgr.TYPE.SKILLGET, msg2, _SkillNum, null);
@@ -230,7 +230,7 @@ public class SkillItem : DynamicScrollItem
 			{
 				charGrade = 1;
 			}
-			TableMgr.Grade grade2 = SingleTon<TableMgr>.Instance.GetGrade(1, charGrade);
+			TableMgr.Grade grade2 = SingleTon<TableMgr>.Instance.GetGrade((int)eWindowType.CHAR, charGrade);
 			TableMgr.Skill skill2 = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
 			if (skill2.maxupgrade_grade * grade2._Grade_Step <= _SkillLv)
 			{
