@@ -69,8 +69,7 @@ public class CommanderItem : DynamicScrollItem {
 	//- DB 인덱스.
 	public override int	GetDBNum()
 	{
-		int nCommander = SingleTon<TableMgr>.Instance.GetShopNum(4, _Num);
-		return nCommander;
+		return SingleTon<TableMgr>.Instance.GetShopNum(4, _Num);
 	}
 
 	//- 클릭.

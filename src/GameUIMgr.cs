@@ -150,7 +150,7 @@ public class GameUIMgr : BaseWindow<GameUIMgr>
     
     public void ZombiAttack()
     {
-        GameObject obj = GameObject.Instantiate(m_kZombiAttack) as GameObject;
+        GameObject obj = GameObject.Instantiate(m_kZombiAttack);
         obj.transform.parent = transform;
         obj.transform.localScale = Vector3.one;
         obj.transform.localPosition = Vector3.zero;

@@ -13,10 +13,10 @@ public class RebirthMgr : NormalPopup<RebirthMgr>
 	public void SetScreen()
 	{
 		int nStage = SingleTon<PlayerMgr>.Instance.GetStage();
-		int nBase = (int)Mathf.Pow((float)nStage, 1.3f);
+		int nBase = (int)Mathf.Pow(nStage, 1.3f);
 		int nRate = (int)(1f + (nStage - 14f) / 50f);
 		int nCommander = SingleTon<TableMgr>.Instance.GetCommanderRebirth(SingleTon<PlayerMgr>.Instance.GetCommander());
-		int nReward = nBase + (int)((float)nCommander * (float)nRate);
+		int nReward = nBase + (int)((float)nCommander * nRate);
 		_Label[5].text = string.Format("{0} [efae61]{1}", SingleTon<TableMgr>.Instance.GetLanguage(219), nReward);
 	}
 
@@ -34,13 +34,13 @@ public class RebirthMgr : NormalPopup<RebirthMgr>
 		}
 
 		int nStage = SingleTon<PlayerMgr>.Instance.GetStage();
-		int nBase = (int)Mathf.Pow((float)nStage, 1.3f);
-		int nGold = (int)Mathf.Pow((float)nStage, 2.5f);
+		int nBase = (int)Mathf.Pow(nStage, 1.3f);
+		int nGold = (int)Mathf.Pow(nStage, 2.5f);
 		int nRate = (int)(1f + (nStage - 14f) / 50f);
 		SingleTon<PlayerMgr>.Instance.SetResource(0, nStage * 400 + nGold);
 
 		int nCommander = SingleTon<TableMgr>.Instance.GetCommanderRebirth(SingleTon<PlayerMgr>.Instance.GetCommander());
-		int nReward = nBase + (int)((float)nCommander * (float)nRate);
+		int nReward = nBase + (int)((float)nCommander * nRate);
 		nReward = SingleTon<PlayerMgr>.Instance.GetNationReturn(nReward);
 
 		SingleTon<PlayerMgr>.Instance.SetResource(2, nReward + SingleTon<PlayerMgr>.Instance.GetResource(2));

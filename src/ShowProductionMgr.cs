@@ -57,7 +57,7 @@ public class ShowProductionMgr : SingleTon<ShowProductionMgr>
 	
     public void Show(TYPE nType, string szName, int nTexture, string szinfo = null)
     {
-        GameObject gObject = GameObject.Instantiate(m_gProduction[(int)nType]) as GameObject;
+        GameObject gObject = GameObject.Instantiate(m_gProduction[(int)nType]);
         gObject.transform.parent = transform;
         gObject.transform.localPosition = Vector3.zero;
         gObject.transform.localScale = Vector3.one;

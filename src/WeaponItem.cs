@@ -41,7 +41,7 @@ public class WeaponItem : DynamicScrollItem
         }
         else
         {
-            _Slider.value = (float)SingleTon<PlayerMgr>.Instance.GetWeaponCnt(_WeaponIDX) / (float)SingleTon<PlayerMgr>.Instance.GetWeaponUpgrade(_WeaponIDX);
+            _Slider.value = (float)SingleTon<PlayerMgr>.Instance.GetWeaponCnt(_WeaponIDX) / SingleTon<PlayerMgr>.Instance.GetWeaponUpgrade(_WeaponIDX);
             _Label.text = string.Format("{0} / {1}", SingleTon<PlayerMgr>.Instance.GetWeaponCnt(_WeaponIDX), SingleTon<PlayerMgr>.Instance.GetWeaponUpgrade(_WeaponIDX));
 
             if (_Slider.value >= 1.0f)
