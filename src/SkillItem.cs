@@ -34,12 +34,12 @@ public class SkillItem : DynamicScrollItem
 			int selectedCommander = BaseWindow<CommanderMgr>.Instance.GetSelectedCommander();
 			_SkillNum = SingleTon<TableMgr>.Instance.GetCommanderSkill(selectedCommander, _Num);
 			_SkillLv = SingleTon<PlayerMgr>.Instance.GetCommanderSkill(selectedCommander, _Num);
-			int num = SingleTon<PlayerMgr>.Instance.GetCommanderGrade(selectedCommander);
-			if (num <= 0)
+			int commanderGrade = SingleTon<PlayerMgr>.Instance.GetCommanderGrade(selectedCommander);
+			if (commanderGrade <= 0)
 			{
-				num = 1;
+				commanderGrade = 1;
 			}
-			TableMgr.Grade grade = SingleTon<TableMgr>.Instance.GetGrade(0, num);
+			TableMgr.Grade grade = SingleTon<TableMgr>.Instance.GetGrade(0, commanderGrade);
 			TableMgr.Skill skill = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
 			if (skill.maxupgrade_grade * grade._Grade_Step <= _SkillLv)
 			{
@@ -53,21 +53,21 @@ public class SkillItem : DynamicScrollItem
 		}
 		else
 		{
-			int num2 = BaseWindow<CharMgr>.Instance.GetSelectedChar();
-			if (num2 == -1)
+			int selectedChar = BaseWindow<CharMgr>.Instance.GetSelectedChar();
+			if (selectedChar == -1)
 			{
-				num2 = 0;
+				selectedChar = 0;
 			}
-			_SkillNum = SingleTon<TableMgr>.Instance.GetCharSkill(num2, _Num);
-			_SkillLv = SingleTon<PlayerMgr>.Instance.GetCharSkill(num2, _Num);
-			int num3 = SingleTon<PlayerMgr>.Instance.GetCharGrade(num2);
-			if (num3 <= 0)
+			_SkillNum = SingleTon<TableMgr>.Instance.GetCharSkill(selectedChar, _Num);
+			_SkillLv = SingleTon<PlayerMgr>.Instance.GetCharSkill(selectedChar, _Num);
+			int charGrade = SingleTon<PlayerMgr>.Instance.GetCharGrade(selectedChar);
+			if (charGrade <= 0)
 			{
-				num3 = 1;
+				charGrade = 1;
 			}
-			TableMgr.Grade grade2 = SingleTon<TableMgr>.Instance.GetGrade((int)eWindowType.CHAR, num3);
-			TableMgr.Skill skill2 = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
-			if (skill2.maxupgrade_grade * grade2._Grade_Step <= _SkillLv)
+			TableMgr.Grade grade = SingleTon<TableMgr>.Instance.GetGrade((int)eWindowType.CHAR, charGrade);
+			TableMgr.Skill skill = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
+			if (skill.maxupgrade_grade * grade._Grade_Step <= _SkillLv)
 			{
 				_Label[3].text = "Max";
 			}
@@ -85,12 +85,12 @@ public class SkillItem : DynamicScrollItem
 			{
 				_Label[3].text = SingleTon<TableMgr>.Instance.GetSkillCost(_SkillNum, _SkillLv).ToString();
 			}
-			TableMgr.Skill skill3 = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
-			if (skill3 != null)
+			TableMgr.Skill skill = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
+			if (skill != null)
 			{
-				GameObject gameObject = CyraLio.CWLib.FindChild(base.gameObject, "Sprite_SkillIcon");
-				UISprite component = gameObject.GetComponent<UISprite>();
-				component.spriteName = skill3.icon;
+				GameObject skillIcon = CyraLio.CWLib.FindChild(base.gameObject, "Sprite_SkillIcon");
+				UISprite iconSprite = skillIcon.GetComponent<UISprite>();
+				iconSprite.spriteName = skill.icon;
 			}
 		}
 	}
@@ -105,8 +105,8 @@ public class SkillItem : DynamicScrollItem
 				return false;
 			}
 			int commanderGrade = SingleTon<PlayerMgr>.Instance.GetCommanderGrade(selectedCommander);
-			int num = SingleTon<TableMgr>.Instance.GetCommanderGrade(selectedCommander, _Num);
-			if (commanderGrade < num)
+			int commanderSkillGrade = SingleTon<TableMgr>.Instance.GetCommanderGrade(selectedCommander, _Num);
+			if (commanderGrade < commanderSkillGrade)
 			{
 				return false;
 			}
@@ -118,8 +118,8 @@ public class SkillItem : DynamicScrollItem
 			return false;
 		}
 		int charGrade = SingleTon<PlayerMgr>.Instance.GetCharGrade(selectedChar);
-		int num2 = SingleTon<TableMgr>.Instance.GetCharGrade(selectedChar, _Num);
-		if (charGrade < num2)
+		int charSkillGrade = SingleTon<TableMgr>.Instance.GetCharGrade(selectedChar, _Num);
+		if (charGrade < charSkillGrade)
 		{
 			return false;
 		}
@@ -159,14 +159,14 @@ public class SkillItem : DynamicScrollItem
 		{
 			int selectedCommander = BaseWindow<CommanderMgr>.Instance.GetSelectedCommander();
 			TableMgr.Skill skill = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
-			int num = SingleTon<PlayerMgr>.Instance.GetCommanderGrade(selectedCommander);
-			if (num <= 0)
+			int commanderGrade = SingleTon<PlayerMgr>.Instance.GetCommanderGrade(selectedCommander);
+			if (commanderGrade <= 0)
 			{
-				num = 1;
+				commanderGrade = 1;
 			}
-			TableMgr.Grade grade = SingleTon<TableMgr>.Instance.GetGrade(0, num);
-			int num2 = SingleTon<PlayerMgr>.Instance.AddCommanderSkill(selectedCommander, _Num, 1, skill.maxupgrade_grade * grade._Grade_Step);
-			string msg = string.Format("Level: {0}", num2);
+			TableMgr.Grade grade = SingleTon<TableMgr>.Instance.GetGrade(0, commanderGrade);
+			int skillLv = SingleTon<PlayerMgr>.Instance.AddCommanderSkill(selectedCommander, _Num, 1, skill.maxupgrade_grade * grade._Grade_Step);
+			string msg = string.Format("Level: {0}", skillLv);
 			SingleTon<ShowProductionMgr>.Instance.Show(ShowProductionMgr.TYPE.SKILLGET, msg, _SkillNum, null);
 			SetScreen();
 			BaseWindow<StageUIMgr>.Instance.SkillCheck();
@@ -174,16 +174,16 @@ public class SkillItem : DynamicScrollItem
 		}
 		else
 		{
-			TableMgr.Skill skill2 = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
+			TableMgr.Skill skill = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
 			int charGrade = SingleTon<PlayerMgr>.Instance.GetCharGrade(selectedChar);
 			if (charGrade <= 0)
 			{
 				charGrade = 1;
 			}
-			TableMgr.Grade grade2 = SingleTon<TableMgr>.Instance.GetGrade((int)eWindowType.CHAR, charGrade);
-			int num3 = SingleTon<PlayerMgr>.Instance.AddCharSkill(selectedChar, _Num, 1, skill2.maxupgrade_grade * grade2._Grade_Step);
-			string msg2 = string.Format("Level: {0}", num3);
-			SingleTon<ShowProductionMgr>.Instance.Show(ShowProductionMgr.TYPE.SKILLGET, msg2, _SkillNum, null);
+			TableMgr.Grade grade = SingleTon<TableMgr>.Instance.GetGrade((int)eWindowType.CHAR, charGrade);
+			int skillLv = SingleTon<PlayerMgr>.Instance.AddCharSkill(selectedChar, _Num, 1, skill.maxupgrade_grade * grade._Grade_Step);
+			string msg = string.Format("Level: {0}", skillLv);
+			SingleTon<ShowProductionMgr>.Instance.Show(ShowProductionMgr.TYPE.SKILLGET, msg, _SkillNum, null);
 			SetScreen();
 			if (_SkillLv == 1)
 			{
@@ -230,9 +230,9 @@ public class SkillItem : DynamicScrollItem
 			{
 				charGrade = 1;
 			}
-			TableMgr.Grade grade2 = SingleTon<TableMgr>.Instance.GetGrade((int)eWindowType.CHAR, charGrade);
-			TableMgr.Skill skill2 = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
-			if (skill2.maxupgrade_grade * grade2._Grade_Step <= _SkillLv)
+			TableMgr.Grade grade = SingleTon<TableMgr>.Instance.GetGrade((int)eWindowType.CHAR, charGrade);
+			TableMgr.Skill skill = SingleTon<TableMgr>.Instance.GetSkill(_SkillNum);
+			if (skill.maxupgrade_grade * grade._Grade_Step <= _SkillLv)
 			{
 				Debug.Log("업그레이드가 안된다!!");
 				BaseWindow<OneButtonMgr>.Instance.Show(null, 0, 651);
@@ -252,8 +252,8 @@ public class SkillItem : DynamicScrollItem
 		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		if (_SkillLv > 0 && SingleTon<TableMgr>.Instance.GetSkillType(_SkillNum) == 1 && BaseWindow<CharMgr>.Instance._Visible[0].activeSelf)
 		{
-			int charIDXList = BaseWindow<CharMgr>.Instance.GetCharIDXList(selectedChar);
-			SingleTon<PlayerMgr>.Instance.UpdateCharSelected(selectedChar, charIDXList, _Num);
+			int uiNum = BaseWindow<CharMgr>.Instance.GetCharIDXList(selectedChar);
+			SingleTon<PlayerMgr>.Instance.UpdateCharSelected(selectedChar, uiNum, _Num);
 			SetScreen();
 		}
 	}
