@@ -212,9 +212,9 @@ public class EquipMgr : ScrollPopup<EquipMgr>
     void UpdateItem()
     {
         EquipItem[] equips = _DynamicScroll[0].gameObject.GetComponentsInChildren<EquipItem>();
-        foreach (EquipItem m_kItem in equips)
+        foreach (EquipItem kItem in equips)
         {
-            m_kItem.SetScreen();
+            kItem.SetScreen();
         }
     }
 

@@ -286,8 +286,8 @@ public class WeaponMgr : ScrollPopup<WeaponMgr>
                 if (_WeaponCharList[_Selected][_SelectedWeapon] >= 0)
                 {
                     // 캐릭터 제거에 대한 처리
-                    int nTemp = _CharIDXList.FindIndex(_IDX => _IDX == _WeaponCharList[_Selected][_SelectedWeapon]);
-                    _CharWeaponList[nTemp] = 0;
+                    int nOwner = _CharIDXList.FindIndex(_IDX => _IDX == _WeaponCharList[_Selected][_SelectedWeapon]);
+                    _CharWeaponList[nOwner] = 0;
                 }
 
                 _CharWeaponList[_SelectedChar] = _WeaponIDXList[_Selected][_SelectedWeapon];
@@ -564,15 +564,15 @@ public class CWSlotItem : DynamicScrollItem
         UITexture[] _textures = gameObject.GetComponentsInChildren<UITexture>();
         if (_textures.Length > 0)
         {
-            foreach (UITexture _text in _textures)
+            foreach (UITexture _texture in _textures)
             {
-                string strtemp = _bridge.GetRecord(_Num, _text.name);
+                string strrecord = _bridge.GetRecord(_Num, _texture.name);
                 // A texture record must split on '_' into exactly two parts, which are passed to
                 // GetTexture. Any other record leaves the texture unchanged.
-                string[] strsplit = strtemp.Split('_');
+                string[] strsplit = strrecord.Split('_');
                 if (strsplit.Length == 2)
                 {
-                    _text.mainTexture = SingleTon<ResourceMgr>.Instance.GetTexture(strsplit[0], strsplit[1]);
+                    _texture.mainTexture = SingleTon<ResourceMgr>.Instance.GetTexture(strsplit[0], strsplit[1]);
                 }
             }
         }
