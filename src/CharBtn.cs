@@ -48,7 +48,7 @@ public class CharBtn : MonoBehaviour
 
 		var _Grade = PlayerMgr.Instance.GetCharGrade(_IDX);
 		if (_Grade <= 0) _Grade = 1;
-		TableMgr.Grade kTableGrade = TableMgr.Instance.GetGrade(1, _Grade);
+		TableMgr.Grade kTableGrade = TableMgr.Instance.GetGrade((int)eWindowType.CHAR, _Grade);
 		if (kTableGrade != null)
 		{
             if (kTableGrade._Step == 0)
@@ -228,7 +228,7 @@ public class CharBtn : MonoBehaviour
 
     public void Click_Texture()
     {
-        SystemMgr.Instance._FX[0].Play();	
+        SystemMgr.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();	
 		CameraMgr.Instance.SetCamera(_Num);
     }
     public void OnButtonON()
@@ -246,7 +246,7 @@ public class CharBtn : MonoBehaviour
         if (SystemMgr.Instance.m_Mode != SystemMgr.GAMEMODE.NORMAL) return false;
         if (NPCMgr.Instance.GetCharList(_Num) == null) return false;
 
-        SystemMgr.Instance._FX[0].Play();
+        SystemMgr.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
 		int MAX_LEVEL = PlayerMgr.Instance.GetMaxCharLv();
 

@@ -212,9 +212,9 @@ public class EquipMgr : ScrollPopup<EquipMgr>
     void UpdateItem()
     {
         EquipItem[] equips = _DynamicScroll[0].gameObject.GetComponentsInChildren<EquipItem>();
-        foreach (EquipItem m_kItem in equips)
+        foreach (EquipItem kItem in equips)
         {
-            m_kItem.SetScreen();
+            kItem.SetScreen();
         }
     }
 
@@ -239,7 +239,7 @@ public class EquipMgr : ScrollPopup<EquipMgr>
 
     public void Click_Char()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
         Close();
         CharMgr.Instance.Show();
     }
@@ -286,7 +286,7 @@ public class EquipMgr : ScrollPopup<EquipMgr>
 
     public void Click_Upgrade()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
         if (Button_Upgrade.normalSprite == "PopupBtn04")
             return;
         EquipUpgradeMgr.Instance.Show();
@@ -294,13 +294,13 @@ public class EquipMgr : ScrollPopup<EquipMgr>
 
     public override void Click_Close()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
         Close();
     }
 
     public void Click_OK()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
         Close();
     }
 

@@ -13,16 +13,16 @@ public class RebirthMgr : NormalPopup<RebirthMgr>
 	public void SetScreen()
 	{
 		int nStage = SingleTon<PlayerMgr>.Instance.GetStage();
-		int nBase = (int)Mathf.Pow((float)nStage, 1.3f);
+		int nBase = (int)Mathf.Pow(nStage, 1.3f);
 		int nRate = (int)(1f + (nStage - 14f) / 50f);
 		int nCommander = SingleTon<TableMgr>.Instance.GetCommanderRebirth(SingleTon<PlayerMgr>.Instance.GetCommander());
-		int nReward = nBase + (int)((float)nCommander * (float)nRate);
+		int nReward = nBase + (int)((float)nCommander * nRate);
 		_Label[5].text = string.Format("{0} [efae61]{1}", SingleTon<TableMgr>.Instance.GetLanguage(219), nReward);
 	}
 
 	public void Click_Accept()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		Close();
 
 		for (int i = 0; i < SingleTon<TableMgr>.Instance.GetCharCnt(); i++)
@@ -34,13 +34,13 @@ public class RebirthMgr : NormalPopup<RebirthMgr>
 		}
 
 		int nStage = SingleTon<PlayerMgr>.Instance.GetStage();
-		int nBase = (int)Mathf.Pow((float)nStage, 1.3f);
-		int nGold = (int)Mathf.Pow((float)nStage, 2.5f);
+		int nBase = (int)Mathf.Pow(nStage, 1.3f);
+		int nGold = (int)Mathf.Pow(nStage, 2.5f);
 		int nRate = (int)(1f + (nStage - 14f) / 50f);
 		SingleTon<PlayerMgr>.Instance.SetResource(0, nStage * 400 + nGold);
 
 		int nCommander = SingleTon<TableMgr>.Instance.GetCommanderRebirth(SingleTon<PlayerMgr>.Instance.GetCommander());
-		int nReward = nBase + (int)((float)nCommander * (float)nRate);
+		int nReward = nBase + (int)((float)nCommander * nRate);
 		nReward = SingleTon<PlayerMgr>.Instance.GetNationReturn(nReward);
 
 		SingleTon<PlayerMgr>.Instance.SetResource(2, nReward + SingleTon<PlayerMgr>.Instance.GetResource(2));
@@ -60,7 +60,7 @@ public class RebirthMgr : NormalPopup<RebirthMgr>
 
 	public override void Click_Close()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		Close();
 	}
 }
