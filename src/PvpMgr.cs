@@ -23,7 +23,7 @@ public class PvpMgr : SingleTon<PvpMgr>
     /// default, which IsAutoSkill treats as expired.
     /// </summary>
     private DateTime m_AutoSkillDatatime;
-    private int iDX;
+    private int m_nIDX;
 
     // Commander
     private string m_Name;
@@ -136,9 +136,7 @@ public class PvpMgr : SingleTon<PvpMgr>
 
     public TimeSpan GetRestSpan()
     {
-        TimeSpan nResult = m_AutoSkillDatatime - DateTime.Now;
-
-        return nResult;
+        return m_AutoSkillDatatime - DateTime.Now;
     }
 
     public int GetRestAutoSkill()
@@ -307,8 +305,8 @@ public class PvpMgr : SingleTon<PvpMgr>
 
     public int IDX
     {
-        get { return iDX; }
-        set { iDX = value; }
+        get { return m_nIDX; }
+        set { m_nIDX = value; }
     }
 
     public PlayerMgr.Equipdata GetEquipdata(int _IDX)
