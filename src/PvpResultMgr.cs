@@ -14,7 +14,7 @@ public class PvpResultMgr : NormalPopup<PvpResultMgr>
     /// <summary>
     /// Opponent index of the result shown last; Challenge sends this value.
     /// </summary>
-    private int iDX;
+    private int m_nIDX;
     public UILabel Label_Disc;
     public UILabel Label_money2Count;
     public UILabel Label_money3Count;
@@ -34,8 +34,8 @@ public class PvpResultMgr : NormalPopup<PvpResultMgr>
 
     public int IDX
     {
-        get { return iDX; }
-        set { iDX = value; }
+        get { return m_nIDX; }
+        set { m_nIDX = value; }
     }
 
     public void AddData(int nIDX, string szname, int nRes2, int nRes3, int nResult)
