@@ -190,11 +190,11 @@ public class PVPUI : BaseWindow<PVPUI>
 		while(true)
 		{
 			float fPasstime	= Time.time - m_fStarttime;
-			int n  = SingleTon<PvpMgr>.Instance.m_kPVP.LimitTime - (int)fPasstime;
-			if(n <= 0)	break;
-			int n1 = n / 60;
-			int n2 = n % 60;
-			Label_Time.text = string.Format("{0}:{1}" , n1 , n2);
+			int nRest  = SingleTon<PvpMgr>.Instance.m_kPVP.LimitTime - (int)fPasstime;
+			if(nRest <= 0)	break;
+			int nMin = nRest / 60;
+			int nSec = nRest % 60;
+			Label_Time.text = string.Format("{0}:{1}" , nMin , nSec);
 
 			if(SingleTon<PvpMgr>.Instance.m_kPVP.GoalKillCount <= m_nAllyKill)		break;
 			if(SingleTon<PvpMgr>.Instance.m_kPVP.GoalKillCount <= m_nEnemyKill)		break;
