@@ -32,7 +32,7 @@ public class DungeonEnergyMgr : NormalPopup<DungeonEnergyMgr> {
     {
         // Returns true only below 20, so 19 allows a buy. Nothing caps the result, so buying 10 at
         // 19 gives 29.
-        if (SingleTon<PlayerMgr>.Instance.GetResource(4) >= 20)
+        if (SingleTon<PlayerMgr>.Instance.GetResource(PlayerMgr.RESOURCE.ENERGY) >= 20)
             return false;
         return true;
     }
@@ -45,7 +45,7 @@ public class DungeonEnergyMgr : NormalPopup<DungeonEnergyMgr> {
             BaseWindow<OneButtonMgr>.Instance.Show(SingleTon<SystemMgr>.Instance.Quit, 0, 599);
             return;
         }
-        SingleTon<PlayerMgr>.Instance.AddResource(4, 1);
+        SingleTon<PlayerMgr>.Instance.AddResource((int)PlayerMgr.RESOURCE.ENERGY, 1);
         string szName = string.Format("X{0}", 1);
         SingleTon<ShowProductionMgr>.Instance.Show(ShowProductionMgr.TYPE.ITEM, szName, 4);
     }
@@ -77,7 +77,7 @@ public class DungeonEnergyMgr : NormalPopup<DungeonEnergyMgr> {
             BaseWindow<OneButtonMgr>.Instance.Show(SingleTon<SystemMgr>.Instance.Quit, 0, 599);
             return;
         }
-        SingleTon<PlayerMgr>.Instance.AddResource(4, 10);
+        SingleTon<PlayerMgr>.Instance.AddResource((int)PlayerMgr.RESOURCE.ENERGY, 10);
         string szName = string.Format("X{0}", 10);
         SingleTon<ShowProductionMgr>.Instance.Show(ShowProductionMgr.TYPE.ITEM, szName, 4);
     }
