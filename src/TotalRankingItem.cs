@@ -1,5 +1,7 @@
 using UnityEngine;
 
+using Data;
+
 public class TotalRankingItem : DynamicScrollItem
 {
 	public GameObject Texture_Rank;
@@ -42,12 +44,12 @@ public class TotalRankingItem : DynamicScrollItem
 	{
 		int nCommander = BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nCommander;
 		Texture_Commander.mainTexture = SingleTon<ResourceMgr>.Instance.GetTexture("Commander", nCommander);
-		int num = BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nGrade;
-		if (num <= 0)
+		int nGrade = BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nGrade;
+		if (nGrade <= 0)
 		{
-			num = 1;
+			nGrade = 1;
 		}
-		TableMgr.Grade grade = SingleTon<TableMgr>.Instance.GetGrade(0, num);
+		TableMgr.Grade grade = SingleTon<TableMgr>.Instance.GetGrade(0, nGrade);
 		if (grade._Step == 0)
 		{
 			_GradeStep.text = string.Empty;
@@ -63,48 +65,48 @@ public class TotalRankingItem : DynamicScrollItem
 	{
 		if (BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nRanking <= 3)
 		{
-			if ((bool)Texture_Rank)
+			if (Texture_Rank)
 			{
 				Texture_Rank.SetActive(true);
-				UITexture component = Texture_Rank.GetComponent<UITexture>();
-				component.mainTexture = SingleTon<ResourceMgr>.Instance.GetTexture("ranking", string.Format("RankingMark{0}", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nRanking));
+				UITexture kTexture = Texture_Rank.GetComponent<UITexture>();
+				kTexture.mainTexture = SingleTon<ResourceMgr>.Instance.GetTexture("ranking", string.Format("RankingMark{0}", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nRanking));
 			}
 		}
-		else if ((bool)Texture_Rank)
+		else if (Texture_Rank)
 		{
 			Texture_Rank.SetActive(false);
 		}
-		if ((bool)Label_Rank)
+		if (Label_Rank)
 		{
 			Label_Rank.text = BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nRanking.ToString();
 		}
-		if ((bool)Label_NickName)
+		if (Label_NickName)
 		{
 			Label_NickName.text = BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].szname;
 		}
-		if ((bool)Label_Point)
+		if (Label_Point)
 		{
 			Label_Point.text = BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num]._Point.ToString();
 		}
-		if ((bool)m_kFlag)
+		if (m_kFlag)
 		{
 			m_kFlag.mainTexture = SingleTon<TableMgr>.Instance.GetFlagTexture(BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nFlag);
 		}
-		if ((bool)Label_Mpney2Count)
+		if (Label_Mpney2Count)
 		{
 			Label_Mpney2Count.text = string.Format("{0}", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nRes2);
 		}
-		if ((bool)Label_Mpney3Count)
+		if (Label_Mpney3Count)
 		{
 			Label_Mpney3Count.text = string.Format("{0}", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nRes3);
 		}
-		if (BaseWindow<TotalRankingMgr>.Instance.TypeMode == 0 && !BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].bResult)
+		if (BaseWindow<TotalRankingMgr>.Instance.TypeMode == (int)Define.TotalRanking.TYPE_PVP && !BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].bResult)
 		{
-			if ((bool)Label_Mpney2Count)
+			if (Label_Mpney2Count)
 			{
 				Label_Mpney2Count.text = string.Format("[ff0000]-{0}", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nRes2);
 			}
-			if ((bool)Label_Mpney3Count)
+			if (Label_Mpney3Count)
 			{
 				Label_Mpney3Count.text = string.Format("[ff0000]-{0}", BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nRes3);
 			}
@@ -206,7 +208,7 @@ public class TotalRankingItem : DynamicScrollItem
 
 	public void OnPVP()
 	{
-		if (BaseWindow<TotalRankingMgr>.Instance.TypeMode == 0)
+		if (BaseWindow<TotalRankingMgr>.Instance.TypeMode == (int)Define.TotalRanking.TYPE_PVP)
 		{
 			if (!IsAttackAllow())
 			{
@@ -220,9 +222,9 @@ public class TotalRankingItem : DynamicScrollItem
 			}
 		}
 		SingleTon<PvpMgr>.Instance.SetFlag(BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num].nFlag);
-		GameObject gameObject = CyraLio.CWLib.FindChild(base.gameObject, "Button_Challenge");
-		UIButton component = gameObject.GetComponent<UIButton>();
-		if (component.normalSprite == "PopupBtn05")
+		GameObject obj = CyraLio.CWLib.FindChild(base.gameObject, "Button_Challenge");
+		UIButton kButton = obj.GetComponent<UIButton>();
+		if (kButton.normalSprite == "PopupBtn05")
 		{
 			SingleTon<PvpMgr>.Instance.Create();
 			SingleTon<NetworkMgr>.Instance.SendAskPVP(BaseWindow<TotalRankingMgr>.Instance.m_Ranklist[_Num]._IDX);
