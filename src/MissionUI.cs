@@ -81,7 +81,7 @@ public class MissionItem : DynamicScrollItem
 
         _Sprite.spriteName = "Mission";
 
-        _Value = Mathf.Clamp((float)SingleTon<PlayerMgr>.Instance.GetMissionValue(MissionMgr.Instance.GetSelected(), _OrderNum), 0f, (float)_Goal);
+        _Value = Mathf.Clamp((float)SingleTon<PlayerMgr>.Instance.GetMissionValue(MissionMgr.Instance.GetSelected(), _OrderNum), 0f, _Goal);
         _Slider.value = _Value / _Goal;
        
         
