@@ -159,7 +159,7 @@ public class MailMgr : ScrollPopup<MailMgr>
 
 	public override void Click_Close()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		_IDXList.Clear();			// 번호
 		_TitleList.Clear();
 		_InfoList.Clear();	

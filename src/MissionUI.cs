@@ -180,13 +180,13 @@ public class MissionMgr : ScrollPopup<MissionMgr>
 
 	public override void Click_Close()
     {
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		Close();
     }
     
 	public void Click_Daily()
     {
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
         _Button[_Selected].normalSprite = "PopupBtn07";
 
@@ -199,7 +199,7 @@ public class MissionMgr : ScrollPopup<MissionMgr>
     }
 	public void Click_Weekly()
     {
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
         _Button[_Selected].normalSprite = "PopupBtn07";
 
@@ -213,7 +213,7 @@ public class MissionMgr : ScrollPopup<MissionMgr>
 
     public void Click_Achieve()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
         
         _Button[_Selected].normalSprite = "PopupBtn07";
 

@@ -21,7 +21,7 @@ public class NameMgr : NormalPopup<NameMgr>
 
 	public void Click_Accept()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
 		if (_Input.value != string.Empty)
 		{
@@ -35,7 +35,7 @@ public class NameMgr : NormalPopup<NameMgr>
 
 	public override void Click_Close()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		Close();
 	}
 }

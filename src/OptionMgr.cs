@@ -82,7 +82,7 @@ public class OptionMgr : NormalPopup<OptionMgr>
 
 	public override void Click_Close()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
 		Close();
 	}
@@ -100,7 +100,7 @@ public class OptionMgr : NormalPopup<OptionMgr>
 
 	public void Click_Language()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
 		int nID = SingleTon<PrefsMgr>.Instance.GetLanguage();
 
@@ -141,7 +141,7 @@ public class OptionMgr : NormalPopup<OptionMgr>
 	
 	public void Click_Out()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		
 		Close();
 		
@@ -150,7 +150,7 @@ public class OptionMgr : NormalPopup<OptionMgr>
 
 	public void Click_Logout()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		
 		Close();
 
@@ -164,7 +164,7 @@ public class OptionMgr : NormalPopup<OptionMgr>
 
 	public void Click_Facebook()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		SingleTon<SystemMgr>.Instance.Clear();
 		
 		BaseWindow<WaitingMgr>.Instance.Show();
@@ -195,7 +195,7 @@ public class OptionMgr : NormalPopup<OptionMgr>
 
 	public void Click_GPGS()
 	{
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
 		if(!Application.isEditor)
 		{
@@ -249,7 +249,7 @@ public class OptionMgr : NormalPopup<OptionMgr>
 		if(SingleTon<ConfigMgr>.Instance.GetSystemType() != 0)
 			return;
 
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		Social.ShowAchievementsUI();
 	}
 
@@ -258,7 +258,7 @@ public class OptionMgr : NormalPopup<OptionMgr>
 		if(SingleTon<ConfigMgr>.Instance.GetSystemType() != 0)
 			return;
 
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 		((GooglePlayGames.PlayGamesPlatform)Social.Active).ShowLeaderboardUI("LEADERBOARD_ID_PLACEHOLDER");
 	}
 }
