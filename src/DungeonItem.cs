@@ -55,55 +55,55 @@ public class DungeonItem : DynamicScrollItem {
 
     string MakeString()
     {
-        string levelString = string.Empty;
+        string dayString = string.Empty;
         
         if (m_kDungeon.Active1 > 0 && m_kDungeon.Active1 < 8)
         {
-            levelString += SingleTon<TableMgr>.Instance.GetLanguage(m_kDungeon.Active1 + 297);
+            dayString += SingleTon<TableMgr>.Instance.GetLanguage(m_kDungeon.Active1 + 297);
         }
 
         if (m_kDungeon.Active1 == 8)
         {
-            levelString += SingleTon<TableMgr>.Instance.GetLanguage(271);
+            dayString += SingleTon<TableMgr>.Instance.GetLanguage(271);
         }
 
         if (m_kDungeon.Active2 > 0 && m_kDungeon.Active2 < 8)
         {
-            if( levelString.Length >= 1 )
+            if( dayString.Length >= 1 )
             {
-                levelString += ",";
+                dayString += ",";
             }
-            levelString += SingleTon<TableMgr>.Instance.GetLanguage(m_kDungeon.Active2 + 297); 
+            dayString += SingleTon<TableMgr>.Instance.GetLanguage(m_kDungeon.Active2 + 297); 
         }
 
         if (m_kDungeon.Active2 == 8)
         {
-            if (levelString.Length >= 1)
+            if (dayString.Length >= 1)
             {
-                levelString += ",";
+                dayString += ",";
             }
-            levelString += SingleTon<TableMgr>.Instance.GetLanguage(271);
+            dayString += SingleTon<TableMgr>.Instance.GetLanguage(271);
         }
 
         if (m_kDungeon.Active3 > 0 && m_kDungeon.Active3 < 8)
         {
-            if (levelString.Length >= 1)
+            if (dayString.Length >= 1)
             {
-                levelString += ",";
+                dayString += ",";
             }
-            levelString += SingleTon<TableMgr>.Instance.GetLanguage(m_kDungeon.Active3 + 297); 
+            dayString += SingleTon<TableMgr>.Instance.GetLanguage(m_kDungeon.Active3 + 297); 
         }
 
         if (m_kDungeon.Active3 == 8)
         {
-            if (levelString.Length >= 1)
+            if (dayString.Length >= 1)
             {
-                levelString += ",";
+                dayString += ",";
             }
-            levelString += SingleTon<TableMgr>.Instance.GetLanguage(271);
+            dayString += SingleTon<TableMgr>.Instance.GetLanguage(271);
         }
 
-        return levelString;
+        return dayString;
     }
 
     public override int GetDBNum()
