@@ -42,7 +42,7 @@ public class NetWorkErrorMgr : NormalPopup<NetWorkErrorMgr>
     public UILabel[]    _Label;
     public override void Click_Close()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
         Close();
 

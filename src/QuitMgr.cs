@@ -20,7 +20,7 @@ public class QuitMgr : NormalPopup<QuitMgr>
 
     public void Click_Accept()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
         base.Close();
 
@@ -29,7 +29,7 @@ public class QuitMgr : NormalPopup<QuitMgr>
 
     public override void Click_Close()
     {
-        SingleTon<SystemMgr>.Instance._FX[0].Play();
+        SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
         base.Close();
     }
 }

@@ -216,7 +216,7 @@ public class ShopItem : DynamicScrollItem
 
 		base.OnClick();
 
-		SingleTon<SystemMgr>.Instance._FX[0].Play();
+		SingleTon<SystemMgr>.Instance._FX[(int)SystemMgr.INGAME_SFX.TAP].Play();
 
 		int _CostType = SingleTon<TableMgr>.Instance.GetShopCostType(BaseWindow<ShopMgr>.Instance.GetOrdertype(), _Num);
 		int _CostValue = SingleTon<TableMgr>.Instance.GetShopCostValue(BaseWindow<ShopMgr>.Instance.GetOrdertype(), _Num, _CostType);
