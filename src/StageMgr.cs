@@ -80,7 +80,7 @@ public class StageMgr : SingleTon<StageMgr>
 		StartGOLD10();
     }
 
-	public void StartGOLD10()	// ·¹º§¾÷¿¡ ´ëÇÑ Ã¼Å©
+	public void StartGOLD10()	// 레벨업에 대한 체크
 	{
 		if(SingleTon<PlayerMgr>.Instance.GetRestGOLD10() > 0)
 		{
@@ -100,7 +100,7 @@ public class StageMgr : SingleTon<StageMgr>
 		}
 	}
 
-    public void Start10Stage()	// 10½ºÅ×ÀÌÁö¿¡ ´ëÇÑ Ã¼Å©
+    public void Start10Stage()	// 10스테이지에 대한 체크
     {
         if(SingleTon<PlayerMgr>.Instance.GetRest10Stage() > 0)
         {
@@ -218,11 +218,11 @@ public class StageMgr : SingleTon<StageMgr>
         }
     }
 
-    // ÆÐÅ¬À¸·Î ÀúÀå½ÃÅ°´Â ÇÁ¸®ÆÕ »ý¼ºÇÏ¸é¼­ ¾ÆÄ«¶óÀÌ±â ±âº»°ªÀ» ÀÚµ¿ Setting
+    // 패클으로 저장시키는 프리팹 생성하면서 아카라이기 기본값을 자동 Setting
     // szType == Stage or szType == Path or szType == StageNPC
     public void LoadPrefab(string szType, string _PrefabType, params int[] _PrefabNum)
     {
-        GameObject gt	    = SingleTon<ResourceMgr>.Instance.GetPrefab(_PrefabType, _PrefabNum[0]); // ¸Ê »Ì¾Æ¿À±â
+        GameObject gt	    = SingleTon<ResourceMgr>.Instance.GetPrefab(_PrefabType, _PrefabNum[0]); // 맵 뽑아오기
         switch(szType)
         {
 		default:
@@ -240,10 +240,10 @@ public class StageMgr : SingleTon<StageMgr>
             gt.transform.localScale     = Vector3.one;
             int nIndex				    = 0;			// gt 	Instantiate
 
-            //¾Æ±º Ä³¸¯ÅÍ
+            //아군 캐릭터
             switch (_PrefabNum[0])
             {  
-                case 0: // »ç¿ëÀÚ º¸À¯ Ä³¸¯ÅÍ
+                case 0: // 사용자 보유 캐릭터
 					gt.transform.localPosition  = SingleTon<PathMgr>.Instance.GetCharStart();
 					StageNPC0	pNpc0			= gt.GetComponent<StageNPC0>();
 
@@ -252,7 +252,7 @@ public class StageMgr : SingleTon<StageMgr>
 					pNpc0.SetNPC(_PrefabNum[1], nIndex);
 					break;
 
-                //¸÷ Ä³¸¯ÅÍ ( ÀÏ¹Ý )
+                //몹 캐릭터 ( 일반 )
                 case 1: 
 					gt.transform.localPosition  = SingleTon<PathMgr>.Instance.GetMobStart();
 					StageNPC1	pNpc1			= gt.GetComponent<StageNPC1>();
@@ -261,7 +261,7 @@ public class StageMgr : SingleTon<StageMgr>
 					pNpc1.SetNPC(_PrefabNum[1],nIndex);
 					break;
 
-                //¸÷ Ä³¸¯ÅÍ ( PVP )
+                //몹 캐릭터 ( PVP )
                 case 2: 
 					gt.transform.localPosition  = SingleTon<PathMgr>.Instance.GetMobStart();
 					StageNPC2	pNpc2			= gt.GetComponent<StageNPC2>();
@@ -285,12 +285,12 @@ public class StageMgr : SingleTon<StageMgr>
 
     IEnumerator Ready()
     {
-        //Enumerator ÄÚ·çÆ¾¿¡¼­ yield return nullÀÌ µé¾î°¡¾ßÇÔ
-        //GamePlay ÁØºñ ½ÇÇàÇÏ±â ÀüÀÇ ·Îµù
+        //Enumerator 코루틴에서 yield return null이 들어가야함
+        //GamePlay 준비 실행하기 전의 로딩
         {
 			Debug.Log("Ready");
 			m_StageReady = false;
-            // Stage Á¤¸®
+            // Stage 정리
             if(SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.DUNGEON || SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.TUTO_DUNGEON)
             {
                 int nSTage  = DungeonMgr.Instance.m_kSelectDungeon.Stage;
@@ -327,34 +327,34 @@ public class StageMgr : SingleTon<StageMgr>
 				{
 		            for(int i = 0; i < 20; i++)
 		            {
-		                if(SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.NORMAL)   //NPC ¸ðµå
+		                if(SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.NORMAL)   //NPC 모드
 		                {
 		                    int nMobIndex = SingleTon<TableMgr>.Instance.GetWaveMob(m_Wave, i);
 		                    if(nMobIndex >= 0)
-		                    	LoadPrefab("StageNPC", "StageNPC", 1, nMobIndex);//¸÷ Ä³¸¯ÅÍ
+		                    	LoadPrefab("StageNPC", "StageNPC", 1, nMobIndex);//몹 캐릭터
 		                }
                 
-		                else if(SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.DUNGEON || SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.TUTO_DUNGEON)   //´øÀü ¸ðµå
+		                else if(SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.DUNGEON || SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.TUTO_DUNGEON)   //던전 모드
 		                {
 		                    int nSTage  = DungeonMgr.Instance.m_kSelectDungeon.Stage;
 		                    int nMobIndex = SingleTon<TableMgr>.Instance.GetWaveMob_Dungeon(nSTage, m_Wave, i);
 		                    if(nMobIndex >= 0)
-		                    	LoadPrefab("StageNPC", "StageNPC", 1, nMobIndex);//¸÷ Ä³¸¯ÅÍ
+		                    	LoadPrefab("StageNPC", "StageNPC", 1, nMobIndex);//몹 캐릭터
 		                }
 		            }
 				}
                           
-				// PVP ¿ä±¸¾øÀ½
+				// PVP 요구없음
 				if(SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.NORMAL)
 				{
-	                //NPC Boss Ãß°¡.
+	                //NPC Boss 추가.
 	                int nSTage      = SingleTon<PlayerMgr>.Instance.GetStage()+1;
 	                TableMgr.Bossmob bossrow = SingleTon<TableMgr>.Instance.FindBossmob(nSTage);
 	                if(bossrow != null)
 	                    LoadPrefab("StageNPC", "StageNPC", 1, bossrow.Boss);        
 				}
             }    
-            //MOB ³¡        
+            //MOB 끝        
 
             string szEvent  = SingleTon<TableMgr>.Instance.GetEventNPC(m_Wave);
             if(szEvent != null && szEvent.Length > 0)
@@ -378,12 +378,12 @@ public class StageMgr : SingleTon<StageMgr>
                 LoadPrefab("StageNPC", "StageNPC", 0, SingleTon<PlayerMgr>.Instance.GetChar(i) );
             }
 
-            //Ä«¸Þ¶ó ¿öÅ©·Î »ý¼º
+            //카메라 워크로 생성
             SingleTon<CameraMgr>.Instance.SetCamera(CameraMgr.m_Select);  
             
-            //»ý¼º¿Ï·áÇÏ¸é ·Îµù½ºÅ©¸° ²ô±â
+            //생성완료하면 로딩스크린 끄기
             LoadingMgr.Instance.Hide();
-            //¿©±â¼­ ´Ù ¿òÁ÷¿©¾ß ÇÔ
+            //여기서 다 움직여야 함
             GameUIMgr.Instance._TweenBlind.PlayForward();
             MoveStart(0);
        		Debug.Log("Ready End");
@@ -394,15 +394,15 @@ public class StageMgr : SingleTon<StageMgr>
     /// Battle Start ------------------------------------------------------------------------------
 
     /*
-     Ä³¸¯ÅÍ°¡ ÁøÇàÇÑ°÷±Ô¸ÔÀ¸¸é
-     ¹è±î
-     ÀüÅõ½ÃÀÛÇÔ
+     캐릭터가 진행한곳규먹으면
+     배까
+     전투시작함
      
-     0 ±×³É ¿òÁ÷ÀÌ±â
-     1 Ä³¸¯ÅÍ¸¸
-     2 ¸÷¸¸
+     0 그냥 움직이기
+     1 캐릭터만
+     2 몹만
  
-        // Àåºñ¸¦ ÅõÀÔÇÏ´Â¹æ½ÄÀÌÇö»ó ´Ù¸¨ + ¸Ìµµ ÇÒ¸¸ÇÔ
+        // 장비를 투입하는방식이현상 다릅 + 맸도 할만함
      */  
     void MoveStart(int _Type)
     {
@@ -421,11 +421,11 @@ public class StageMgr : SingleTon<StageMgr>
             
     void MoveCheck()
     {
-        //Ä³¸¯ÅÍ, ¸÷ ÀüºÎ ¿òÁ÷ÀÓ ³¡³¯¶§
-        //¸¸¾à ¸Ó¸®·¯¸¦ µðÇ÷Æí¿¡¼­ ´ÜÀÏÀ¸·Î ÇÇ²¨¸¸µç´Ù¸é
-        //ÇÇ²¨µµ µÇÁö¾Ê°í ´øÁ®Áö±âµµÇÔ
+        //캐릭터, 몹 전부 움직임 끝날때
+        //만약 머리러를 디혈편에서 단일으로 피꺼만든다면
+        //피꺼도 되지않고 던져지기도함
 
-        //true ±¸³î
+        //true 구놀
         bool bComplete = true;
         for(int i = 0; i < SingleTon<NPCMgr>.Instance.GetCharNPCCnt(); i++)
         {
@@ -437,7 +437,7 @@ public class StageMgr : SingleTon<StageMgr>
             if(SingleTon<NPCMgr>.Instance.GetMobNPC(i).IsMoveEnd() == false)
                 bComplete = false;
         }
-        //ÃÖÁ¾ Á¶°Ç
+        //최종 조건
         if(bComplete == true)
         {
             BattleStart();
@@ -456,12 +456,12 @@ public class StageMgr : SingleTon<StageMgr>
             
     //Battle Start ------------------------------------------------------------------------------
     /*
-     ÀüÅõ½ÃÀ±ÀüºÎ !!!!
-     Ä³¸¯ÅÍ ¸÷ ÀüºÎ ÀüÅõ ¿òÁ÷ÀÓ ³¡³¯¶§
-     À¯ÀúÀÇ ÀþÀº »óÅÂ°¡ ÀüÅõ½ÃÀÛ°ú Á¶ÀÎÀÌµÇ¾î¼­ ¸÷ÀÇ °ø°Ý ¸¬Ãß´Â»óÅÂ¶ó¸é
-     À¯ÀúÀÇ ÀüÅõ¿¡ ¹æÇØ°¡ µÈ´Ù°í ¾î»äÇÑ Å×½ºÆ®´Ù¿î
-     ¾öÂ¡
-     ¾î»äÇÑ°ÁÀÌ ½ÅÇüÇÒ±³¼ö´ÔÇÏÇÏ
+     전투시윤전부 !!!!
+     캐릭터 몹 전부 전투 움직임 끝날때
+     유저의 젊은 상태가 전투시작과 조인이되어서 몹의 공격 릍추는상태라면
+     유저의 전투에 방해가 된다고 어삡한 테스트다운
+     엄징
+     어삡한걍이 신형할교수님하하
      */
     void BattleStart()
     {
@@ -480,13 +480,13 @@ public class StageMgr : SingleTon<StageMgr>
 
     void BattleCheck()
     {
-        //Ä³¸¯ÅÍ, ¸÷ ÀüºÎ ÀüÅõ ³¡³¯¶§
-        //¸¸¾à ¸Ó¸®·¯¸¦ µðÇ÷Æí¿¡¼­ ´ÜÀÏÀ¸·Î ÇÇ²¨¸¸µç´Ù¸é
-        //ÇÇ²¨µµ µÇÁö¾Ê°í ´øÁ®Áö±âµµÇÔ
+        //캐릭터, 몹 전부 전투 끝날때
+        //만약 머리러를 디혈편에서 단일으로 피꺼만든다면
+        //피꺼도 되지않고 던져지기도함
         bool bComplete  = true;
         
 		if(SingleTon<SystemMgr>.Instance == null)				return;
-        if(SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.PVP)	return;	// PVP PVPUI Ã³¸®.
+        if(SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.PVP)	return;	// PVP PVPUI 처리.
 		if(CommentUrl.g_bComment)				return;
 
         for(int i = 0; i < SingleTon<NPCMgr>.Instance.GetCharNPCCnt(); i++)
@@ -511,9 +511,9 @@ public class StageMgr : SingleTon<StageMgr>
     void BattleEnd()
     {
         SetState(GameState.Ready);
-        if(SingleTon<NPCMgr>.Instance.GetCharNPCCnt() == 0)//Ä³¸¯ÅÍ ´öºÐ¿¡
+        if(SingleTon<NPCMgr>.Instance.GetCharNPCCnt() == 0)//캐릭터 덕분에
         {
-            if(SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.DUNGEON)   //´øÀü ¸ðµå
+            if(SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.DUNGEON)   //던전 모드
             {
                 DungeonUI.Instance.Sprite_GameEventFail.SetActive(true);
                 return;
@@ -521,7 +521,7 @@ public class StageMgr : SingleTon<StageMgr>
             Defeat();
         }
            
-        else if(SingleTon<NPCMgr>.Instance.GetMobNPCCnt() == 0)//¸÷ Ä³¸¯ÅÍ ´öºÐ¿¡
+        else if(SingleTon<NPCMgr>.Instance.GetMobNPCCnt() == 0)//몹 캐릭터 덕분에
             Victory();
     }
 
@@ -538,8 +538,8 @@ public class StageMgr : SingleTon<StageMgr>
         SingleTon<PlayerMgr>.Instance.AddResource(0, nTotal, false);
         m_Wave++;
             
-        int nChk        = 0;    //°¢ °ÔÀÓ ¸ðµåº° ºí¶ô´ÜÀ§ÀÇ histroyÁ¡°Ë
-        // °úÁ¦ ´øÀü ¸ðµå
+        int nChk        = 0;    //각 게임 모드별 블락단위의 histroy점검
+        // 과제 던전 모드
         if(SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.DUNGEON || SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.TUTO_DUNGEON)
 		{
 			int nSTage	= DungeonMgr.Instance.m_kSelectDungeon.Stage;
@@ -555,9 +555,9 @@ public class StageMgr : SingleTon<StageMgr>
         }
         else
         {
-            // ½ÂÁ¤½Ã
+            // 승정시
             ShowBattObject(false);
-            // ÅõÀÚ¸ðµå
+            // 투자모드
             if(SystemMgr.Instance.m_Mode == SystemMgr.GAMEMODE.DUNGEON)
                 DungeonUI.Instance.Sprite_GameEventSuccess.SetActive(true);
             // ÀÏ¹ÝÀû ½ºÅ×ÀÌÁö ·¹º§ ÇÏ³ª¾ ¿Ã¸®´ÂÁ¾·á
@@ -574,10 +574,10 @@ public class StageMgr : SingleTon<StageMgr>
         }
     }
 
-    //Â±¸â Ä£±¸µé¾Æ
+    //짹멤 친구들아
     void Defeat()
     {
-        //°ÔÀÓ ³¡³ª±â
+        //게임 끝나기
         GameUIMgr.Instance._TweenBlind.PlayReverse();      
     }
 
@@ -591,7 +591,7 @@ public class StageMgr : SingleTon<StageMgr>
 
     IEnumerator NextWave()
     {
-        //°úÁ¦´øÀü ¸ðµå
+        //과제던전 모드
         for(int i = 0; i < 20; i++)
         {
             int nIndex  = 0;
@@ -604,11 +604,11 @@ public class StageMgr : SingleTon<StageMgr>
                 nIndex    = SingleTon<TableMgr>.Instance.GetWaveMob(m_Wave, i);
            
             if(nIndex >= 0)
-                LoadPrefab("StageNPC", "StageNPC", 1, nIndex);//¸÷ Ä³¸¯ÅÍ
+                LoadPrefab("StageNPC", "StageNPC", 1, nIndex);//몹 캐릭터
         }
 
         yield return null;
-        //ÃæÀüÇØÁØ´Ù ·ÎµùµÈÄ³¸¯ÅÍ¡¯¿¡ ´ëÇÑ Ã³¸®Ã³·³ ¸÷µµ ¿òÁ÷ÀÌ°Ô ÇØ¾ßÇÔ
+        //충전해준다 로딩된캐릭터’에 대한 처리처럼 몹도 움직이게 해야함
         MoveStart(2);
     }
 
