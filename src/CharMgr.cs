@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System;
 using SimpleJSON;
 
-//- NGUI
-using UnityEngine;
-
 public class CharMgr : ScrollPopup<CharMgr> {
 
 	[SerializeField] public Transform	_Equip;

@@ -2,9 +2,6 @@ using UnityEngine;
 using System;
 using SimpleJSON;
 
-//- NGUI
-using UnityEngine;
-
 public class CommanderItem : DynamicScrollItem { 
 
 	[SerializeField] UISprite					_Sprite;	
