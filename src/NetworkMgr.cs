@@ -977,7 +977,7 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
         WWWForm form = new WWWForm();
         form.AddField("Data", szEncData);
-        Data data = new Data("UpdateNotice.php", form, "DeleteNotice", null);
+        Data data = new Data("UpdateNotice.php", form, "DeleteNotice" + nType + "_" + Group + "_" + Num, null);
         AddDatatList(data);
     }
 
@@ -1028,7 +1028,7 @@ public class NetworkMgr : SingleTon<NetworkMgr>
         string szEncData = CryptUtil.AESEncryptString(MiniJSON.jsonEncode(hashtable), _Key);
         WWWForm form = new WWWForm();
         form.AddField("Data", szEncData);
-        Data data = new Data("UpdateNotice.php", form, "UpdateNotice", null);
+        Data data = new Data("UpdateNotice.php", form, "UpdateNotice" + nType + "_" + Group + "_" + Num, null);
         AddDatatList(data);
     }
 
