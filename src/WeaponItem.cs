@@ -81,6 +81,8 @@ public class WeaponItem : DynamicScrollItem
             BaseWindow<WeaponMgr>.Instance._Equip[1].parent = _Texture.transform;
             BaseWindow<WeaponMgr>.Instance._Equip[1].localPosition = Vector3.zero;
         }
+
+        base.SetScreen();
     }
 	
     public override void OnClick()

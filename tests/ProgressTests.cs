@@ -311,6 +311,18 @@ public class ProgressTests : GameSession
         Assert.False(kDot.enabled);
         Assert.True(SavedWhen(p => p["Notice"].AsArray().Count == 0));
 
+        // another tab redraws the same rows with its own weapons' dots: machine guns 9 and 10
+        Player.AddWeaponCnt(9, 1);
+        Player.AddWeaponCnt(10, 1);
+        Assert.True(SavedWhen(p => p["Notice"].AsArray().Count == 2));
+        kMgr.Click_MG();
+        UISprite kDot1 = kMgr._DynamicScroll[1].GetItem(1).GetComponentInChildren<CheckNotice>().GetComponent<UISprite>();
+        Assert.True(kDot.enabled && kDot1.enabled);
+        kRow.OnClick();
+        Assert.False(kDot.enabled);
+        Assert.True(kDot1.enabled);
+        Assert.True(SavedWhen(p => p["Notice"].AsArray().Count == 1 && (string)p["Notice"][0]["N_NUM"] == "10"));
+
         // the character row's grade badge: shown while the points pay the next grade
         CharMgr kChar = BaseWindow<CharMgr>.Instance;
         kChar.Show();
